@@ -1,0 +1,16 @@
+using System;
+using UnityEngine;
+using UnityEngine.Networking;
+
+[Serializable]
+public class GameVersionIOS
+{
+    public int versionCode;
+    public string versionName;
+    public bool requireFullDownload;
+    public bool critical;
+    public bool activationRequired;
+    public string downloadUrl;
+    public string description;
+    public int announcementId;
+}

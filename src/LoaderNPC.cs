@@ -1,0 +1,479 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Lists known NPCs and bosses, shows the selected one's friendship and strength, and starts
+/// support, sparring and gift events.
+/// </summary>
+public class LoaderNPC : MonoBehaviour
+{
+	public GameObject npcButtonPrefab;
+	public GameObject scrollViewPanel;
+	public GameObject npcBottomPanelObject;
+	public NPCDetailPanelControl npcDetailPanelControl;
+	public Image detailHeadImage;
+	public Text detailNameText;
+	public Image detailLikeImage;
+	public Image detailLikeTierImage;
+	public Image detailStrImage;
+	public Text detailLikeText;
+	public Text detailLikeTierText;
+	public Text detailStrText;
+	public Button supportWugongButton;
+	public Text supportWugongFriendCreditText;
+	public Button viewButton;
+	public Button giftButton;
+	public Button fightButton;
+	public Button helpButton;
+	
+
+	public GameEventManager gameEventManager;
+	
+	private List<NPC> allKnownNPC = new List<NPC>();
+	private NPC selectedNPC;
+	private PlayerData playerData;
+
+	private GameObject previousSupportObj;
+	private GameObject currentSupportObj;
+
+	private TaskManager taskManager;
+
+	// Use this for initialization
+	void Start () 
+	{
+		taskManager = GameObject.FindWithTag("task_manager").GetComponent<TaskManager>();
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+		
+	}
+
+	public void updateNPCList()
+	{
+		playerData = UniversalClass.playerData;
+
+		//merge list
+		allKnownNPC = new List<NPC>();
+		allKnownNPC.AddRange(playerData.knownNPCList);
+		allKnownNPC.AddRange(playerData.knownBossList);
+
+		helpButton.onClick.RemoveAllListeners();
+		helpButton.onClick.AddListener(() =>
+		{
+			if (selectedNPC != null)
+			{
+				int cost = WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong);
+				// Support costs half while the player has no sect and has never betrayed one, e.g.
+				// cost 300 becomes 150 (integer division).
+				int supportCost = playerData.currentMenpai == null 
+				                  && playerData.betrayedMenpai.Count == 0 ? cost / 2 : cost;
+				Queue<Event> eventQueue = new Queue<Event>();
+				// if already frinended, support once
+				if (playerData.supportNpc != null && playerData.supportNpc.id == selectedNPC.id)
+				{
+					Event preEvent = GenerateSupportEvent(false, true);
+					eventQueue.Enqueue(preEvent);
+				}
+				else if (selectedNPC.friendCredit < supportCost)
+				{
+					Event preEvent = GenerateSupportEvent(false, false);
+					eventQueue.Enqueue(preEvent);
+				}
+				else
+				{
+					playerData.supportNpc = selectedNPC;
+					playerData.supportWugong = selectedNPC.supportWugong;
+					Event preEvent = GenerateSupportEvent(true, false);
+					eventQueue.Enqueue(preEvent);
+					// Credit is spent only on success. The bar below shows remaining credit
+					// against friendship.
+					selectedNPC.friendCredit -= supportCost;
+					int theTier = selectedNPC.friendship / 100 > 9 ? 9 : selectedNPC.friendship / 100;
+					detailLikeImage.fillAmount = selectedNPC.friendCredit >= selectedNPC.friendship
+						? 1
+						: selectedNPC.friendCredit / (float) selectedNPC.friendship;
+					
+					// This moves the "supporting" marker from the old row to the row clicked last.
+					// currentSupportObj stays null until a list row has been clicked.
+					if (previousSupportObj != null)
+					{
+						previousSupportObj.SetActive(false);
+					}
+
+					if (currentSupportObj != null)
+					{
+						currentSupportObj.SetActive(true);
+						previousSupportObj = currentSupportObj;
+					}
+				}
+				// This task progress is sent on every request, even a refused one.
+				taskManager.UpdateTaskStatus("17,1");
+				gameEventManager.EventTrigger(eventQueue, playerData);
+			}
+		});
+
+		fightButton.onClick.RemoveAllListeners();
+		fightButton.onClick.AddListener(() =>
+		{
+			if (selectedNPC != null)
+			{
+				Queue<Event> eventQueue = new Queue<Event>();
+				Event preEvent = GenerateFriendFightEvent();
+				eventQueue.Enqueue(preEvent);
+				gameEventManager.EventTrigger(eventQueue, playerData);
+			}
+		});
+
+		// remove existing button
+		if (playerData == null)
+		{
+			return;
+		}
+		foreach (Transform child in gameObject.transform)
+		{
+			GameObject.Destroy(child.gameObject);
+		}
+
+		if (playerData == null)
+		{
+			return;
+		}
+		// generate supporting wugong
+		if (allKnownNPC.Count > 0)
+		{
+			supportWugongButton.gameObject.SetActive(true);
+
+			detailNameText.text = allKnownNPC[0].name;
+			// The friendship title tier is friendship / 100, capped at 9, e.g. 457 gives tier 4
+			// and 1200 gives 9. The ring fills against 1000 and strength fills against 900.
+			int theTier = allKnownNPC[0].friendship / 100 > 9 ? 9 : allKnownNPC[0].friendship / 100;
+
+			selectedNPC = allKnownNPC[0];
+			
+			detailLikeTierImage.fillAmount = allKnownNPC[0].friendship > 1000
+				? 1
+				: allKnownNPC[0].friendship / 1000f;
+
+			int strScore = WugongUtils.GetStrengthScore(allKnownNPC[0], allKnownNPC[0].level);
+			detailStrImage.fillAmount = strScore > 900
+				? 1
+				: strScore / 900f;
+			
+			detailLikeText.text = string.Empty + allKnownNPC[0].friendCredit + " / " + allKnownNPC[0].friendship;
+			detailLikeTierText.text = string.Empty + DataBase.friendShipTitles[theTier];
+			detailLikeImage.fillAmount = allKnownNPC[0].friendCredit >= allKnownNPC[0].friendship
+				? 1
+				: allKnownNPC[0].friendCredit / (float) allKnownNPC[0].friendship;
+			
+			int strenthScore = WugongUtils.GetStrengthScore(allKnownNPC[0], allKnownNPC[0].level);
+			int strength = WugongUtils.getTierFromStrength(strenthScore);
+			detailStrText.text = ColorPicker.getRichTextWithColor(DataBase.powerTitle[strength], DataBase.powerTitleColors[strength]);
+			LoaderImage.LoadHeadImage(detailHeadImage, allKnownNPC[0].id);
+			
+			// Assumes every known NPC has a support skill. UpdateAfterBattle is the only place
+			// that checks for null.
+			Wugong theWugong = selectedNPC.supportWugong;
+			
+			PickWugongItemControl controller = supportWugongButton.GetComponent<PickWugongItemControl>();
+			// The MP cost is shown only for types below 7.
+			controller.nameText.text = theWugong.type < 7 ? theWugong.GetCurrentMp().ToString() : string.Empty;
+			controller.nameText2.text = theWugong.name;
+			controller.tierText.text = WugongUtils.getLevelName(theWugong.level);
+			
+			controller.pathText.gameObject.SetActive(true);
+			controller.pathText.text = WugongUtils.getWugongPath(theWugong.path);
+
+			Color colorTemp = new Color();
+			string colorTempStr = ColorPicker.getColorFromTier(theWugong.tier);
+			ColorUtility.TryParseHtmlString(colorTempStr, out colorTemp);
+			controller.borderImage.color = colorTemp;
+
+			LoaderImage.LoadWugongImage(controller.iconImage, theWugong.id, theWugong.type, theWugong.tier);
+
+			supportWugongFriendCreditText.text = string.Empty + WugongUtils.GetWugongSupportCost(theWugong);
+			
+			npcDetailPanelControl.Init(allKnownNPC[0]);
+		}
+		else
+		{
+			supportWugongButton.gameObject.SetActive(false);
+		}
+
+		//generate NPC buttons
+		for (int i = 0; i < allKnownNPC.Count; i++)
+		{
+			GameObject lineObj = (GameObject) Instantiate(npcButtonPrefab);
+			lineObj.name = "NPCButton" + i;
+			NPCListItemControl controller = lineObj.GetComponent<NPCListItemControl>();
+			controller.npc = allKnownNPC[i];
+			controller.npcName.text = allKnownNPC[i].name;
+			controller.friendshipFillRing.fillAmount = controller.npc.friendship > 1000
+				? 1
+				: controller.npc.friendship / 1000f;
+			if (playerData.supportNpc != null && playerData.supportNpc.id == controller.npc.id)
+			{
+				controller.supportObject.SetActive(true);
+				previousSupportObj = controller.supportObject;
+			}
+			else
+			{
+				controller.supportObject.SetActive(false);
+			}
+			LoaderImage.LoadHeadImage(controller.npcHeadImage, allKnownNPC[i].id);
+			controller.npcHeadImage.color = new Color32(255, 255, 255, 255);
+			lineObj.transform.SetParent(gameObject.transform, false);
+			lineObj.transform.localScale = Vector3.one;
+
+			Button npcButton = lineObj.gameObject.GetComponent<Button>();
+			npcButton.onClick.RemoveAllListeners();
+			// The lambda captures this row's controller, so each button shows its own NPC.
+			npcButton.onClick.AddListener(() =>
+			{
+				LoaderImage.LoadHeadImage(detailHeadImage, controller.npc.id);
+				selectedNPC = controller.npc;
+				currentSupportObj = controller.supportObject;
+
+				detailNameText.text = controller.npc.name;
+				int theTier = controller.npc.friendship / 100 > 9 ? 9 : controller.npc.friendship / 100;
+
+				detailLikeTierImage.fillAmount = controller.npc.friendship > 1000
+					? 1
+					: controller.npc.friendship / 1000f;
+
+
+				int strScore = WugongUtils.GetStrengthScore(controller.npc, controller.npc.level);
+				detailStrImage.fillAmount = strScore > 900
+					? 1
+					: strScore / 900f;
+
+				detailLikeText.text = string.Empty + controller.npc.friendCredit + " / " + controller.npc.friendship;
+				detailLikeTierText.text = string.Empty + DataBase.friendShipTitles[theTier];
+				detailLikeImage.fillAmount = controller.npc.friendCredit >= controller.npc.friendship
+					? 1
+					: controller.npc.friendCredit / (float) controller.npc.friendship;
+				
+				int strenthScore = WugongUtils.GetStrengthScore(controller.npc, controller.npc.level);
+				int strength = WugongUtils.getTierFromStrength(strenthScore);
+				detailStrText.text = ColorPicker.getRichTextWithColor(DataBase.powerTitle[strength], DataBase.powerTitleColors[strength]);
+				
+				LoaderImage.LoadHeadImage(detailHeadImage, controller.npc.id);
+
+				Wugong theWugong = controller.npc.supportWugong;
+			
+				PickWugongItemControl controller2 = supportWugongButton.GetComponent<PickWugongItemControl>();
+				controller2.nameText.text = theWugong.type < 7 ? theWugong.GetCurrentMp().ToString() : string.Empty;
+				controller2.nameText2.text = theWugong.name;
+				controller2.tierText.text = WugongUtils.getLevelName(theWugong.level);
+			
+				controller2.pathText.gameObject.SetActive(true);
+				controller2.pathText.text = WugongUtils.getWugongPath(theWugong.path);
+
+				Color colorTemp = new Color();
+				string colorTempStr = ColorPicker.getColorFromTier(theWugong.tier);
+				ColorUtility.TryParseHtmlString(colorTempStr, out colorTemp);
+				controller2.borderImage.color = colorTemp;
+
+				LoaderImage.LoadWugongImage(controller2.iconImage, theWugong.id, theWugong.type, theWugong.tier);
+
+				supportWugongFriendCreditText.text = string.Empty + WugongUtils.GetWugongSupportCost(theWugong);
+				
+				npcDetailPanelControl.Init(controller.npc);
+			});
+		}
+		
+		// Turning the scroll view off and on again makes it lay out the rebuilt rows.
+		scrollViewPanel.SetActive(false);
+		scrollViewPanel.SetActive(true);
+	}
+
+	/// <summary>
+	/// The display string is "&lt;npcId&gt;::&lt;line&gt;", so the speaker can be looked up by id.
+	/// Ids above 1000 get the boss lines.
+	/// </summary>
+	private Event GenerateSupportEvent(bool isCreditEnough, bool isDulicateHelp)
+	{
+		Event studyEvent = new Event();
+		studyEvent.type = 5;
+		studyEvent._eventName = "好友来信";
+
+		if (isDulicateHelp)
+		{
+			if (selectedNPC.id > 1000)
+			{
+				studyEvent._eventDisplayString = selectedNPC.id + "::吾等随时待命，无需多言。";
+			}
+			else
+			{
+				studyEvent._eventDisplayString = selectedNPC.id + "::我既已答应帮你，无需多言。";
+			}
+		}
+		else if (isCreditEnough)
+		{
+			if (selectedNPC.id > 1000)
+			{
+				studyEvent._eventDisplayString = selectedNPC.id + "::小友需要吾等相助？只需在交战之时心中默念吾名，吾便会成为你的助力。";
+			}
+			else
+			{
+				studyEvent._eventDisplayString = selectedNPC.id + "::你既书信求援，我怎有不来之理。";
+			}
+		}
+		else
+		{
+			if (selectedNPC.id > 1000)
+			{
+				studyEvent._eventDisplayString = selectedNPC.id + "::吾等虽是咱寄小友识海之内，但身前也算帝王之身，怎容得后辈如此呼来唤去，休要再提。";
+			}
+			else
+			{
+				studyEvent._eventDisplayString = selectedNPC.id + "::我尚有要事在身，以后再说";
+			}
+		}
+
+		return studyEvent;
+	}
+	
+	private Event GenerateFriendFightEvent()
+	{
+		Event fightEvent = new Event();
+		fightEvent.type = 5;
+		fightEvent._eventName = "切磋";
+		fightEvent.locationId = 37;
+		fightEvent._eventDisplayString = selectedNPC.id + "::请赐教";
+		
+		
+		fightEvent._hasBattle = true;
+		//for battle event
+		fightEvent.fightNPCIdList.Add(selectedNPC.id);
+		fightEvent.fightNPClevelList.Add(selectedNPC.level);
+		fightEvent.postEventStringSuccess = selectedNPC.id + "::想不到你武功又有精进。与君一战，颇有裨益, 谢过.";
+		fightEvent.postEventStringFailure = selectedNPC.id + "::我还没用力，你就倒下了，今日到此为止, 回去再练过吧。";
+		
+		//trophy
+		Trophy trophy2 = new Trophy();
+		trophy2.type = 13;
+		trophy2.entryId = selectedNPC.id;
+		// Trophy type 13 pays 5 below level 40, 3 below 80, and 2 from 80 up. NPCs below level 100
+		// also add a type 6 trophy of 10.
+		if (selectedNPC.level < 40)
+		{
+			trophy2.deltaValue = 5;
+		}
+		else if (selectedNPC.level < 80)
+		{
+			trophy2.deltaValue = 3;
+		}
+		else
+		{
+			trophy2.deltaValue = 2;
+		}
+		
+		if (selectedNPC.level < 100)
+		{
+			Trophy trophy3 = new Trophy();
+			trophy3.type = 6;
+			trophy3.entryId = selectedNPC.id;
+			trophy3.deltaValue = 10;
+			fightEvent.trophyList.Add(trophy3);
+		}
+
+		fightEvent.trophyList.Add(trophy2);
+
+		return fightEvent;
+	}
+	
+	/// <summary>
+	/// Both trophies use the gift's exp. Needs selectedNPC to be set and is public, so a caller
+	/// must select an NPC first.
+	/// </summary>
+	public Event GenerateFriendGiftEvent(Item pickedGiftItem)
+	{
+		Event chatEvent = new Event();
+		chatEvent.type = 5;
+		chatEvent._eventName = "好友回信";
+		chatEvent.locationId = 37;
+		chatEvent._eventDisplayString = selectedNPC.id + "::礼物已收下，多谢。";
+		chatEvent._hasBattle = false;
+		
+		Trophy trophy2 = new Trophy();
+		trophy2.type = 6;
+		trophy2.deltaValue = pickedGiftItem.exp;
+		trophy2.entryId = selectedNPC.id;
+		chatEvent.trophyList.Add(trophy2);
+
+		Trophy trophy3 = new Trophy();
+		trophy3.type = 12;
+		trophy3.deltaValue = pickedGiftItem.exp;
+		trophy3.entryId = selectedNPC.id;
+		chatEvent.trophyList.Add(trophy3);
+
+		return chatEvent;
+	}
+
+	public void UpdateAfterBattle()
+	{
+		if (selectedNPC == null)
+		{
+			return;
+		}
+		int theTier = selectedNPC.friendship / 100 > 9 ? 9 : selectedNPC.friendship / 100;
+
+		detailLikeTierImage.fillAmount = selectedNPC.friendship > 1000
+			? 1
+			: selectedNPC.friendship / 1000f;
+
+		int strScore = WugongUtils.GetStrengthScore(selectedNPC, selectedNPC.level);
+		detailStrImage.fillAmount = strScore > 900
+			? 1
+			: strScore / 900f;
+
+		detailLikeText.text = string.Empty + selectedNPC.friendCredit + " / " + selectedNPC.friendship;
+		detailLikeTierText.text = string.Empty + DataBase.friendShipTitles[theTier];
+		detailLikeImage.fillAmount = selectedNPC.friendCredit >= selectedNPC.friendship
+			? 1
+			: selectedNPC.friendCredit / (float) selectedNPC.friendship;
+
+		int strenthScore = WugongUtils.GetStrengthScore(selectedNPC, selectedNPC.level);
+		int strength = WugongUtils.getTierFromStrength(strenthScore);
+		detailStrText.text = ColorPicker.getRichTextWithColor(DataBase.powerTitle[strength], DataBase.powerTitleColors[strength]);
+		
+		// The support skill is reloaded at the NPC's current level, since it can change after a
+		// battle. If none is found, the skill panel keeps its old contents.
+		NPC updatedNPC = DatabaseNPC.LoadNPCFromId(selectedNPC.id, selectedNPC.level);
+		selectedNPC.supportWugong = updatedNPC.supportWugong;
+
+		if (selectedNPC.supportWugong == null)
+		{
+			return;
+		}
+			
+		PickWugongItemControl controller2 = supportWugongButton.GetComponent<PickWugongItemControl>();
+		controller2.nameText.text = selectedNPC.supportWugong.type < 7 ? selectedNPC.supportWugong.GetCurrentMp().ToString() : string.Empty;
+		controller2.nameText2.text = selectedNPC.supportWugong.name;
+		controller2.tierText.text = WugongUtils.getLevelName(selectedNPC.supportWugong.level);
+			
+		controller2.pathText.gameObject.SetActive(true);
+		controller2.pathText.text = WugongUtils.getWugongPath(selectedNPC.supportWugong.path);
+
+		Color colorTemp = new Color();
+		string colorTempStr = ColorPicker.getColorFromTier(selectedNPC.supportWugong.tier);
+		ColorUtility.TryParseHtmlString(colorTempStr, out colorTemp);
+		controller2.borderImage.color = colorTemp;
+
+		LoaderImage.LoadWugongImage(controller2.iconImage, selectedNPC.supportWugong.id, selectedNPC.supportWugong.type, selectedNPC.supportWugong.tier);
+
+		supportWugongFriendCreditText.text = string.Empty + WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong);
+	}
+
+	public void FireFriendEvent(Event generatedEvent)
+	{
+		Queue<Event> eventQueue = new Queue<Event>();
+		eventQueue.Enqueue(generatedEvent);
+		// Uses the playerData cached by the last updateNPCList call.
+		gameEventManager.EventTrigger(eventQueue, playerData);
+	}
+}
