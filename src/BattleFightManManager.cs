@@ -256,7 +256,7 @@ public class BattleFightManManager : MonoBehaviour
         
     }
 
-    public void HealAnimation(int value, bool isMp)
+    public void HealAnimation(int value, bool isMp = false)
     {
         
         // Create floating heal text

@@ -181,6 +181,9 @@ public class ColorPicker {
 
 [System.Serializable]
 public class Condition{
+	public const int C_S = 1, C_R = 2, C_AS = 3, C_AP = 4, C_AF = 5, C_MEN = 6, C_CLOSE = 7, C_FRIEND = 8, C_ITEM = 9, C_STORAGE = 10, C_HIDDEN = 11;
+	public const int CA_B = 1, CA_I = 2, CA_G = 3, CA_W = 4, CA_S = 5, CA_HP = 6, CA_MP = 7;
+	public const int CAP_Q = 11, CAP_Z = 12, CAP_D = 13, CAP_J = 14, CAP_Qi = 15, CAP_A = 16;
 	public int type = 1;
 	public int attrType = 1;
 	/// <summary>

@@ -6,6 +6,7 @@ using static Constants;
 
 [System.Serializable]
 public class Event {
+    public enum Type { PVP = 6 }
 
     /// <summary>
     /// This record is serialisable. JsonUtility and the Unity serializer fill fields through the

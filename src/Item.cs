@@ -9,6 +9,7 @@ using UnityEngine;
 [System.Serializable]
 public class Item
 {
+    public const int I_AS4 = 4; // wuxing entryId of a Trophy.T_POWER
     public int id;
     public string name;
     public int tier;

@@ -5,6 +5,7 @@ using UnityEngine;
 
 public class UtilsPlayer
 {
+    public const int WORK_TYPE_WOOD = 1, WORK_TYPE_WUSHU = 2, WORK_TYPE_DIAOYU = 3, WORK_TYPE_KUAIDI = 4; // = work Item.subType
     public static int currentScene = 1; // 默认起始场景为1
 
     #region 称号相关
