@@ -13,7 +13,7 @@ namespace UnityEngine.StandIn
 		const BindingFlags Fields = BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 		static readonly MethodInfo memberwise = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
 
-		internal static Object Clone(Object original, Transform parent, bool worldPositionStays, (Vector3 pos, Quaternion rot)? at)
+		internal static Object Clone(Object original, Transform parent, (Vector3 pos, Quaternion rot)? at)
 		{
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original as GameObject ?? (original as Component)?.gameObject;
@@ -24,10 +24,8 @@ namespace UnityEngine.StandIn
 			foreach (var pair in map)
 				if (pair.Key is Component a && a is not Transform) CopyFields(a, (Component)pair.Value, map);
 			Transform t = copy.transform;
-			Vector3 pos = src.transform.position;
-			Quaternion rot = src.transform.rotation;
 			if (parent is not null) t.Place(parent);
-			if (parent is null || worldPositionStays) { t.position = pos; t.rotation = rot; }
+			else { t.position = src.transform.position; t.rotation = src.transform.rotation; }
 			if (at is var (p, r)) { t.position = p; t.rotation = r; }
 			EngineLoop.Refresh(copy);
 			return map[original];

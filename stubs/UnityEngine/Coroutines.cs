@@ -72,8 +72,11 @@ namespace UnityEngine.StandIn
 				if (!more)
 				{
 					co.stack.Pop();
-					if (co.stack.Count == 0) co.done = true;
-					continue;
+					if (co.stack.Count > 0) continue;
+					co.done = true;
+					// What waits for this coroutine goes on at once, as in Unity.
+					foreach (Coroutine waiting in running.ToArray()) if (!waiting.done && waiting.wait == co) Step(waiting);
+					return;
 				}
 				object y = top.Current;
 				if (y is IEnumerator nested) { co.stack.Push(nested); continue; }

@@ -104,10 +104,9 @@ namespace UnityEngine.StandIn
 				Time.frameCount++;
 				foreach (Component c in all.ToArray())
 					if (c is MonoBehaviour && !c.started && c.enableSent && !c.destroyed) { c.started = true; Send(c, "Start"); }
-				SendEnabled("Update");
+				foreach (Component c in all.ToArray()) if (c.started && c.enableSent && !c.destroyed) Send(c, "Update");
 				Coroutines.Resume();
 				Physics2D.Step(all);
-				SendEnabled("LateUpdate");
 				foreach (var d in doomed.Where(d => d.at <= Time.time + 1e-4f).ToArray()) { doomed.Remove(d); Kill(d.obj); }
 				all.RemoveAll(c => c.destroyed);
 			}
@@ -153,7 +152,7 @@ namespace UnityEngine.StandIn
 
 		// ---- engine internals ----
 
-		internal static bool Serialized(FieldInfo f) => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly;
+		internal static bool Serialized(FieldInfo f) => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly;
 
 		static Object Placeholder(Component owner, string field, Type ft)
 		{
@@ -244,7 +243,7 @@ namespace UnityEngine.StandIn
 			doomed.Add((obj, Time.time + t));
 		}
 
-		static void Kill(Object o)
+		internal static void Kill(Object o)
 		{
 			if (o.destroyed) return;
 			if (o is GameObject go)
@@ -273,11 +272,6 @@ namespace UnityEngine.StandIn
 			}
 			go.destroyed = true;
 			foreach (Transform t in go.transform.children.ToArray()) Finish(t.gameObject);
-		}
-
-		static void SendEnabled(string message)
-		{
-			foreach (Component c in all.ToArray()) if (c.started && c.enableSent && !c.destroyed) Send(c, message);
 		}
 
 		static void SendLive(string message, object arg)

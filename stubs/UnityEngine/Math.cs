@@ -208,8 +208,7 @@ namespace UnityEngine
 		public static bool TryParseHtmlString(string s, out Color color)
 		{
 			color = new Color();
-			if (string.IsNullOrEmpty(s)) return false;
-			if (s[0] != '#') return false;
+			if (string.IsNullOrEmpty(s) || s[0] != '#') return false;
 			string h = s.Substring(1);
 			if (h.Length == 3 || h.Length == 4)
 			{

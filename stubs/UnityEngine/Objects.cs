@@ -39,17 +39,16 @@ namespace UnityEngine
 		public override bool Equals(object o) => o is Object x ? Same(this, x) : o is null && destroyed;
 		public override int GetHashCode() => id;
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, null);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Cloner.Clone(original, parent, worldPositionStays, null);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, (position, rotation));
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, false, (position, rotation));
-		public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null);
-		public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, false, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, false, (position, rotation));
+		// With a parent the clone keeps its local position, without one its world position, as in Unity.
+		public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, null);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, null);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, (position, rotation));
+		public static Object Instantiate(Object original) => Cloner.Clone(original, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, (position, rotation));
 
 		public static void Destroy(Object obj) => EngineLoop.ScheduleDestroy(obj, 0f);
 		public static void Destroy(Object obj, float t) => EngineLoop.ScheduleDestroy(obj, t);
+		public static void DestroyImmediate(Object obj) => EngineLoop.Kill(obj);
 		// Only root objects (or components on them) are kept, as in Unity.
 		public static void DontDestroyOnLoad(Object target)
 		{
