@@ -7,7 +7,6 @@ public static partial class SceneTable
 	// across scenes.
 	static void PreloadScene()
 	{
-		Camera();
 		Root("music_ddol", "music_ddol", typeof(BGMController), typeof(DDOL));
 		GameObject preload = Root("Preload", typeof(PreloadManager), typeof(LoginNetwork), typeof(SceneFader));
 		GameObject creation = Root("CharCreation", typeof(CharCreationControl));

@@ -21,7 +21,12 @@ public static partial class SceneTable
 			case "SettingScene": SettingScene(); break;
 			default: throw new ArgumentException("no scene " + scene);
 		}
+		Camera();
+		SharedObjects(scene);
 	}
+
+	// What several scenes hold alike (the bottom scene buttons, the loading overlay …).
+	static partial void SharedObjects(string scene);
 
 	// A root object with its scripts. A kept object (DontDestroyOnLoad) of the same name that the
 	// scene file holds again is replaced by the new one, so kept objects stay one each.
@@ -64,6 +69,19 @@ public static partial class SceneTable
 	{
 		Transform parent = Obj(owner, panel).transform;
 		foreach (string f in fields) Obj(owner, f).transform.SetParent(parent, false);
+	}
+
+	// Fields the scene file leaves unassigned (the scripts check them against null): the
+	// placeholder that filling made for each goes, with all it holds.
+	static void Clear(Component owner, params string[] fields)
+	{
+		foreach (string f in fields)
+		{
+			FieldInfo field = owner.GetType().GetField(f);
+			if (field.GetValue(owner) is UnityEngine.Object o && o)
+				UnityEngine.Object.DestroyImmediate(o is Component c ? c.gameObject : o);
+			field.SetValue(owner, null);
+		}
 	}
 
 	static void Hide(Component owner, params string[] fields)

@@ -85,7 +85,7 @@ namespace UnityEngine.StandIn
 		// Fills the scene fields of what was made since BeginSceneBuild, then Awake, then OnEnable.
 		public static void EndSceneBuild()
 		{
-			for (int i = 0; i < built.Count; i++) FillFields(built[i]);
+			for (int i = 0; i < built.Count; i++) if (!built[i].filled) FillFields(built[i]);
 			building = false;
 			Component[] comps = built.ToArray();
 			foreach (GameObject go in builtObjects) { go.pending = false; go.live = go.activeInHierarchy; }
@@ -140,6 +140,7 @@ namespace UnityEngine.StandIn
 		// named after the field (a child, or an asset outside the scene when the name says "prefab").
 		public static void FillFields(Component c)
 		{
+			c.filled = true;
 			for (Type t = c.GetType(); t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component); t = t.BaseType)
 				foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 				{

@@ -59,7 +59,7 @@ namespace UnityEngine
 
 	public class Component : Object
 	{
-		internal bool awoken, enableSent, started;
+		internal bool awoken, enableSent, started, filled;
 		public GameObject gameObject { get; internal set; }
 		public Transform transform => gameObject.transform;
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }

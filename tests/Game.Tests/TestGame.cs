@@ -89,18 +89,20 @@ public sealed class TestGame : IDisposable
 
 	public string Show() => Host.Show();
 
-	// A new player with a name, as character creation leaves one, in the scene given.
+	// A new player with a name, as character creation saves one: the game starts, loads the
+	// save, and goes to the scene given; the player as the game holds it.
 	public PlayerData EnterScene(string scene, string name = "测试侠")
 	{
 		var player = new PlayerData();
 		player.init();
 		player.name = name;
 		player.nameGiven = true;
-		UniversalClass.playerData = player;
-		EngineLoop.Reset();
+		using (FileStream file = File.Create(Path.Combine(DataPath, "savedPlayerData.gd")))
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, player);
+		Host.Start();
 		EngineLoop.LoadScene(scene);
 		EngineLoop.Tick();
-		return player;
+		return UniversalClass.playerData;
 	}
 
 	public void Dispose()

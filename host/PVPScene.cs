@@ -1,0 +1,9 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public static partial class SceneTable
+{
+	static void PVPScene()
+	{
+	}
+}
