@@ -202,6 +202,7 @@ public class PreloadManager : MonoBehaviour
 					StartCoroutine (DelayCloseLoadingPanel ("<color=#ff0000>自动登录失败\n请邮箱登录</color>", 2, delegate () {
 						blurPanelObject.SetActive (true);
 						loginPanel.SetActive (true);
+						InitButtons ();
 					}));
 				}
 			}));

@@ -29,6 +29,7 @@ public sealed class TestGame : IDisposable
 		Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", withServer ? ServerUrl : "http://127.0.0.1:" + FreePort() + "/");
 		UniversalClass.playerData = null;
+		UniversalClass.StaminaUpSecondLeft = 0;
 		Host = new GameHost(Output);
 	}
 
@@ -67,6 +68,8 @@ public sealed class TestGame : IDisposable
 	public static string Post(string route, string json) =>
 		http.PostAsync(ServerUrl + route, new StringContent(json, Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result;
 
+	public static string Get(string route) => http.GetStringAsync(ServerUrl + route).Result;
+
 	// An account made through the server's sign-up route, with its id and password stored where
 	// the game keeps them, as a registered device has them.
 	public void SignUp(string id, string password)
@@ -93,17 +96,30 @@ public sealed class TestGame : IDisposable
 	// save, and goes to the scene given; the player as the game holds it.
 	public PlayerData EnterScene(string scene, string name = "测试侠")
 	{
-		var player = new PlayerData();
-		player.init();
-		player.name = name;
-		player.nameGiven = true;
-		using (FileStream file = File.Create(Path.Combine(DataPath, "savedPlayerData.gd")))
-			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, player);
+		Save(NewPlayer(name));
 		Host.Start();
 		EngineLoop.LoadScene(scene);
 		EngineLoop.Tick();
 		return UniversalClass.playerData;
 	}
+
+	public static PlayerData NewPlayer(string name)
+	{
+		var player = new PlayerData();
+		player.init();
+		player.name = name;
+		player.nameGiven = true;
+		return player;
+	}
+
+	// The save file as the game writes it.
+	public void Save(PlayerData player)
+	{
+		using (FileStream file = File.Create(SavePath))
+			new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(file, player);
+	}
+
+	public string SavePath => Path.Combine(DataPath, "savedPlayerData.gd");
 
 	public void Dispose()
 	{
