@@ -597,6 +597,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
                         bool learned = UniversalClass.playerData.wugongList.Contains(wugong) ||
                             UniversalClass.playerData.neigongList.Contains(wugong) ||
                             UniversalClass.playerData.qinggongList.Contains(wugong);
+                        allLearned = allLearned && learned;
                         // Teaches the first technique, in list order, that reputation allows and
                         // that is not yet learned, then stops.
                         if (UniversalClass.playerData.menPaiRep >= menpai.wugongReputList[i] && !learned)
@@ -620,7 +621,6 @@ public class MenpaiInsidePanelControl : MonoBehaviour
                     {
                         newEvent = GenerateLearnWugongEvent(0, menpai, false);
                     }
-                    newEvent = GenerateLearnWugongEvent(0, menpai, false);
                     Queue<Event> eventQueue = new Queue<Event>();
                     eventQueue.Enqueue(newEvent);
                     gameEventManager.EventTrigger(eventQueue, UniversalClass.playerData);
@@ -667,6 +667,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         if (goldEnough)
         {
             newEvent._eventDisplayString = npcId + "::咳。。咳。。。你一天内送这么多东西干嘛，所谓无事不登三宝殿，你这样影响不好，改日再来吧。";
+            UniversalClass.playerData.AddItem(item, 1);
         }
         else
         {
