@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 public static partial class SceneTable
 {
-	static void SettingScene()
-	{
-	}
+	// The settings: the version and the reset button.
+	static void SettingScene() => Fill(Root("SettingManager", typeof(SettingSceneManager)));
 }

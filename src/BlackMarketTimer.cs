@@ -42,6 +42,7 @@
          if (remainSeconds == 0 && !midnightUpdated)
          {
              midnightUpdated = true;
+             timeLeft += 86400f; // counts to the next midnight
              shopSceneSystem.UpdateBlackMarketAtMidnight();
          }
          // Under an hour only minutes show, so the last 59 seconds read "0分钟".

@@ -156,9 +156,7 @@ public class ShopSceneSystem : MonoBehaviour
             long last = Convert.ToInt64(pref);
             string now = TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().ToBinary().ToString();
 
-            // Comparing DayOfYear alone means the same calendar day in two different years counts
-            // as the same day.
-            if(DateTime.FromBinary(last).DayOfYear != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().DayOfYear || isFirstTime)
+            if(DateTime.FromBinary(last).Date != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().Date || isFirstTime)
             {
                 PlayerPrefs.SetString(blackMarketPrefName, now);
                 PlayerPrefs.SetInt(black1PurchasedPref, 0);
@@ -168,9 +166,8 @@ public class ShopSceneSystem : MonoBehaviour
                 PlayerPrefs.SetInt(black5PurchasedPref, 0);
             }
 
-            // The seed is the stored time read before the update, so it stays fixed while the
-            // stored value is unchanged.
-            UpdateBlackMarket(last);
+            // The seed is the day's stored time, so the list stays fixed for the day.
+            UpdateBlackMarket(Convert.ToInt64(PlayerPrefs.GetString(blackMarketPrefName)));
             
         }
 
@@ -531,7 +528,7 @@ public class ShopSceneSystem : MonoBehaviour
         long last = Convert.ToInt64(pref);
         string now = TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().ToBinary().ToString();
 
-        if (DateTime.FromBinary(last).DayOfYear != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().DayOfYear || isFirstTime)
+        if (DateTime.FromBinary(last).Date != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().Date || isFirstTime)
         {
             PlayerPrefs.SetString(blackMarketPrefName, now);
             PlayerPrefs.SetInt(black1PurchasedPref, 0);
