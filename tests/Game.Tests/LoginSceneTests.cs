@@ -102,7 +102,9 @@ public class LoginSceneTests
 		Assert.Equal("李逍遥", player.name);
 		Assert.False(player.genderF);
 		Assert.Equal(3, player.imageIndex);
-		Assert.Equal(rolled[1], player.qili);
+		// The rolled attributes, with the creation title's bonus on top.
+		int[] kept = { player.bili, player.qili, player.gengu, player.wuxing, player.shenfa };
+		for (int i = 0; i < 5; i++) Assert.InRange(kept[i], rolled[i], rolled[i] + 10);
 		Assert.Contains(player.thirdTitles, t => t >= 134 && t < 146);
 		Assert.True(Stored("李逍遥"));
 	}
