@@ -12,8 +12,6 @@ public static partial class SceneTable
 		GameObject creation = Root("CharCreation", typeof(CharCreationControl));
 		GameObject setup = Root("GameSetup", typeof(PreloadSceneSetup), typeof(DDOL));
 		GameObject ads = Root("Ads", typeof(InitializeAdsScript));
-		GameObject tips = Root("LoadingTips", typeof(LoadingTipsControl));
-		tips.SetActive(false);
 
 		var manager = preload.GetComponent<PreloadManager>();
 		var chars = creation.GetComponent<CharCreationControl>();
@@ -33,9 +31,9 @@ public static partial class SceneTable
 		Under(manager, "loginPanel", "loginButton", "registerButton", "passwordInputField");
 		Under(manager, "blurPanelObject", "loginPanel");
 		Under(manager, "activationPanel", "activationCodeInputField", "activateConfirmButton", "activateCancelButton", "activateErrorText");
-		Under(manager, "loadingPanel", "loadingText", "loadingImage");
+		Under(manager, "loadingPanel", "loadingText");
 		Under(manager, "announcementPanel", "announcementText", "announcementConfirmButotn");
-		Hide(manager, "blurPanelObject", "activationPanel", "loadingPanel", "loadingImage", "announcementPanel", "guyWithoutWave");
+		Hide(manager, "blurPanelObject", "activationPanel", "loadingPanel", "announcementPanel", "guyWithoutWave");
 
 		Under(chars, "charCreationView", "nameInputField", "femalButton", "maleButton", "charCreationViewNextButton",
 			"charCreationViewFemaleHighlight", "charCreationViewMaleHighlight", "wrongInputText");
