@@ -276,7 +276,7 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 				break;
 			case 8:
 				text1.text = string.Empty;
-				text2.text = "敏 +" + wugong.shenfaGrowth * wugong.level;
+				text2.text = "敏 +" + wugong.shenfaGrowth * wugong.level + " -> " + " +" + wugong.shenfaGrowth * newLevel;
 				text3.text = string.Empty;
 				break;
 			default:
@@ -308,7 +308,7 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 			currentListButtonControl.wugongLevel.text = WugongUtils.getTwoLinesWugongLevel(wugong.level);
 		}
 		
-		loaderWugong.detailController.SetupWugong(wugong, playerData, null, currentListButtonControl, null);
+		loaderWugong.detailController.SetupWugong(wugong, playerData, new PlayerCaculatedStatus(playerData), currentListButtonControl, null);
 		if (playerData.equippedNeigong != null && wugong.id == playerData.equippedNeigong.id) {
 			mainSceneSystem.neigongController.UpdateSlotInfo();
 		} else if (playerData.equippedQinggong != null && wugong.id == playerData.equippedQinggong.id) {
@@ -343,7 +343,7 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 			wugong.level = wugong.level + 1;
 			
 			currentListButtonControl.wugongLevel.text = WugongUtils.getTwoLinesWugongLevel(wugong.level);
-			loaderWugong.detailController.SetupWugong(wugong, UniversalClass.playerData, null, currentListButtonControl, null);
+			loaderWugong.detailController.SetupWugong(wugong, UniversalClass.playerData, new PlayerCaculatedStatus(UniversalClass.playerData), currentListButtonControl, null);
 			afterBreakthroughNote = ColorPicker.getRichTextWithColor(wugong.name, ColorPicker.colorWhite) + ColorPicker.getRichTextWithColor("突破成功", ColorPicker.colorGreenHp);
 		} else {													// failed breakthrough
 			AudioClip ac = LoaderSound.LoadBreakthroughSound(false);
@@ -359,7 +359,7 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 				wugong.limited = false;
 				afterBreakthroughNote = "突破时走火入魔，倒退 " + (cut + 1) + " 层";
 				currentListButtonControl.wugongLevel.text = WugongUtils.getTwoLinesWugongLevel(wugong.level);
-				loaderWugong.detailController.SetupWugong(wugong, UniversalClass.playerData, null, currentListButtonControl, null);
+				loaderWugong.detailController.SetupWugong(wugong, UniversalClass.playerData, new PlayerCaculatedStatus(UniversalClass.playerData), currentListButtonControl, null);
 			} else {
 				afterBreakthroughNote = ColorPicker.getRichTextWithColor(wugong.name, ColorPicker.colorWhite) + "突破失败";
 			}
