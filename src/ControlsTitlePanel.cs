@@ -187,6 +187,8 @@ public class ControlsTitlePanel : MonoBehaviour {
 				playerData.staminaRegSpeed = 100;
 			} else if (selectedItem.type == 2) {
 				playerData.title2 = 0;
+			} else {
+				playerData.title3 = 0;
 			}
 			updateInfoTitleText(DatabaseTitle.LoadTitleJson(playerData.title1), DatabaseTitle.LoadTitleJson(playerData.title2), DatabaseTitle.LoadTitleJson(playerData.title3));			
 		});

@@ -85,6 +85,7 @@ public class DatabaseTitle
                     int level = 1;
                     int.TryParse(effectLevel[1], out level);
                     effect.level = level;
+                    effect.displayLevel = level;
 
                     parsedTitle.effectList.Add(effect);
                 }

@@ -122,8 +122,7 @@ public class LoaderStorageItem : MonoBehaviour {
                     } else {
                         itemList.Sort(delegate(Item p1, Item p2) { return p2.type.CompareTo(p1.type); });
                     }
-                    // Re-calling with the same order, including the refresh after learning a
-                    // skill, flips the direction again.
+                    // Re-calling with the same order flips the direction again.
                     sortOrder1 = !sortOrder1;
                     break;
                 case 2:
@@ -367,7 +366,10 @@ public class LoaderStorageItem : MonoBehaviour {
                         data.MinusItem(item, 1);
                         string s = "领悟 " + ColorPicker.getWugongColorPrefix() + item.subName + ColorPicker.getColorEnd();
                         // Rebuilding before showing the text makes the list reflect the consumed
-                        // manual, but also flips the current column's sort direction.
+                        // manual; the column's direction is flipped back first so the order stays.
+                        if (itemOrder == 1) sortOrder1 = !sortOrder1;
+                        else if (itemOrder == 2) sortOrder2 = !sortOrder2;
+                        else if (itemOrder == 3) sortOrder3 = !sortOrder3;
                         updateListData(itemOrder);
                         mainSceneSystem.DisplayFloatingText(s, 0.1f);
                     } else {

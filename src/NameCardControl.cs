@@ -180,10 +180,9 @@ public class NameCardControl : MonoBehaviour
             else
             {
 
-                // Reaching here means armour 1 is set, but armour 2 is read without a null check.
                 equipStr += ColorPicker.getRichTextWithColor(player.equippedArmorItem1.name, ColorPicker.nameCardTierColor[player.equippedArmorItem1.tier]);
-                equipStr += "，";
-                equipStr += ColorPicker.getRichTextWithColor(player.equippedArmorItem2.name, ColorPicker.nameCardTierColor[player.equippedArmorItem2.tier]);
+                if (player.equippedArmorItem2 != null)
+                    equipStr += "，" + ColorPicker.getRichTextWithColor(player.equippedArmorItem2.name, ColorPicker.nameCardTierColor[player.equippedArmorItem2.tier]);
             }
         }
         else
@@ -421,7 +420,7 @@ public class NameCardControl : MonoBehaviour
             }
             else
             {
-                rankStr = myRank.ToString();
+                rankStr = (myRank + 1).ToString();
             }
 
             rankText.text = (rankStr);
