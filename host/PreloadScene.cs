@@ -26,6 +26,8 @@ public static partial class SceneTable
 		}
 		chars.headMasks = masks;
 		chars.headPortriats = portraits;
+		chars.statusRadar = Radar(creation, "statusRadar");
+		chars.wugongRadar = Radar(creation, "wugongRadar");
 		Fill(preload, creation, setup, ads);
 
 		Under(manager, "loginPanel", "loginButton", "registerButton", "passwordInputField");
@@ -44,5 +46,13 @@ public static partial class SceneTable
 		Under(chars, "loadingPanel", "loadingText");
 		Hide(chars, "loadingPanel", "popupObj");
 		creation.SetActive(false);
+	}
+
+	// A radar chart of its own (filling alone would share the scene's one chart between both).
+	static RadarChartControl Radar(GameObject parent, string name)
+	{
+		var control = Child<RadarChartControl>(parent, name);
+		control.radarChart = control.gameObject.AddComponent<RadarChart>();
+		return control;
 	}
 }
