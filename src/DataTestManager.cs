@@ -7,6 +7,7 @@ public class DataTestManager : MonoBehaviour
     void Start()
     {
         playerData = new PlayerData();
+        playerData.init();
         playerData.name = "tester";
         // Loads every special event by key with a fresh PlayerData named tester; the loaded events
         // are discarded. A format error surfaces when the scene starts.
