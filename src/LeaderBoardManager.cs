@@ -435,6 +435,11 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		// estimate my rank 
 		int myEstimatedRank = ApiUtils.GetMyEstimateRank(myCurrentNum, boardData.rankRangeList, boardData.total, rankedList);
+		// The player's own stored row, removed below, is nobody to rank behind.
+		int ownRow = Array.FindIndex(boardData.topList, c => c.name == UniversalClass.playerData.name);
+		if(ownRow >= 0 && ownRow < myEstimatedRank) {
+			myEstimatedRank--;
+		}
 		// 任务检查：
 		if(myEstimatedRank < 10) {
 			// Reaching the estimated top ten reports task condition 32 with value 1.

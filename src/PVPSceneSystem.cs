@@ -141,6 +141,7 @@
      public int seasonSumScore = 0;
      public int currentMatchScore;
      private int scoreBeforeStreak = 0;
+     private bool isNewHighScore = false;
  
      /// <summary>
      /// JSON of the chosen opponent, handed to TriggerPVPEvent by the start-fight button.
@@ -535,6 +536,7 @@
          }
          currentSumScore += score;
          // Compared against the best score kept so far, so the best only ever rises within a day.
+         isNewHighScore = currentSumScore > todayHighScore;
          todayHighScore = (currentSumScore > todayHighScore) ? currentSumScore : todayHighScore;
          currentMatchScore = score;
          PlayerPrefs.SetInt(currentSumScoreName, currentSumScore);
@@ -595,8 +597,7 @@
          resultSumScoreText.text = currentSumScore.ToString();
          resultSessionIndexText.text = currentSessionIndex + " / 5";
          yield return new WaitForSeconds(0.5f);
-         // todayHighScore has already been raised to currentSumScore, so this check cannot pass.
-         if (currentSumScore > todayHighScore)
+         if (isNewHighScore)
          {
              resultHighScoreIndicatorText.gameObject.SetActive(true);
          }
@@ -742,7 +743,7 @@
  
          if (isTwoDayTheSame(now, oldDate))
          {
-             PlayerPrefs.SetString(scoreLastDateName, now.ToBinary() + "");
+             PlayerPrefs.SetString(pvpRewardDatePrefName, now.ToBinary() + "");
          }
          else
          {
@@ -778,8 +779,8 @@
              }
              else
              {
-                 PlayerPrefs.SetInt(currentSeasonScoreName, (seasonSumScore + todayHighScore));
-                 currentSeasonScoreText.text = (seasonSumScore + todayHighScore) + "";
+                 PlayerPrefs.SetInt(currentSeasonScoreName, (seasonSumScore += todayHighScore));
+                 currentSeasonScoreText.text = seasonSumScore + "";
              }
              PlayerPrefs.SetInt(pvpRewardScorePrefName, 0);
              PlayerPrefs.SetString(scoreLastDateName, now.ToBinary() + "");

@@ -79,10 +79,11 @@ Post("rest/char/getRandomOpponent", req =>
 	if (Account(req) == null) return Results.StatusCode(401);
 	var ranked = Ranked("strength");
 	var others = ranked.Where(c => c.Key != id).ToList();
-	if (others.Count == 0) return Results.StatusCode(404);
-	// enemyIndex is the rank on the strength board the client worked out; -1 (no board) or the caller's own rank picks at random.
+	// enemyIndex is the rank on the strength board the client worked out (the caller's own rank gives
+	// the caller, whom the client masks); -1 (no board) or a rank nobody holds picks another at random.
 	int index = (int?)req["enemyIndex"] ?? -1;
-	var pick = index >= 0 && index < ranked.Count && ranked[index].Key != id ? ranked[index] : others[random.Next(others.Count)];
+	if ((index < 0 || index >= ranked.Count) && others.Count == 0) return Results.StatusCode(404);
+	var pick = index >= 0 && index < ranked.Count ? ranked[index] : others[random.Next(others.Count)];
 	return Results.Content(pick.Value.ToJsonString(json), "application/json");
 });
 
