@@ -26,12 +26,7 @@ static class PvpGame
 		return player;
 	}
 
-	// A player without a login (the last test's session does not carry over).
-	public static PlayerData Enter(TestGame game, string name)
-	{
-		UserInfo.userId = UserInfo.token = null;
-		return game.EnterScene("PVPScene", name);
-	}
+	public static PlayerData Enter(TestGame game, string name) => game.EnterScene("PVPScene", name);
 
 	// The duel as the battle left it: its difficulty and both strengths.
 	public static void Fought(PVPSceneSystem pvp, int difficulty, int mine, int enemy)

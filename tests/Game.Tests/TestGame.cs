@@ -30,6 +30,7 @@ public sealed class TestGame : IDisposable
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", withServer ? ServerUrl : "http://127.0.0.1:" + FreePort() + "/");
 		UniversalClass.playerData = null;
 		UniversalClass.StaminaUpSecondLeft = 0;
+		UserInfo.userId = UserInfo.token = UserInfo.userPassword = null;
 		Host = new GameHost(Output);
 	}
 
