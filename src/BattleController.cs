@@ -1509,9 +1509,9 @@ public class BattleController : MonoBehaviour {
 
             case 43:
                 if (isPlayer) {
-                    playerFightMan.isSureHit = false;
+                    playerFightMan.isSureCritical = false;
                 } else {
-                    enemyFightMan.isSureHit = false;
+                    enemyFightMan.isSureCritical = false;
                 }
                 break;
 

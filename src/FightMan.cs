@@ -145,6 +145,7 @@ public class FightMan
         criticalDmgBoost = status.criticalDmgBoost;
         zhenqiBoost = status.zhenqiBoost;
         mpReduce = status.mpReduce;
+        cdReduce = status.cdReduce;
 
         wugongList = new List<Wugong>();
         // Read the equipped skill list.
