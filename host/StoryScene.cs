@@ -29,7 +29,7 @@ public static partial class SceneTable
 		Fill(canvas, events, tasks, tutorialRoot);
 
 		var story = canvas.GetComponent<StorySceneSystem>();
-		Hide(story, "loadingImage");
+		Clear(story, "loadingImage");
 		foreach (LoaderStoryButtons list in lists)
 		{
 			// An entry is the prefab's own button, with a mark when cleared.
