@@ -95,13 +95,13 @@ public class MainSceneSystem:MonoBehaviour{
 			return;
 		}
 
-		// The first outing always plays the new-player event instead of a random one and returns
-		// before the stamina label is refreshed.
+		// The first outing always plays the new-player event instead of a random one.
 		if (!UniversalClass.playerData.firstOutAlready) {
 			TriggerNewPlayerEvent ();
 			if(skipStamina == false) {
 				UniversalClass.playerData.stamina -= eventStaminaCost;
 			}
+			staminaDisplay.text = UniversalClass.playerData.stamina + " / " + UniversalClass.playerData.staminaMax;
 			return;
 		} else {
 			Event eventRandom = RandomControl.getRandomEvent (UniversalClass.playerData);

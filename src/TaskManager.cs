@@ -259,15 +259,13 @@ public class TaskManager : MonoBehaviour
                     badCondition = true;
                     break;
                 }
-                // A task whose recorded value already meets the target becomes claimable at once
-                // and keeps progress 3 below.
-                if (taskForSave.currentValue >= task.targetValue) taskForSave.progress = 3;
                 locked.Add(taskForSave);
             }
         }
         if (unlock && !badCondition) {
             foreach (TaskForSave localTask in locked) {
-                localTask.progress = localTask.progress == 0 ? 1 : localTask.progress;
+                // A task whose recorded value already meets the target becomes claimable at once.
+                localTask.progress = localTask.currentValue >= DatabaseTask.LoadTaskFromId(localTask.id).targetValue ? 3 : 1;
             }
         }
     }
