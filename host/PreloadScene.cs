@@ -12,8 +12,6 @@ public static partial class SceneTable
 		GameObject creation = Root("CharCreation", typeof(CharCreationControl));
 		GameObject setup = Root("GameSetup", typeof(PreloadSceneSetup), typeof(DDOL));
 		GameObject ads = Root("Ads", typeof(InitializeAdsScript));
-		GameObject tips = Root("LoadingTips", typeof(LoadingTipsControl));
-		tips.SetActive(false);
 
 		var manager = preload.GetComponent<PreloadManager>();
 		var chars = creation.GetComponent<CharCreationControl>();
@@ -28,14 +26,16 @@ public static partial class SceneTable
 		}
 		chars.headMasks = masks;
 		chars.headPortriats = portraits;
+		chars.statusRadar = Radar(creation, "statusRadar");
+		chars.wugongRadar = Radar(creation, "wugongRadar");
 		Fill(preload, creation, setup, ads);
 
 		Under(manager, "loginPanel", "loginButton", "registerButton", "passwordInputField");
 		Under(manager, "blurPanelObject", "loginPanel");
 		Under(manager, "activationPanel", "activationCodeInputField", "activateConfirmButton", "activateCancelButton", "activateErrorText");
-		Under(manager, "loadingPanel", "loadingText", "loadingImage");
+		Under(manager, "loadingPanel", "loadingText");
 		Under(manager, "announcementPanel", "announcementText", "announcementConfirmButotn");
-		Hide(manager, "blurPanelObject", "activationPanel", "loadingPanel", "loadingImage", "announcementPanel", "guyWithoutWave");
+		Hide(manager, "blurPanelObject", "activationPanel", "loadingPanel", "announcementPanel", "guyWithoutWave");
 
 		Under(chars, "charCreationView", "nameInputField", "femalButton", "maleButton", "charCreationViewNextButton",
 			"charCreationViewFemaleHighlight", "charCreationViewMaleHighlight", "wrongInputText");
@@ -46,5 +46,13 @@ public static partial class SceneTable
 		Under(chars, "loadingPanel", "loadingText");
 		Hide(chars, "loadingPanel", "popupObj");
 		creation.SetActive(false);
+	}
+
+	// A radar chart of its own (filling alone would share the scene's one chart between both).
+	static RadarChartControl Radar(GameObject parent, string name)
+	{
+		var control = Child<RadarChartControl>(parent, name);
+		control.radarChart = control.gameObject.AddComponent<RadarChart>();
+		return control;
 	}
 }
