@@ -12,12 +12,10 @@ public static partial class SceneTable
 		GameObject canvas = Root("MainCanvas", typeof(MainSceneSystem));
 		GameObject events = Root("GameEvents", typeof(GameEventManager));
 		GameObject tasks = Root("TaskManager", "task_manager", typeof(TaskManager));
-		GameObject tutorial = Root("TutorialControl", "tutorial_control", typeof(TutorialControl));
 		GameObject battle = Root("Battle", typeof(BattleController));
 		var main = canvas.GetComponent<MainSceneSystem>();
 		var manager = events.GetComponent<GameEventManager>();
 		var taskManager = tasks.GetComponent<TaskManager>();
-		var guide = tutorial.GetComponent<TutorialControl>();
 
 		// The top bar, the two training slots and the home buttons, wired as the scene file wires them.
 		main.silverDisplay = Child<Text>(canvas, "silverDisplay");
@@ -48,6 +46,8 @@ public static partial class SceneTable
 		taskManager.newUnlockedTasksDot = new GameObject("newUnlockedTasksDot");
 		taskManager.newUnlockedTasksDot.transform.SetParent(taskButton.transform, false);
 		taskManager.readyToRewardText = Child<Text>(taskManager.newUnlockedTasksDot, "readyToRewardText");
+		// TutorialControl starts after the home screen's scripts, then hides what waits for a tutorial.
+		var guide = Root("TutorialControl", "tutorial_control", typeof(TutorialControl)).GetComponent<TutorialControl>();
 		guide.sceneType = 1;
 		guide.neiQingObj = neiQing;
 		foreach (string name in new[] { "yugongButton", "wugongButton", "storageButton", "fastTravelButton", "eventStackCancelButton", "jianghuButton" })
