@@ -12,7 +12,7 @@ public static partial class SceneTable
 		GameObject canvas = Root("MainCanvas", typeof(MainSceneSystem));
 		GameObject events = Root("GameEvents", typeof(GameEventManager));
 		GameObject tasks = Root("TaskManager", "task_manager", typeof(TaskManager));
-		GameObject battle = Root("Battle", typeof(BattleController));
+		GameObject battle = BattleObjects().gameObject;
 		var main = canvas.GetComponent<MainSceneSystem>();
 		var manager = events.GetComponent<GameEventManager>();
 		var taskManager = tasks.GetComponent<TaskManager>();

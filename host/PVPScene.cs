@@ -13,7 +13,7 @@ public static partial class SceneTable
 		GameObject canvas = Root("PVPCanvas", typeof(PVPSceneSystem), typeof(PVPNetwork));
 		GameObject events = Root("GameEvents", typeof(GameEventManager));
 		GameObject tasks = Root("TaskManager", "task_manager", typeof(TaskManager));
-		GameObject battle = Root("Battle", typeof(BattleController));
+		BattleObjects();
 		var pvp = canvas.GetComponent<PVPSceneSystem>();
 		var reward = Child<PVPRewardControl>(canvas, "pvpRewardPanel");
 		pvp.pvpRewardPanel = reward.rewardPanel = reward.gameObject;
@@ -23,8 +23,7 @@ public static partial class SceneTable
 		board.gameObject.AddComponent<LoginNetwork>();
 		Array<Button>(board, "boardButtons", 3);
 		var gift = Child<GiftRedeemControl>(canvas, "giftRedeem");
-		PVPBattle(battle.GetComponent<BattleController>());
-		Fill(canvas, events, tasks, battle);
+		Fill(canvas, events, tasks);
 
 		var gem = events.GetComponent<GameEventManager>();
 		Clear(gem, "menpaiInsidePanelControl", "loaderNPC", "loaderMainStoryButtons", "loaderBookStoryButtons", "loaderDungeonButtons");
@@ -47,41 +46,5 @@ public static partial class SceneTable
 		Under(board, "loadingPanel", "loadingText");
 		Under(gift, "loadingPanel", "loadingText");
 		Hide(gift, "loadingPanel", "activateErrorText");
-	}
-
-	// The battle canvas as a scene holds it: both fighters, the skill pad and the four lanes (top,
-	// center, bottom, outer) from the player's side to the enemy's.
-	static void PVPBattle(BattleController bc)
-	{
-		GameObject Empty(Transform parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent, false);
-			return go;
-		}
-		GameObject canvas = bc.battleCanvas = Empty(bc.transform, "battleCanvas");
-		bc.playerManager = Child<BattleFightManManager>(canvas, "playerManager");
-		bc.enemyManager = Child<BattleFightManManager>(canvas, "enemyManager");
-		bc.uiController = Child<UIController>(canvas, "uiController");
-		string[] lanes = { "top", "center", "bottom", "outter" };
-		for (int i = 0; i < 4; i++)
-		{
-			var holder = Child<PathStopsHolder>(canvas, lanes[i] + "Paths");
-			holder.pathStops = new Transform[3];
-			for (int s = 0; s < 3; s++)
-			{
-				holder.pathStops[s] = Empty(holder.transform, "stop" + s).transform;
-				holder.pathStops[s].localPosition = new Vector3(400 * s - 400, 300 * i + 400 * s - 800, 0);
-			}
-			typeof(BattleController).GetField(lanes[i] + "Paths").SetValue(bc, holder);
-			typeof(BattleController).GetField(lanes[i] + "FlyingParent").SetValue(bc, Empty(canvas.transform, lanes[i] + "FlyingParent"));
-		}
-		bc.buttonHolders = Enumerable.Range(0, 9).Select(i => Empty(canvas.transform, "buttonHolder" + i)).ToArray();
-		Fill(bc.gameObject);
-		Under(bc, "battleCanvas", "closeBattleButton", "autoFightButton", "quitBattleButton", "cheateWinButton", "battleResultText", "extraButtonHolder",
-			"playerBuffHolder", "enemyBuffHolder", "playerMoveInAnimator", "enemyMoveInAnimator", "fxHolderGameObject", "battleTutorialPanel");
-		Under(bc, "autoFightButton", "autoFightButtonText");
-		Hide(bc, "battleCanvas", "cheateWinButton", "battleTutorialPanel");
-		bc.closeBattleButton.onClick.AddListener(bc.BattleEndButtonFunction);
 	}
 }

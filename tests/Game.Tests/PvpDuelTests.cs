@@ -69,7 +69,7 @@ public class PvpDuelTests
 		game.Run("click " + Spinner + "spinnerStartFight", "wait 4");
 		for (int i = 0; i < 3; i++) game.Run("click GameEvents/modalPanelObject/confirmButton", "wait 2");
 		for (int i = 0; i < 10 && !game.Show().Contains("battleResultText: 胜"); i++)
-			game.Run("click Battle/battleCanvas/buttonHolder0/wugongButtonPrefab(Clone)", "wait 1");
+			game.Run("click Battle/battleCanvas/pad0/wugongButtonPrefab(Clone)", "wait 1");
 		game.Run("click Battle/battleCanvas/closeBattleButton", "wait 3");
 		for (int i = 0; i < 2; i++) game.Run("click GameEvents/modalPanelObject/confirmButton", "wait 1");
 		game.Run("click GameEvents/modalPanelObject/trophyPanel/closeTrophyButton", "wait 3");
