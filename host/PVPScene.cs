@@ -1,9 +1,50 @@
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
 public static partial class SceneTable
 {
+	// The duel screen (论剑): the spinner, the round's scores, the reward boxes, the leaderboard
+	// (武林志, open on entry with the strength board, whose cache the opponent pick reads), gift codes,
+	// the event dialog and the battle canvas. Difficulty buttons, TryRedeemReward and Reborn are
+	// wired in the scene file: reach them with `call PVPCanvas GetOpponent N` and the like.
 	static void PVPScene()
 	{
+		GameObject canvas = Root("PVPCanvas", typeof(PVPSceneSystem), typeof(PVPNetwork));
+		GameObject events = Root("GameEvents", typeof(GameEventManager));
+		GameObject tasks = Root("TaskManager", "task_manager", typeof(TaskManager));
+		BattleObjects();
+		var pvp = canvas.GetComponent<PVPSceneSystem>();
+		var reward = Child<PVPRewardControl>(canvas, "pvpRewardPanel");
+		pvp.pvpRewardPanel = reward.rewardPanel = reward.gameObject;
+		pvp.silverDisplay = reward.silverDisplay = Child<Text>(canvas, "silverDisplay");
+		var board = Child<LeaderBoardManager>(canvas, "leaderBoard");
+		board.gameObject.AddComponent<BoardNetwork>();
+		board.gameObject.AddComponent<LoginNetwork>();
+		Array<Button>(board, "boardButtons", 3);
+		var gift = Child<GiftRedeemControl>(canvas, "giftRedeem");
+		Fill(canvas, events, tasks);
+
+		var gem = events.GetComponent<GameEventManager>();
+		Clear(gem, "menpaiInsidePanelControl", "loaderNPC", "loaderMainStoryButtons", "loaderBookStoryButtons", "loaderDungeonButtons");
+		Under(gem, "modalPanelObject", "eventString", "confirmButton", "choicePanel", "trophyPanel", "imageLeft", "imageRight");
+		Under(gem, "choicePanel", "leftButton", "rightButton", "leftChoiceText", "rightChoiceText");
+		Under(gem, "trophyPanel", "trophyText", "closeTrophyButton");
+		Under(gem, "locationPanel", "locationTypeText", "locationNameText", "locationAreaText");
+		Hide(gem, "modalPanelObject", "locationPanel", "choicePanel", "trophyPanel");
+
+		Under(pvp, "spinnerPanel", "spinnerNameParent", "spinnerHeadImage", "spinnerRankName", "spinnerStartFight", "playerStatusText", "enemyStatusText");
+		Under(pvp, "spinnerNameParent", "spinnerName");
+		Under(pvp, "resultPanel", "winText", "resultScoreText", "resultStreakObj", "resultSessionIndexText", "resultSumScoreText",
+			"resultHighScoreIndicatorText", "resultConfirmButton");
+		Under(pvp, "resultStreakObj", "resultStreakText");
+		Hide(pvp, "spinnerPanel", "resultPanel");
+		pvp.resultConfirmButton.onClick.AddListener(() => pvp.resultPanel.SetActive(false));
+		Hide(reward, "shineObject");
+		reward.gameObject.SetActive(false);
+
+		Under(board, "loadingPanel", "loadingText");
+		Under(gift, "loadingPanel", "loadingText");
+		Hide(gift, "loadingPanel", "activateErrorText");
 	}
 }
