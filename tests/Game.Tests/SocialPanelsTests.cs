@@ -241,8 +241,7 @@ public class SocialPanelsTests
 		game.Run("click " + Inside + "npcButtonControls5", "click " + Action + "actionButton1");
 		Assert.Equal("今日剩余挑战次数:0", Line(game, Inside + "menpaiFightLeftText"));
 		Assert.Contains("这是要与我比划比划吗", Talk(game));
-		game.Run("click Battle/battleCanvas/autoFightButton", "wait 60", "click Battle/battleCanvas/closeBattleButton");
-		Talk(game);
+		Fight(game);
 		game.Run("click " + Action + "actionButton1");
 		Assert.Contains("若要再行比试，便明日再来吧", Talk(game));
 		// A new day refills them all.
