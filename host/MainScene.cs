@@ -79,14 +79,7 @@ public static partial class SceneTable
 			EngineLoop.FillFields(c);
 		Clear(manager, "menpaiInsidePanelControl", "loaderNPC", "loaderMainStoryButtons", "loaderBookStoryButtons",
 			"loaderDungeonButtons", "pvpSceneSystem", "clearedTextObject");
-		Under(manager, "modalPanelObject", "scrollRect", "confirmButton", "imageLeft", "imageRight", "choicePanel", "trophyPanel");
-		Obj(manager, "eventString").transform.SetParent(manager.scrollRect.content, false);
-		Under(manager, "choicePanel", "leftButton", "rightButton", "choiceGuideText");
-		Under(manager, "leftButton", "leftChoiceText");
-		Under(manager, "rightButton", "rightChoiceText");
-		Under(manager, "trophyPanel", "trophyText", "closeTrophyButton");
-		Under(manager, "locationPanel", "locationTypeText", "locationNameText", "locationAreaText", "locationImageSmall", "locationImageLarge", "locationAnimator");
-		Hide(manager, "modalPanelObject", "locationPanel", "choicePanel", "trophyPanel");
+		EventDialog(manager);
 		Under(main, "offlineRewardPanel", "offlineRewardText");
 		HomeButton(main.offlineRewardPanel, "closeButton", () => main.offlineRewardPanel.SetActive(false));
 		Hide(main, "offlineRewardPanel", "playerInfoPanel", "loadingImage");

@@ -27,11 +27,7 @@ public static partial class SceneTable
 
 		var gem = events.GetComponent<GameEventManager>();
 		Clear(gem, "menpaiInsidePanelControl", "loaderNPC", "loaderMainStoryButtons", "loaderBookStoryButtons", "loaderDungeonButtons");
-		Under(gem, "modalPanelObject", "eventString", "confirmButton", "choicePanel", "trophyPanel", "imageLeft", "imageRight");
-		Under(gem, "choicePanel", "leftButton", "rightButton", "leftChoiceText", "rightChoiceText");
-		Under(gem, "trophyPanel", "trophyText", "closeTrophyButton");
-		Under(gem, "locationPanel", "locationTypeText", "locationNameText", "locationAreaText");
-		Hide(gem, "modalPanelObject", "locationPanel", "choicePanel", "trophyPanel");
+		EventDialog(gem);
 
 		Under(pvp, "spinnerPanel", "spinnerNameParent", "spinnerHeadImage", "spinnerRankName", "spinnerStartFight", "playerStatusText", "enemyStatusText");
 		Under(pvp, "spinnerNameParent", "spinnerName");

@@ -97,6 +97,20 @@ public static partial class SceneTable
 		return items;
 	}
 
+	// The event dialog as GameEventManager shows it: the location splash, the typed-out text, the
+	// choices and the reward panel, all hidden until an event opens.
+	static void EventDialog(GameEventManager gem)
+	{
+		Under(gem, "modalPanelObject", "scrollRect", "confirmButton", "imageLeft", "imageRight", "choicePanel", "trophyPanel");
+		Obj(gem, "eventString").transform.SetParent(gem.scrollRect.content, false);
+		Under(gem, "choicePanel", "leftButton", "rightButton", "choiceGuideText");
+		Under(gem, "leftButton", "leftChoiceText");
+		Under(gem, "rightButton", "rightChoiceText");
+		Under(gem, "trophyPanel", "trophyText", "closeTrophyButton");
+		Under(gem, "locationPanel", "locationTypeText", "locationNameText", "locationAreaText", "locationImageSmall", "locationImageLarge", "locationAnimator");
+		Hide(gem, "modalPanelObject", "locationPanel", "choicePanel", "trophyPanel");
+	}
+
 	// The camera each scene has, letterboxed to 9:16 by CameraScript.
 	static void Camera() => Root("Main Camera", "MainCamera", typeof(Camera), typeof(CameraScript));
 }

@@ -41,14 +41,7 @@ public static partial class SceneTable
 		}
 		Clear(gem, "clearedTextObject", "eventsStackRadioObject", "eventsStackText", "pvpSceneSystem", "menpaiInsidePanelControl", "loaderNPC");
 		gem.moneyDisplay = story.silverDisplay;
-		Under(gem, "modalPanelObject", "scrollRect", "confirmButton", "imageLeft", "imageRight", "choicePanel", "trophyPanel");
-		Under(gem, "scrollRect", "eventString");
-		Under(gem, "choicePanel", "leftButton", "rightButton", "choiceGuideText");
-		Under(gem, "leftButton", "leftChoiceText");
-		Under(gem, "rightButton", "rightChoiceText");
-		Under(gem, "trophyPanel", "trophyText", "closeTrophyButton");
-		Under(gem, "locationPanel", "locationAnimator", "locationTypeText", "locationNameText", "locationAreaText", "locationImageSmall", "locationImageLarge");
-		Hide(gem, "modalPanelObject", "locationPanel", "choicePanel", "trophyPanel");
+		EventDialog(gem);
 		Hide(tasks.GetComponent<TaskManager>(), "taskRewardPanel");
 
 		// The side stories' and the dungeons' buttons show from the first opening of the list
