@@ -98,7 +98,6 @@ public static partial class SceneTable
 
 		MainSceneWugong(canvas);
 		MainSceneItems(canvas);
-		MainSceneSocial(canvas);
 	}
 
 	// A button on the home screen with the handler the scene file wires to it (if any).
@@ -139,6 +138,4 @@ public static partial class SceneTable
 	static partial void MainSceneWugong(GameObject canvas);
 	// Storage, desk and pocket, player info, name card and titles.
 	static partial void MainSceneItems(GameObject canvas);
-	// Friends, sects and endings, where this scene holds them.
-	static partial void MainSceneSocial(GameObject canvas);
 }

@@ -10,12 +10,6 @@ public static partial class SceneTable
 	// button of the canvas; the friends and sect buttons show once the side stories' tutorial is done.
 	static partial void StorySceneSocial(GameObject canvas)
 	{
-		if (canvas == null)
-		{
-			canvas = Root("StoryCanvas");
-			Root("GameEvents", typeof(GameEventManager));
-			Root("TaskManager", "task_manager", typeof(TaskManager));
-		}
 		var gem = GameObject.Find("GameEvents").GetComponent<GameEventManager>();
 		Clear(gem, "loaderNPC", "menpaiInsidePanelControl");
 
