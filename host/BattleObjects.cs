@@ -11,7 +11,7 @@ public static partial class SceneTable
 	{
 		GameObject root = Root("Battle", typeof(BattleController));
 		var battle = root.GetComponent<BattleController>();
-		GameObject canvas = BattleNode(root, "battleCanvas", 0, 0);
+		GameObject canvas = Node(root, "battleCanvas");
 		battle.battleCanvas = canvas;
 		battle.playerMoveInAnimator = Child<Animator>(canvas, "playerMoveInAnimator");
 		battle.enemyMoveInAnimator = Child<Animator>(canvas, "enemyMoveInAnimator");
@@ -28,7 +28,7 @@ public static partial class SceneTable
 			holder.pathStops = (i < 3 ? new[] { -400f, 400f } : new[] { -400f, -700f, 700f, 400f })
 				.Select((y, n) => BattleNode(holder.gameObject, "stop" + n, x, y).transform).ToArray();
 			typeof(BattleController).GetField(lanes[i] + "Paths").SetValue(battle, holder);
-			typeof(BattleController).GetField(lanes[i] + "FlyingParent").SetValue(battle, BattleNode(canvas, lanes[i] + "FlyingParent", 0, 0));
+			typeof(BattleController).GetField(lanes[i] + "FlyingParent").SetValue(battle, Node(canvas, lanes[i] + "FlyingParent"));
 		}
 		battle.buttonHolders = Enumerable.Range(0, 9).Select(i => BattleNode(canvas, "pad" + i, 0, -500)).ToArray();
 		battle.extraButtonHolder = BattleNode(canvas, "extraButtonHolder", 0, -500);
@@ -62,8 +62,7 @@ public static partial class SceneTable
 
 	static GameObject BattleNode(GameObject parent, string name, float x, float y)
 	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
+		GameObject go = Node(parent, name);
 		go.transform.localPosition = new Vector3(x, y, 0);
 		return go;
 	}

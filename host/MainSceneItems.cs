@@ -76,7 +76,4 @@ public static partial class SceneTable
 			("listContentObject", effects.listContentObject), ("skillListContentObject", effects.skillListContentObject) })
 			owner.GetType().GetField(field).SetValue(owner, value);
 	}
-
-	static void OpenButton(Button button, GameObject panel, UnityAction then) =>
-		button.onClick.AddListener(() => { panel.SetActive(true); then(); });
 }

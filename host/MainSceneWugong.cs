@@ -19,7 +19,7 @@ public static partial class SceneTable
 
 		var effects = Child<LoaderAllEffects>(canvas, "EffectsPanel");
 		var pick = Child<WugongPickPanelControl>(canvas, "WugongPanel");
-		GameObject panel = pick.gameObject, scroll = WugongNode(panel, "ScrollView");
+		GameObject panel = pick.gameObject, scroll = Node(panel, "ScrollView");
 		var loader = Child<LoaderWugong>(scroll, "Content");
 		var detail = Child<WugongDetailPanelControl>(panel, "DetailPanel");
 		var page = Child<WugongDetailPageControl>(canvas, "WugongDetailPage");
@@ -29,7 +29,7 @@ public static partial class SceneTable
 		var book = Child<ControlExpBookItem>(levelUp.gameObject, "BookItem");
 		Child<BookPickPanelControl>(levelUp.gameObject, "BookPickPanel");
 
-		GameObject types = WugongNode(panel, "TypeButtons");
+		GameObject types = Node(panel, "TypeButtons");
 		loader.typeButtons = WugongUtils.wugongTypeNames.Concat(new[] { "内功", "轻功" }).Select((name, i) =>
 		{
 			var b = Child<Button>(types, "TypeButton" + i);
@@ -111,7 +111,7 @@ public static partial class SceneTable
 		equip.neigongController.GetComponent<Button>().onClick.AddListener(() => equip.neigongController.OpenNeiQingPickPanel(1));
 		equip.qinggongController.GetComponent<Button>().onClick.AddListener(() => equip.qinggongController.OpenNeiQingPickPanel(2));
 		var tutorial = GameObject.FindWithTag("tutorial_control").GetComponent<TutorialControl>();
-		tutorial.wugongButton.GetComponent<Button>().onClick.AddListener(() => { panel.SetActive(true); loader.Init(); });
+		OpenButton(tutorial.wugongButton.GetComponent<Button>(), panel, loader.Init);
 		tutorial.yugongButton.GetComponent<Button>().onClick.AddListener(() => equip.gameObject.SetActive(true));
 		foreach (Component p in new Component[] { page, equip, effects, levelUp })
 		{
@@ -121,13 +121,5 @@ public static partial class SceneTable
 		}
 		Hide(levelUp, "bookPickPanelControl");
 		panel.SetActive(false);
-	}
-
-	// A plain object that groups others.
-	static GameObject WugongNode(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent.transform, false);
-		return go;
 	}
 }

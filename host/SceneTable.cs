@@ -2,6 +2,8 @@ using System;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
 using UnityEngine.StandIn;
 
 // The scene table: for each scene the code loads, its root objects with their scripts, names,
@@ -48,6 +50,18 @@ public static partial class SceneTable
 		go.transform.SetParent(parent.transform, false);
 		return go.AddComponent<T>();
 	}
+
+	// A plain object that groups others.
+	static GameObject Node(GameObject parent, string name)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(parent.transform, false);
+		return go;
+	}
+
+	// The Inspector wiring of a button that shows a panel, then loads what it lists.
+	static void OpenButton(Button button, GameObject panel, UnityAction then) =>
+		button.onClick.AddListener(() => { panel.SetActive(true); then(); });
 
 	// Fills the scene fields of every script on these objects now, so the scene's part can place them.
 	static void Fill(params GameObject[] roots)

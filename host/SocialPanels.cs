@@ -56,7 +56,7 @@ public static partial class SceneTable
 			gifts.gameObject.SetActive(false);
 		}
 		npcs.viewButton.onClick.AddListener(() => npcs.npcDetailPanelControl.gameObject.SetActive(true));
-		npcs.giftButton.onClick.AddListener(() => { friendGifts.gameObject.SetActive(true); friendGifts.updateListContent(); });
+		OpenButton(npcs.giftButton, friendGifts.gameObject, friendGifts.updateListContent);
 
 		foreach (string f in new[] { "confirmJoinMenpaiPanelObj", "restText", "audioSource" }) Obj(picker, f).transform.SetParent(pick.transform, false);
 		Under(picker, "confirmJoinMenpaiPanelObj", "confirmTextTitle", "confirmJoinButton");
@@ -106,7 +106,7 @@ public static partial class SceneTable
 		var button = Child<Button>(canvas, name + "Button");
 		Child<Text>(button.gameObject, "label").text = label;
 		panel.SetActive(false);
-		button.onClick.AddListener(() => { panel.SetActive(true); load(); });
+		OpenButton(button, panel, load);
 		return button;
 	}
 }

@@ -22,7 +22,7 @@ public static partial class SceneTable
 		};
 		GameObject[] buttons = lists.Select(l => canvas.transform.Find(l.name.Replace("List", "Button")).gameObject).ToArray();
 		// The dungeon button shows once the first dungeon fight is open.
-		GameObject dungeonEntry = BattleNode(canvas, "dungeonEntry", 0, 0);
+		GameObject dungeonEntry = Node(canvas, "dungeonEntry");
 		dungeonEntry.AddComponent<FightPanelControl>().initEventId = 3001;
 		buttons[2].transform.SetParent(dungeonEntry.transform, false);
 		BattleObjects();
@@ -72,7 +72,7 @@ public static partial class SceneTable
 	{
 		var button = Child<Button>(canvas, name + "Button");
 		Child<Text>(button.gameObject, "label").text = title;
-		GameObject panel = BattleNode(canvas, name + "Panel", 0, 0);
+		GameObject panel = Node(canvas, name + "Panel");
 		panel.SetActive(false);
 		var loader = Child<LoaderStoryButtons>(panel, name + "List");
 		loader.loaderType = type;
