@@ -7,7 +7,7 @@ public static partial class SceneTable
 {
 	// Friends, sects, endings and the tomb kings sit on the story screen: its TutorialControl (scene
 	// type 2) holds the friends and sect buttons, and tutorials 18 to 25 are theirs. Each opens from a
-	// button of the canvas; the friends and sect buttons show once the side stories' tutorial is done.
+	// button of the canvas; the friends and sect buttons show from the first opening of the side stories.
 	static partial void StorySceneSocial(GameObject canvas)
 	{
 		var gem = GameObject.Find("GameEvents").GetComponent<GameEventManager>();
@@ -85,17 +85,18 @@ public static partial class SceneTable
 		Clear(guide, "friendsButton", "menpaiButton");
 		guide.friendsButton = buttons[0].gameObject;
 		guide.menpaiButton = buttons[1].gameObject;
-		int[] ids = { 19, 23, 18, 22, 20 };
+		int[] ids = { 18, 22, 20 };
 		for (int i = 0; i < ids.Length; i++)
 		{
-			var step = buttons[i].gameObject.AddComponent<MainTutorialTrigger>();
+			var step = buttons[i + 2].gameObject.AddComponent<MainTutorialTrigger>();
 			step.tutorialId = ids[i];
 			step.displayTutorial = true;
 		}
 		inside.gameObject.AddComponent<PageTutorialTrigger>().tutorialId = 24;
 		inside.confirmBetrayPanel.AddComponent<PageTutorialTrigger>().tutorialId = 25;
-		var sideStories = guide.subStoryButton.GetComponent<MainTutorialTrigger>();
-		if (sideStories != null) sideStories.nextEnableObjects = sideStories.nextEnableObjects.Concat(new[] { guide.friendsButton, guide.menpaiButton }).ToArray();
+		// The side stories' button reveals each of them with a step of the id that it hides on.
+		TutorialStep(guide.subStoryButton.GetComponent<Button>(), 19, guide.friendsButton);
+		TutorialStep(guide.subStoryButton.GetComponent<Button>(), 23, guide.menpaiButton);
 	}
 
 	static GameObject SocialPane(GameObject parent, string name) => Child<Image>(parent, name).gameObject;

@@ -2093,7 +2093,7 @@ public class GameEventManager : MonoBehaviour
                     }
                     break;
                 case 15:
-                    trophyText.text += "失去 " + ColorPicker.getRichTextWithColor(trophy.displayString, ColorPicker.colorDamageRed) + " x 1";
+                    trophyText.text += "失去 " + ColorPicker.getRichTextWithColor(trophy.displayString, ColorPicker.colorDamageRed) + " x 1\n";
                     break;
             }
         }

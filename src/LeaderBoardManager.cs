@@ -456,6 +456,14 @@ public class LeaderBoardManager : MonoBehaviour
 			boardCharJsons.Add(boardData.topList[i]);
 		}
 		
+		// remove repeated
+		for(int i = 0; i < boardCharJsons.Count; i++) {
+			if(boardCharJsons[i].name == UniversalClass.playerData.name && boardCharJsons[i].charId != "self") {
+				boardCharJsons.Remove(boardCharJsons[i]);
+				break;
+			}
+		}
+		
 		// add self into list if not already in the list
 		if(myEstimatedRank < 10) {// top ten
 			BoardCharJson boardCharJsonSelf = new BoardCharJson();
@@ -479,14 +487,6 @@ public class LeaderBoardManager : MonoBehaviour
 			boardCharJsonSelf.genderF = UniversalClass.playerData.genderF;
 			boardCharJsonSelf.charId = "self";
 			boardCharJsons.Insert(myEstimatedRank, boardCharJsonSelf);
-		}
-		
-		// remove repeated
-		for(int i = 0; i < boardCharJsons.Count; i++) {
-			if(boardCharJsons[i].name == UniversalClass.playerData.name && boardCharJsons[i].charId != "self") {
-				boardCharJsons.Remove(boardCharJsons[i]);
-				break;
-			}
 		}
 		
 		LoadBoardData(boardCharJsons, index);

@@ -286,6 +286,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 	public void SetupPlayerWhenBackHome() {
 		UniversalClass.playerData.workTime = 0;
 		UniversalClass.playerData.silver = UniversalClass.playerData.silver + UniversalClass.playerData.pocketMoney;
+		UniversalClass.playerData.pocketMoney = 0;
 	}
 
 	public void SetupPlayerWhenBackOutHome() {
@@ -520,7 +521,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 			} else {
 				UniversalClass.playerData.stamina = (int)(staminaAdded + UniversalClass.playerData.stamina);
 			}
-			UniversalClass.StaminaUpSecondLeft = (int)(num %  (UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed));
+			UniversalClass.StaminaUpSecondLeft = (int)(UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed - num %  (UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed));
 		} else {
 			UniversalClass.StaminaUpSecondLeft -= (int)calculateValue.TotalSeconds;
 		}

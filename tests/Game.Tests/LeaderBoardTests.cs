@@ -43,5 +43,14 @@ public class LeaderBoardTests
 		Assert.Contains(Rows + "[1]/charNameText: 看榜侠", shown);
 		Assert.Contains(Rows + "[2]/charNameText: 榜二", shown);
 		Assert.Contains(Self + "top3Text1: 榜", shown);
+
+		// The stored row stands above the live value: the player is listed below those in between.
+		PvpGame.Store("board-third", "榜三", 5, reputation: 2040000000);
+		p.reputation = 2030000000;
+		HoursAgo("lastSaveDate", 0.01);
+		HoursAgo("lastSaveDateBoard1", 4.1);
+		shown = game.Run("click PVPCanvas/leaderBoard/boardButtons1", "show");
+		Assert.Contains(Rows + "[1]/charNameText: 榜三", shown);
+		Assert.Contains(Rows + "[2]/charNameText: 看榜侠", shown);
 	}
 }

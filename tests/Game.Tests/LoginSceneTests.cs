@@ -141,9 +141,28 @@ public class LoginSceneTests
 		Assert.Contains(UniversalClass.playerData.unCheckedEvents, e => e._eventId == -3 || e._eventId == -1);
 		Assert.True(UniversalClass.playerData.unCheckedEvents.Count > 1);
 		Assert.Equal(10 + 3600 / UniversalClass.StaminaUpCircle, UniversalClass.playerData.stamina);
+		// An hour is whole cycles: the next point is a full cycle away.
+		Assert.InRange(UniversalClass.StaminaUpSecondLeft, UniversalClass.StaminaUpCircle - 5, UniversalClass.StaminaUpCircle);
 		game.Run("wait 3", Confirm, "wait 12");
 		Assert.Equal("MainScene", game.Host.SceneName);
 		Assert.True(Stored("远行侠"));
+	}
+
+	[Fact]
+	public void ComingHomeEmptiesThePocketIntoTheSilver()
+	{
+		using var game = new TestGame();
+		game.SignUp("device-pocket", "pw");
+		PlayerData away = TestGame.NewPlayer("归家侠");
+		away.firstOutAlready = true;
+		away.atHome = false;
+		away.travelTimeLeft = 60;
+		away.pocketMoney = 50;
+		game.Save(away);
+		PlayerPrefs.SetString("timeString", Ago(0.05));
+		game.Start();
+		Assert.True(UniversalClass.playerData.atHome);
+		Assert.Equal(new[] { 250, 0 }, new[] { UniversalClass.playerData.silver, UniversalClass.playerData.pocketMoney });
 	}
 
 	[Fact]

@@ -268,7 +268,7 @@ public class MainSceneTests
 	{
 		using var game = new TestGame();
 		var e = new Event { _eventDisplayString = "江湖多奇遇。" };
-		foreach (string t in "0/300/0/铜钱,1/400/0/声望,2/2/1/勇,3/1/1/武学经验,4/0/41/华山剑法,5/2/28/馒头,6/10/1/好感,8/0/1/华山,9/0/1/日出东方,10/0/98/仁者爱人,11/10/1/伐木".Split(','))
+		foreach (string t in "0/300/0/铜钱,1/400/0/声望,2/2/1/勇,3/1/1/武学经验,4/0/41/华山剑法,5/2/28/馒头,15/0/201/家传玉佩,6/10/1/好感,8/0/1/华山,9/0/1/日出东方,10/0/98/仁者爱人,11/10/1/伐木".Split(','))
 		{
 			string[] x = t.Split('/');
 			e.trophyList.Add(new Trophy(int.Parse(x[0]), int.Parse(x[1]), int.Parse(x[2]), x[3]));
@@ -277,7 +277,7 @@ public class MainSceneTests
 		Read(game, 1);
 		string reward = game.Show();
 		foreach (string line in new[] { "获得铜钱:300 文", "江湖声望上升:400", "勇</color>提升:2", "获得少许武功经验", "习得武功:<color=#31f033>华山剑法</color>",
-			"获得:<color=#ffffff>粗面馒头</color> x 2", "初识:<color=#89FDF9>王掌柜</color>", "发现门派:<color=#89FDF9>华山派</color>",
+			"获得:<color=#ffffff>粗面馒头</color> x 2", "</color> x 1\\n初识:<color=#89FDF9>王掌柜</color>", "发现门派:<color=#89FDF9>华山派</color>",
 			"达成结局: <color=#f8ff3b>日出东方</color>", "获得称号:<color=#f99c04>仁者爱人</color>", "熟练度上升:10" })
 			Assert.Contains(line, reward);
 		Assert.Equal(new[] { 500, 400, 102, 3, 10 }, new[] { p.silver, p.reputation, p.staminaMax, p.bili, p.biliWorkExp });

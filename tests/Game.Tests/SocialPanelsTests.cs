@@ -68,10 +68,13 @@ public class SocialPanelsTests
 	{
 		using var game = new TestGame();
 		PlayerData player = Enter(game);
+		// Once shown, the friends and sect buttons stay when the screen is entered again.
+		UnityEngine.StandIn.EngineLoop.LoadScene("StoryScene");
+		game.Run("wait 0.1");
+		Assert.True(Active(game, "StoryCanvas/menpaiButton"));
 		Friend(player, 1, 1, 457, 100);
 		Friend(player, 2107, 25, 50, 50, true);
 		game.Run("click StoryCanvas/friendsButton");
-		Assert.Equal("结交江湖人物，好感提升后可请其助战。", Line(game, "TutorialControl/tutorialPanel/tutorialText"));
 		Assert.Equal("王掌柜", Line(game, Friends + "scrollViewPanel/npcList/NPCButton0/npcName"));
 		Assert.Equal("椒图", Line(game, Friends + "scrollViewPanel/npcList/NPCButton1/npcName"));
 		Assert.Equal("100 / 457", Line(game, Bottom + "detailLikeText"));
