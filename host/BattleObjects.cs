@@ -40,7 +40,7 @@ public static partial class SceneTable
 		Under(battle, "battleTutorialPanel", "tutorialEndButton");
 		battle.battleResultText.transform.SetParent(battle.uiController.resultCanvasImage.transform, false);
 		Hide(battle, "battleCanvas", "battleTutorialPanel", "cheateWinButton");
-		battle.closeBattleButton.onClick.AddListener(battle.BattleEndButtonFunction);
+		battle.closeBattleButton.onClick.AddPersistentListener(battle.BattleEndButtonFunction);
 
 		// Each floating number prefab holds its own text; the pad button prefab's Button is the one on
 		// its root; the skill prefabs clash, so they carry a collider (prefab ids as the wugong data

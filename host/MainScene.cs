@@ -35,7 +35,7 @@ public static partial class SceneTable
 		main.qinggongExpBar = main.qinggongController.wugongExpBar;
 		Button open = HomeButton(canvas, "openButton", () => main.ClickOpenButton(false));
 		var ads = HomeButton(canvas, "adsButton", null).gameObject.AddComponent<AdsButtonControl>();
-		ads.GetComponent<Button>().onClick.AddListener(ads.ShowRewardedAd);
+		ads.GetComponent<Button>().onClick.AddPersistentListener(ads.ShowRewardedAd);
 		Button stack = HomeButton(canvas, "eventStackButton", main.TriggerFirstEvent);
 		main.eventsStackRadioObject = new GameObject("eventsStackRadioObject");
 		main.eventsStackRadioObject.transform.SetParent(stack.transform, false);
@@ -104,7 +104,7 @@ public static partial class SceneTable
 	static Button HomeButton(GameObject parent, string name, UnityAction onClick)
 	{
 		Button b = Child<Button>(parent, name);
-		if (onClick != null) b.onClick.AddListener(onClick);
+		if (onClick != null) b.onClick.AddPersistentListener(onClick);
 		return b;
 	}
 

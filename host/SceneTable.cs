@@ -61,7 +61,7 @@ public static partial class SceneTable
 
 	// The Inspector wiring of a button that shows a panel, then loads what it lists.
 	static void OpenButton(Button button, GameObject panel, UnityAction then) =>
-		button.onClick.AddListener(() => { panel.SetActive(true); then(); });
+		button.onClick.AddPersistentListener(() => { panel.SetActive(true); then(); });
 
 	// Fills the scene fields of every script on these objects now, so the scene's part can place them.
 	static void Fill(params GameObject[] roots)

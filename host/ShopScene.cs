@@ -24,7 +24,7 @@ public static partial class SceneTable
 			Button tab = Child<Button>(panel, "tab" + page);
 			Child<Image>(tab.gameObject, "icon");
 			(shop.categoryTexts[i] = Child<Text>(tab.gameObject, "Text")).text = tabs[i];
-			tab.onClick.AddListener(() => shop.UpdateShopListWithPageIndex(page));
+			tab.onClick.AddPersistentListener(() => shop.UpdateShopListWithPageIndex(page));
 		}
 		GameObject store = Root("Purchaser", typeof(Purchaser));
 		GameObject tasks = Root("TaskManager", "task_manager", typeof(TaskManager));
@@ -32,7 +32,7 @@ public static partial class SceneTable
 		Clear(tasks.GetComponent<TaskManager>(), "gameEventManager", "detailControl", "taskRewardControl", "newUnlockedTasksDot");
 		Under(shop, "shopPanel", "scrollViewPanel");
 		Under(shop, "scrollViewPanel", "listContent");
-		Child<Button>(detail.gameObject, "closeButton").onClick.AddListener(detail.Cancel);
+		Child<Button>(detail.gameObject, "closeButton").onClick.AddPersistentListener(detail.Cancel);
 		GameObject item = Obj(shop, "itemPrefab");
 		item.AddComponent<Button>();
 		item.AddComponent<ShopItemControl>();
@@ -43,5 +43,5 @@ public static partial class SceneTable
 // The item prefab's Inspector wiring: a tap on a listed item opens its detail.
 public class ShopItemTap : MonoBehaviour
 {
-	void Awake() => GetComponent<Button>().onClick.AddListener(GetComponent<ShopItemControl>().OpenShopItemDetail);
+	void Awake() => GetComponent<Button>().onClick.AddPersistentListener(GetComponent<ShopItemControl>().OpenShopItemDetail);
 }

@@ -78,7 +78,7 @@ public static partial class SceneTable
 		loader.loaderType = type;
 		loader.tabButtons = Enumerable.Range(0, tabs).Select(i => Child<Button>(panel, "tab" + i)).ToArray();
 		for (int i = 0; i < tabs; i++) Child<Text>(loader.tabButtons[i].gameObject, "label").text = label(i);
-		button.onClick.AddListener(() =>
+		button.onClick.AddPersistentListener(() =>
 		{
 			foreach (LoaderStoryButtons other in canvas.GetComponentsInChildren<LoaderStoryButtons>(true))
 				other.transform.parent.gameObject.SetActive(other == loader);
