@@ -101,22 +101,27 @@ public static partial class SceneTable
 		equip.slotText1 = equip.neigongController.wugongNameText2;
 		equip.slotText2 = equip.qinggongController.wugongNameText2;
 
-		// The Inspector's wiring of the buttons no code wires.
-		detail.levelUpButton.onClick.AddListener(detail.OpenLevelUpView);
-		detail.detailButton.onClick.AddListener(detail.OpenDetailView);
-		levelUp.levelUpButton.onClick.AddListener(levelUp.CommitChange);
-		levelUp.breakThroughButton.onClick.AddListener(levelUp.BreakThrough);
-		book.buttonPlus.onClick.AddListener(book.AddOne);
-		book.buttonMinus.onClick.AddListener(book.MinusOne);
-		equip.neigongController.GetComponent<Button>().onClick.AddListener(() => equip.neigongController.OpenNeiQingPickPanel(1));
-		equip.qinggongController.GetComponent<Button>().onClick.AddListener(() => equip.qinggongController.OpenNeiQingPickPanel(2));
+		// The Inspector's wiring of the buttons no code wires; a button that opens an effects list also
+		// fills it: the detail page's list, EffectsPanel (equipped effects), WugongPanel's summary.
+		detail.levelUpButton.onClick.AddPersistentListener(detail.OpenLevelUpView);
+		detail.detailButton.onClick.AddPersistentListener(detail.OpenDetailView);
+		detail.detailButton.onClick.AddPersistentListener(page.effectsLoader.updateListData);
+		levelUp.levelUpButton.onClick.AddPersistentListener(levelUp.CommitChange);
+		levelUp.breakThroughButton.onClick.AddPersistentListener(levelUp.BreakThrough);
+		book.buttonPlus.onClick.AddPersistentListener(book.AddOne);
+		book.buttonMinus.onClick.AddPersistentListener(book.MinusOne);
+		equip.neigongController.GetComponent<Button>().onClick.AddPersistentListener(() => equip.neigongController.OpenNeiQingPickPanel(1));
+		equip.qinggongController.GetComponent<Button>().onClick.AddPersistentListener(() => equip.qinggongController.OpenNeiQingPickPanel(2));
+		equip.effectsButton.onClick.AddPersistentListener(pick.updateEffects);
+		equip.effectsButton.onClick.AddPersistentListener(effects.updateListData);
 		var tutorial = GameObject.FindWithTag("tutorial_control").GetComponent<TutorialControl>();
 		OpenButton(tutorial.wugongButton.GetComponent<Button>(), panel, loader.Init);
-		tutorial.yugongButton.GetComponent<Button>().onClick.AddListener(() => equip.gameObject.SetActive(true));
+		tutorial.wugongButton.GetComponent<Button>().onClick.AddPersistentListener(pick.updateEffects);
+		OpenButton(tutorial.yugongButton.GetComponent<Button>(), equip.gameObject, () => equip.UpdateAllSlots(true));
 		foreach (Component p in new Component[] { page, equip, effects, levelUp })
 		{
 			var close = Child<Button>(p.gameObject, "closeButton");
-			close.onClick.AddListener(() => p.gameObject.SetActive(false));
+			close.onClick.AddPersistentListener(() => p.gameObject.SetActive(false));
 			p.gameObject.SetActive(false);
 		}
 		Hide(levelUp, "bookPickPanelControl");
