@@ -31,7 +31,7 @@ public static partial class SceneTable
 		PocketSlots(pocket, 1, pick.gameObject);
 
 		var player = info.AddComponent<PlayerInfoControl>();
-		Child<NameCardControl>(info, "NameCard");
+		var card = Child<NameCardControl>(info, "NameCard");
 		var titles = Child<ControlsTitlePanel>(info, "TitlePanel");
 		titles.playerInfoTitleText = player.textTitles;
 		SharedEffects(titles, effects);
@@ -52,16 +52,30 @@ public static partial class SceneTable
 		OpenButton(GameObject.FindWithTag("tutorial_control").GetComponent<TutorialControl>().storageButton.GetComponent<Button>(),
 			storage, () => list.updateListData(0));
 		OpenButton(Child<Button>(canvas, "playerInfoButton"), info, player.updateStatus);
+		// The Inspector's wiring inside the panels: storage's sorts by type, number and tier, the
+		// desk's pocket button, the name card's button, and a close button on storage and player info.
+		string[] sorts = { "typeSortButton", "numberSortButton", "tierSortButton" };
+		for (int i = 0; i < sorts.Length; i++)
+		{
+			int order = i + 1;
+			Child<Button>(storage, sorts[i]).onClick.AddPersistentListener(() => list.updateListData(order));
+		}
+		Child<Button>(desk.gameObject, "pocketButton").onClick.AddPersistentListener(desk.OpenPocketPanel);
+		Child<Button>(info, "nameCardButton").onClick.AddPersistentListener(card.Init);
+		foreach (GameObject panel in new[] { storage, info })
+			Child<Button>(panel, "closeButton").onClick.AddPersistentListener(() => panel.SetActive(false));
 		foreach (GameObject panel in new[] { storage, pocket.gameObject, pick.gameObject, info }) panel.SetActive(false);
 	}
 
-	// Six slots of the desk (panel type 2, reserve) or the pocket (1, equip), in slot order.
+	// Six slots of the desk (panel type 2, reserve) or the pocket (1, equip), in slot order, each a
+	// button that opens the picker.
 	static void PocketSlots(Component owner, int panelType, GameObject pickPanel)
 	{
 		for (int i = 1; i <= 6; i++)
 		{
 			var slot = Child<PocketSlotControl>(owner.gameObject, "slotControl" + i);
 			slot.gameObject.AddComponent<Image>();
+			slot.gameObject.AddComponent<Button>().onClick.AddPersistentListener(slot.OpenItemPickPanel);
 			slot.panelType = panelType;
 			slot.slotType = i;
 			slot.itemPickPanel = pickPanel;
