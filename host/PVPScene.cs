@@ -6,8 +6,8 @@ public static partial class SceneTable
 {
 	// The duel screen (论剑): the spinner, the round's scores, the reward boxes, the leaderboard
 	// (武林志, open on entry with the strength board, whose cache the opponent pick reads), gift codes,
-	// the event dialog and the battle canvas. Difficulty buttons, TryRedeemReward and Reborn are
-	// wired in the scene file: reach them with `call PVPCanvas GetOpponent N` and the like.
+	// the event dialog and the battle canvas, and the buttons the scene file wires to PVPSceneSystem:
+	// one a difficulty (GetOpponent 0..3), the reward redemption and the rebirth.
 	static void PVPScene()
 	{
 		GameObject canvas = Root("PVPCanvas", typeof(PVPSceneSystem), typeof(PVPNetwork));
@@ -35,7 +35,14 @@ public static partial class SceneTable
 			"resultHighScoreIndicatorText", "resultConfirmButton");
 		Under(pvp, "resultStreakObj", "resultStreakText");
 		Hide(pvp, "spinnerPanel", "resultPanel");
-		pvp.resultConfirmButton.onClick.AddListener(() => pvp.resultPanel.SetActive(false));
+		pvp.resultConfirmButton.onClick.AddPersistentListener(() => pvp.resultPanel.SetActive(false));
+		for (int i = 0; i < 4; i++)
+		{
+			int difficulty = i;
+			Child<Button>(canvas, "difficultyButton" + i).onClick.AddPersistentListener(() => pvp.GetOpponent(difficulty));
+		}
+		Child<Button>(canvas, "redeemRewardButton").onClick.AddPersistentListener(pvp.TryRedeemReward);
+		Child<Button>(canvas, "rebornButton").onClick.AddPersistentListener(pvp.Reborn);
 		Hide(reward, "shineObject");
 		reward.gameObject.SetActive(false);
 

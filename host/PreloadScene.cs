@@ -36,6 +36,12 @@ public static partial class SceneTable
 		Under(manager, "loadingPanel", "loadingText");
 		Under(manager, "announcementPanel", "announcementText", "announcementConfirmButotn");
 		Hide(manager, "blurPanelObject", "activationPanel", "loadingPanel", "announcementPanel", "guyWithoutWave");
+		// The Inspector's wiring of cancel on the activation panel: back to the login panel.
+		manager.activateCancelButton.onClick.AddPersistentListener(() =>
+		{
+			manager.activationPanel.SetActive(false);
+			manager.loginPanel.SetActive(true);
+		});
 
 		Under(chars, "charCreationView", "nameInputField", "femalButton", "maleButton", "charCreationViewNextButton",
 			"charCreationViewFemaleHighlight", "charCreationViewMaleHighlight", "wrongInputText");
