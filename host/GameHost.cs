@@ -130,8 +130,9 @@ public class GameHost
 		return component;
 	}
 
-	// A handler that the scene wires to a button in the Inspector: a public method of a script on
-	// the object at PATH, with its arguments converted from the words typed.
+	// A public method of a script on the object at PATH, for what no button of a scene reaches (a
+	// handler wired in the Inspector is a tap on its button), with its arguments converted from the
+	// words typed.
 	void Call(string path, string[] words)
 	{
 		GameObject go = Find(path);

@@ -45,16 +45,18 @@ public class ItemsTests
 		PlayerData p = Storage(game);
 		game.Run(OpenStorage);
 		Assert.Equal(new[] { "精钢剑", "初级拳掌心得", "《白虹掌》", "皮甲" }, Names(game.Show(), List));
-		string Sorted(int order) { game.Run("call " + List + " updateListData " + order); return string.Join(",", Names(game.Show(), List)); }
-		Assert.Equal("《白虹掌》,皮甲,精钢剑,初级拳掌心得", Sorted(1));
-		Assert.Equal("初级拳掌心得,精钢剑,皮甲,《白虹掌》", Sorted(1));
-		Assert.Equal("皮甲,初级拳掌心得,《白虹掌》,精钢剑", Sorted(2));
-		Assert.Equal("精钢剑,《白虹掌》,初级拳掌心得,皮甲", Sorted(2));
-		Assert.Equal("《白虹掌》,精钢剑,皮甲,初级拳掌心得", Sorted(3));
+		string Sorted(string by) { game.Run("click MainCanvas/StoragePanel/" + by + "SortButton"); return string.Join(",", Names(game.Show(), List)); }
+		Assert.Equal("《白虹掌》,皮甲,精钢剑,初级拳掌心得", Sorted("type"));
+		Assert.Equal("初级拳掌心得,精钢剑,皮甲,《白虹掌》", Sorted("type"));
+		Assert.Equal("皮甲,初级拳掌心得,《白虹掌》,精钢剑", Sorted("number"));
+		Assert.Equal("精钢剑,《白虹掌》,初级拳掌心得,皮甲", Sorted("number"));
+		Assert.Equal("《白虹掌》,精钢剑,皮甲,初级拳掌心得", Sorted("tier"));
 		Assert.Equal(new[] { 38, 4, 307, 77 }, p.storageItemList.Select(i => i.id));
 		// The first item fills the detail panel; a book shows its one-character kind.
 		Assert.Contains("MainCanvas/StoragePanel/ItemDetail/nameText: 《白虹掌》", game.Show());
 		Assert.Contains(List + "/ItemButton3/ItemSingleName: 拳", game.Show());
+		game.Run("click MainCanvas/StoragePanel/closeButton");
+		Assert.DoesNotContain("StoragePanel", game.Show());
 	}
 
 	[Fact]
@@ -82,7 +84,7 @@ public class ItemsTests
 			foreach (Item i in new[] { It(307, 2), It(38), It(301), It(302) }) p.AddItem(i, i.number);
 		});
 		game.Run(OpenStorage,
-			"call " + List + " updateListData 3", "click " + List + "/ItemButton2/button", "click MainCanvas/StoragePanel/ItemDetail/useButton");
+			"click MainCanvas/StoragePanel/tierSortButton", "click " + List + "/ItemButton2/button", "click MainCanvas/StoragePanel/ItemDetail/useButton");
 		string shown = game.Show();
 		Assert.Contains("领悟 <color=#b7bcfa>白虹掌</color>", shown);
 		Assert.Contains(p.wugongList, w => w.id == 13);
@@ -109,17 +111,17 @@ public class ItemsTests
 		Assert.Contains("MainCanvas/Desk/reservedMoneyText: 60  文", game.Show());
 		Assert.Contains("MainCanvas/Desk/pocketSilverText: 携带盘缠:  60  文", game.Show());
 		// The picker lists storage by tier, each slot only its kind: 精钢剑 0, 皮甲 1, 粗面馒头 2, 柴刀 3.
-		game.Run("call MainCanvas/Desk/slotControl4 OpenItemPickPanel");
+		game.Run("click MainCanvas/Desk/slotControl4");
 		Assert.Equal(new[] { "精钢剑" }, Names(game.Show(), "MainCanvas/ItemPickPanel/listContent"));
 		game.Run("click MainCanvas/ItemPickPanel/listContent/ItemButton0",
-			"call MainCanvas/Desk/slotControl2 OpenItemPickPanel", "click MainCanvas/ItemPickPanel/listContent/ItemButton1",
-			"call MainCanvas/Desk/slotControl1 OpenItemPickPanel", "click MainCanvas/ItemPickPanel/listContent/ItemButton2",
-			"call MainCanvas/Desk/slotControl6 OpenItemPickPanel", "click MainCanvas/ItemPickPanel/listContent/ItemButton3");
+			"click MainCanvas/Desk/slotControl2", "click MainCanvas/ItemPickPanel/listContent/ItemButton1",
+			"click MainCanvas/Desk/slotControl1", "click MainCanvas/ItemPickPanel/listContent/ItemButton2",
+			"click MainCanvas/Desk/slotControl6", "click MainCanvas/ItemPickPanel/listContent/ItemButton3");
 		string desk = game.Show();
 		foreach (string s in new[] { "slotControl1/itemText: 粗面馒头", "slotControl2/itemText: 皮甲", "slotControl3/itemText: 空", "slotControl4/itemText: 精钢剑", "slotControl6/itemText: 柴刀" })
 			Assert.Contains("MainCanvas/Desk/" + s, desk);
 		Assert.DoesNotContain("ItemPickPanel", desk);
-		game.Run("call MainCanvas/Desk OpenPocketPanel");
+		game.Run("click MainCanvas/Desk/pocketButton");
 		Assert.Contains("MainCanvas/Pocket/pocketMoneyText: 携带铜钱:  60文", game.Show());
 		Assert.Contains("MainCanvas/Pocket/slotControl4/itemText: 空", game.Show());
 

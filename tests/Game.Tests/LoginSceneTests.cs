@@ -60,6 +60,18 @@ public class LoginSceneTests
 	}
 
 	[Fact]
+	public void CancellingTheActivationGoesBackToTheLoginPanel()
+	{
+		using var game = new TestGame();
+		game.Start();
+		game.Run("wait 3", Confirm, "wait 1", "click Preload/screenButton", "click " + Login + "registerButton",
+			"click Preload/activationPanel/activateCancelButton");
+		Assert.False(game.Host.Find("Preload/activationPanel").activeSelf);
+		Assert.DoesNotContain("error", game.Run("click " + Login + "registerButton"));
+		Assert.True(game.Host.Find("Preload/activationPanel").activeSelf);
+	}
+
+	[Fact]
 	public void LoggingInWithAPasswordAfterARefusedAutoLogin()
 	{
 		using var game = new TestGame();

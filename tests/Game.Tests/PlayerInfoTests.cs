@@ -39,6 +39,8 @@ public class PlayerInfoTests
 			"textShenfa: 敏: 140 (+3)", "textCook: 厨师: 熟练 (600)", "textActor: 艺人: 入门 (99)", "textFisher: 渔夫: 初学 (100)", "textPostman: 邮差: 顶级 (3000)" })
 			Assert.Contains(Info + "/" + s, shown);
 		Assert.Equal(new[] { "刚猛4", "会心3", "迅捷2", "护体5", "强体1" }, Icons(shown));
+		game.Run("click " + Info + "/closeButton");
+		Assert.DoesNotContain(Info, game.Show());
 	}
 
 	static string[] Icons(string shown) =>
@@ -153,7 +155,7 @@ public class PlayerInfoTests
 			Assert.NotEqual("", PlayerPrefs.GetString("board2cache"));
 		}
 		finally { server.Kill(); }
-		game.Run("click MainCanvas/playerInfoButton", "call " + Info + "/NameCard Init");
+		game.Run("click MainCanvas/playerInfoButton", "click " + Info + "/nameCardButton");
 		string shown = game.Show();
 		foreach (string l in new[] { "titleText: 默默无闻的初出茅庐", "menpaiText: 散人", "equipText: <color=#31f033>皮甲</color>",
 			"neiqingText: <color=#ffffff>基本内功</color>", "wugongText: <color=#fd34e4>白虹掌</color>，<color=#ffffff>基本拳法</color>",

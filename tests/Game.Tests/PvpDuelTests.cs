@@ -58,10 +58,10 @@ public class PvpDuelTests
 		PvpGame.Store("pvp-weak", "弱手", 10);
 		PvpGame.LogIn(game, "pvp-duel", "擂主", Strong);
 		// The strongest picking the hardest duel is handed themselves by the server, masked.
-		game.Run("call PVPCanvas GetOpponent 3", "wait 1");
+		game.Run("click PVPCanvas/difficultyButton3", "wait 1");
 		Assert.Equal("神秘人", PvpGame.Find<UnityEngine.UI.Text>(game, Spinner + "spinnerNameParent/spinnerName").text);
 		for (int i = 0; i < 10 && PvpGame.Find<UnityEngine.UI.Text>(game, Spinner + "spinnerNameParent/spinnerName").text == "神秘人"; i++)
-			game.Run("call PVPCanvas GetOpponent 0", "wait 1");
+			game.Run("click PVPCanvas/difficultyButton0", "wait 1");
 		string shown = game.Show();
 		Assert.DoesNotContain("spinnerName: 神秘人", shown);
 		Assert.Matches("playerStatusText: (<color=#ffffff>你正常发挥|你昨晚睡得香)", shown);

@@ -22,7 +22,7 @@ public class PvpRewardTests
 		LastPlayed(DateTime.Now.AddDays(-1), 950, 2000);
 		PlayerData p = PvpGame.Enter(game, "领奖侠");
 		int gold = p.gold, silver = p.silver, items = p.storageItemList.Count;
-		game.Run("call PVPCanvas TryRedeemReward", "wait 1");
+		game.Run("click PVPCanvas/redeemRewardButton", "wait 1");
 		string shown = game.Show();
 		// 950 reaches the third daily tier: box 22.
 		Assert.Contains(Panel + "rewardScore: 950", shown);
@@ -50,7 +50,7 @@ public class PvpRewardTests
 		PlayerPrefs.SetString("SEASON_NUMBER", DateTime.Now.AddDays(-8).ToBinary() + "");
 		PlayerData p = PvpGame.Enter(game, "周榜侠");
 		int gold = p.gold;
-		game.Run("call PVPCanvas TryRedeemReward", "wait 1");
+		game.Run("click PVPCanvas/redeemRewardButton", "wait 1");
 		string shown = game.Show();
 		// No daily box for a day without duels; 6100 reaches the third season tier: box 29.
 		Assert.Contains(Panel + "rewardTierString: 无", shown);

@@ -81,6 +81,7 @@ public class WugongSceneTests
 		s = game.Show();
 		Assert.Contains("WugongDetailPage/wugongDescriotionText: 少林寺拳掌功夫，从上路出招。", s);
 		Assert.Contains("WugongDetailPage/currentBuffText: 当前提升:\\n<color=#89fdf9>勇+3 </color><color=#f8ff3b>拳掌+3 </color>", s);
+		Assert.Contains("WugongDetailPage/Effects/skillListContentObject/effectPrefab(Clone)/nameText: <color=#4d9fff>伏虎拳 - 破绽(等级1)</color>", s);
 		Assert.Contains("popupText: 第 2 重 ( <color=#f8ff3b>已练成</color> )\\n运功增益: <color=#89fdf9>勇+3 拳掌+3</color> \\n武功特技: <color=#ff6280>破绽1</color> \\n", s);
 		game.Run("click MainCanvas/WugongDetailPage/Route/popupPanelButton", "click MainCanvas/WugongDetailPage/Route/Stage2");
 		Assert.Contains("popupText: <color=#f7b2f2>瓶颈\\n</color>第 3 重 ( <color=#DEDEDE>未突破</color> )", game.Show());
@@ -123,6 +124,21 @@ public class WugongSceneTests
 	}
 
 	[Fact]
+	public void ReopeningTheEquipPanelShowsTheQinggongJustEquippedAtHome()
+	{
+		using var game = new TestGame();
+		PlayerData p = game.EnterScene("MainScene");
+		p.qinggongList.Add(p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(109, 0));
+		p.qinggongList.Add(DatabaseWugong.LoadWugongFromIdLevel(110, 0));
+		Shown("neiQingObj");
+		Menu(game, "yugongButton");
+		game.Run("click " + Equip + "closeButton", "click " + PathOf(GameObject.Find("MainCanvas").GetComponent<MainSceneSystem>().qinggongController.pickButton));
+		game.Run("click " + ButtonOf(game, "华山身法"), "click " + Detail + "yungongButton");
+		Menu(game, "yugongButton");
+		Assert.Contains(Equip + "QinggongSlot/wugongNameText2: 华山身法", game.Show());
+	}
+
+	[Fact]
 	public void TheEffectsListsShowMergedGeneralEffectsSkillEffectsAndEntries()
 	{
 		using var game = new TestGame();
@@ -130,15 +146,13 @@ public class WugongSceneTests
 		p.wugongList.Add(DatabaseWugong.LoadWugongFromIdLevel(3, 25));
 		p.equippedArmorItem1 = DatabaseItem.LoadItemFromId(40);
 		Menu(game, "yugongButton");
-		game.Run("click " + Equip + "Slot0", "click " + Detail + "yungongButton", "click " + Equip + "effectsButton",
-			"call MainCanvas/EffectsPanel updateListData");
+		game.Run("click " + Equip + "Slot0", "click " + Detail + "yungongButton", "click " + Equip + "effectsButton");
 		string s = game.Show();
 		Assert.Contains(Equip + "effectList: 护体3", s);
 		Assert.Contains("EffectsPanel/listContentObject/effectPrefab(Clone)/descriptionText: 三路减伤+1%/2%/<color=#b7bcfa>3%</color>/4%", s);
 		Assert.Contains("EffectsPanel/skillListContentObject/effectPrefab(Clone)/nameText: <color=#4d9fff>伏虎拳 - 破绽(等级1)</color>", s);
 
 		Menu(game, "wugongButton");
-		game.Run("call MainCanvas/WugongPanel updateEffects");
 		Assert.Contains("WugongPanel/effectHolder/effectImagePrefab(Clone)/nameText: 护体3", game.Show());
 
 		var effects = game.Host.Find("MainCanvas/EffectsPanel").GetComponent<LoaderAllEffects>();
