@@ -515,13 +515,14 @@ public class PreloadSceneSetup : MonoBehaviour {
 		TimeSpan calculateValue = TimeCheatPrevention.GetDateTimeUTC ().ToLocalTime ().Subtract (oldStaminaDate);
 		if (calculateValue.TotalSeconds > UniversalClass.StaminaUpSecondLeft) {
 			double num = calculateValue.TotalSeconds - UniversalClass.StaminaUpSecondLeft;
-			double staminaAdded = num / (UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed);
+			int cycle = UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed;
+			double staminaAdded = num / cycle;
 			if (staminaAdded + UniversalClass.playerData.stamina > UniversalClass.playerData.staminaMax) {
 				UniversalClass.playerData.stamina = UniversalClass.playerData.staminaMax;
 			} else {
 				UniversalClass.playerData.stamina = (int)(staminaAdded + UniversalClass.playerData.stamina);
 			}
-			UniversalClass.StaminaUpSecondLeft = (int)(UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed - num %  (UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed));
+			UniversalClass.StaminaUpSecondLeft = (int)(cycle - num % cycle);
 		} else {
 			UniversalClass.StaminaUpSecondLeft -= (int)calculateValue.TotalSeconds;
 		}
