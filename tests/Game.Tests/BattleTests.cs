@@ -127,15 +127,24 @@ public class BattleTests
 		Assert.True(friend.isCoolDown);
 	}
 
+	// A fight where only the skills fired by the test fly: the enemy's loop stopped, its dodge and
+	// defence at nothing.
+	static BattleController QuietFight(TestGame game)
+	{
+		BattleController battle = Fight(game, 10);
+		battle.StopCoroutine("EnemySkillLoop");
+		FightMan enemy = battle.GetFightMan(1);
+		enemy.dodgeRates = new float[3];
+		enemy.defRates = new float[3];
+		return battle;
+	}
+
 	[Fact]
 	public void SkillsFlyTheirLanesClashAndDamageByDefenceDodgeAndCrit()
 	{
 		using var game = new TestGame();
-		BattleController battle = Fight(game, 10);
-		battle.StopCoroutine("EnemySkillLoop");
+		BattleController battle = QuietFight(game);
 		FightMan player = battle.GetFightMan(0), enemy = battle.GetFightMan(1);
-		enemy.dodgeRates = new float[3];
-		enemy.defRates = new float[3];
 		player.criticalRate = -1;
 		Wugong mine = player.wugongList[2], theirs = enemy.wugongList[0];
 		Assert.Equal(mine.path, theirs.path);
@@ -186,11 +195,8 @@ public class BattleTests
 	public void SkillEffectsHealAndBuffsShowTheirIconsAndWearOff()
 	{
 		using var game = new TestGame();
-		BattleController battle = Fight(game, 10);
-		battle.StopCoroutine("EnemySkillLoop");
+		BattleController battle = QuietFight(game);
 		FightMan player = battle.GetFightMan(0), enemy = battle.GetFightMan(1);
-		enemy.dodgeRates = new float[3];
-		enemy.defRates = new float[3];
 		// 吸血 at its first level heals a tenth of the damage dealt.
 		Wugong leech = DatabaseWugong.LoadWugongFromIdLevel(5, 20);
 		leech.skillEffect[0].chances = new[] { 100 };

@@ -136,15 +136,22 @@ public class LoginSceneTests
 		Assert.Contains(NotificationManager.Scheduled, n => n.Message == "精力完全回复了~" && n.Delay.TotalSeconds == 61 * UniversalClass.StaminaUpCircle);
 	}
 
+	// A player of a registered device on a trip with this many seconds of it left.
+	static PlayerData Travelling(TestGame game, string id, string name, long travelTimeLeft)
+	{
+		game.SignUp(id, "pw");
+		PlayerData away = TestGame.NewPlayer(name);
+		away.firstOutAlready = true;
+		away.atHome = false;
+		away.travelTimeLeft = travelTimeLeft;
+		return away;
+	}
+
 	[Fact]
 	public void TheNextStartLoadsTheSaveAndAppliesTheTimeAway()
 	{
 		using var game = new TestGame();
-		game.SignUp("device-away", "pw");
-		PlayerData away = TestGame.NewPlayer("远行侠");
-		away.firstOutAlready = true;
-		away.atHome = false;
-		away.travelTimeLeft = 600;
+		PlayerData away = Travelling(game, "device-away", "远行侠", 600);
 		away.stamina = 10;
 		game.Save(away);
 		PlayerPrefs.SetString("timeString", Ago(3));
@@ -164,11 +171,7 @@ public class LoginSceneTests
 	public void ComingHomeEmptiesThePocketIntoTheSilver()
 	{
 		using var game = new TestGame();
-		game.SignUp("device-pocket", "pw");
-		PlayerData away = TestGame.NewPlayer("归家侠");
-		away.firstOutAlready = true;
-		away.atHome = false;
-		away.travelTimeLeft = 60;
+		PlayerData away = Travelling(game, "device-pocket", "归家侠", 60);
 		away.pocketMoney = 50;
 		game.Save(away);
 		PlayerPrefs.SetString("timeString", Ago(0.05));
