@@ -53,14 +53,18 @@ public static partial class SceneTable
 			storage, () => list.updateListData(0));
 		OpenButton(Child<Button>(canvas, "playerInfoButton"), info, player.updateStatus);
 		// The Inspector's wiring inside the panels: storage's sorts by type, number and tier, the
-		// desk's pocket button, the name card's button, and a close button on storage and player info.
+		// desk's pocket button (the pocket redraws its out mask and coins), the pocket's desk button,
+		// the name card's button, and a close button on storage and player info.
 		string[] sorts = { "typeSortButton", "numberSortButton", "tierSortButton" };
 		for (int i = 0; i < sorts.Length; i++)
 		{
 			int order = i + 1;
 			Child<Button>(storage, sorts[i]).onClick.AddPersistentListener(() => list.updateListData(order));
 		}
-		Child<Button>(desk.gameObject, "pocketButton").onClick.AddPersistentListener(desk.OpenPocketPanel);
+		Button pocketButton = Child<Button>(desk.gameObject, "pocketButton");
+		pocketButton.onClick.AddPersistentListener(desk.OpenPocketPanel);
+		pocketButton.onClick.AddPersistentListener(pocket.InitOutMask);
+		Child<Button>(pocket.gameObject, "deskButton").onClick.AddPersistentListener(pocket.OpenPocketPanel);
 		Child<Button>(info, "nameCardButton").onClick.AddPersistentListener(card.Init);
 		foreach (GameObject panel in new[] { storage, info })
 			Child<Button>(panel, "closeButton").onClick.AddPersistentListener(() => panel.SetActive(false));

@@ -94,9 +94,10 @@ public static partial class SceneTable
 		}
 		inside.gameObject.AddComponent<PageTutorialTrigger>().tutorialId = 24;
 		inside.confirmBetrayPanel.AddComponent<PageTutorialTrigger>().tutorialId = 25;
-		// The side stories' button reveals each of them with a step of the id that it hides on.
-		TutorialStep(guide.subStoryButton.GetComponent<Button>(), 19, guide.friendsButton);
-		TutorialStep(guide.subStoryButton.GetComponent<Button>(), 23, guide.menpaiButton);
+		// The chain of the story screen goes on, one step a tap, each with the id that the button it
+		// reveals hides on: the dungeons' button reveals friends, and friends the sect.
+		TutorialStep(guide.duplicateButton.GetComponent<Button>(), 19, guide.friendsButton);
+		TutorialStep(buttons[0], 23, guide.menpaiButton);
 	}
 
 	static GameObject SocialPane(GameObject parent, string name) => Child<Image>(parent, name).gameObject;

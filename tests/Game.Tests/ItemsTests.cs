@@ -133,6 +133,9 @@ public class ItemsTests
 		Assert.Equal(new[] { 28, 77, 38, 34 }, new[] { p.equippedDistanceItem, p.equippedArmorItem1, p.equippedWeaponItem, p.equippedWorkItem }.Select(i => i.id));
 		Assert.Null(p.equippedArmorItem2);
 		Assert.Equal((140, 60), (p.silver, p.pocketMoney));
+		// Back to the desk and into the pocket again: it now wears its out mask.
+		game.Run("click MainCanvas/Pocket/deskButton", "click MainCanvas/Desk/pocketButton");
+		Assert.True(game.Host.Find("MainCanvas/Pocket/outMaskPanel").activeSelf);
 	}
 
 	[Fact]

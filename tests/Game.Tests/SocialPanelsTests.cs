@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.StandIn;
 using Xunit;
 
 // Friends, sects, endings and the tomb kings on the story screen, as a user reaches them: the
@@ -14,11 +16,27 @@ public class SocialPanelsTests
 	const string Inside = "StoryCanvas/menpaiPanel/menpaiInsidePanel/";
 	const string Action = Inside + "menpaiNpcActionWindow/";
 
-	static PlayerData Enter(TestGame game)
+	// A new player taps the story screen's chain: 主线, 支线, then, once the first dungeon fight is
+	// open and the screen is entered again, 秘境 and 好友; each tap's tutorial text into seen.
+	static PlayerData Enter(TestGame game, List<string> seen = null)
 	{
 		PlayerData player = game.EnterScene("StoryScene");
-		game.Run("click StoryCanvas/mainStoryButton", "click StoryCanvas/bookStoryButton");
+		player.waitingFightEventIds.Add(3001);
+		Tap(game, seen, "mainStoryButton", "bookStoryButton");
+		EngineLoop.LoadScene("StoryScene");
+		game.Run("wait 0.1");
+		Tap(game, seen, "dungeonEntry/dungeonButton", "friendsButton");
 		return player;
+	}
+
+	static void Tap(TestGame game, List<string> seen, params string[] buttons)
+	{
+		foreach (string button in buttons)
+		{
+			game.Run("click StoryCanvas/" + button);
+			seen?.Add(Line(game, "TutorialControl/tutorialPanel/tutorialText"));
+			game.Run("click TutorialControl/tutorialPanel/confirmButton");
+		}
 	}
 
 	static NPC Friend(PlayerData player, int id, int level, int friendship, int credit, bool boss = false)
@@ -67,10 +85,16 @@ public class SocialPanelsTests
 	public void FriendsListShowsKnownNpcsAndBossesWithTheirDetail()
 	{
 		using var game = new TestGame();
-		PlayerData player = Enter(game);
-		// Once shown, the friends and sect buttons stay when the screen is entered again.
-		UnityEngine.StandIn.EngineLoop.LoadScene("StoryScene");
+		var seen = new List<string>();
+		PlayerData player = Enter(game, seen);
+		Assert.Equal(new[] { "<color=#ff0000>支线</color>记载各路故事，不同选择通往不同结局。", "<color=#ff0000>秘境</color>可反复挑战，通关可得丰厚奖励。",
+			"结交江湖人物，好感提升后可请其助战。", "加入已发现的<color=#ff0000>门派</color>，学习本门武功。" }, seen);
+		// Once shown, the buttons stay when the screen is entered again, and no step shows twice.
+		EngineLoop.LoadScene("StoryScene");
 		game.Run("wait 0.1");
+		game.Run("click StoryCanvas/mainStoryButton", "click StoryCanvas/bookStoryButton", "click StoryCanvas/dungeonEntry/dungeonButton",
+			"click StoryCanvas/friendsButton");
+		Assert.False(Active(game, "TutorialControl/tutorialPanel"));
 		Assert.True(Active(game, "StoryCanvas/menpaiButton"));
 		Friend(player, 1, 1, 457, 100);
 		Friend(player, 2107, 25, 50, 50, true);
