@@ -153,6 +153,9 @@ public class BattleController : MonoBehaviour {
     }
 
     public void StartNewFight(PlayerData player, NPC enemy, Event localEvent) {
+        battleEnemies = new NPC[] { enemy };
+        currentEnemyIndex = 0;
+
         playerFightMan = new FightMan(player);
         enemyFightMan = new FightMan(enemy);
         currentEvent = localEvent;
@@ -533,7 +536,7 @@ public class BattleController : MonoBehaviour {
 
     public void FightManDefeated() {
         // StopCoroutine by name only stops coroutines started by name. FireSequenceSkill is
-        // started from an IEnumerator.
+        // started from an IEnumerator, so it stops itself once the battle pauses.
         StopCoroutine("EnemySkillLoop");
         StopCoroutine("PlayerSkillLoop");
         StopCoroutine("FireSequenceSkill");
@@ -1137,10 +1140,12 @@ public class BattleController : MonoBehaviour {
         int randomRange = UnityEngine.Random.Range(80, 121); // range[80, 120]
         float randomFactor = randomRange * 0.01f;
 
+        // A target marked sure-critical or broken takes a crit whatever the roll, as in
+        // FlyingWugong.DealDamage.
         if (side == 0) {
-            isCritical = enemyFightMan.isSureCritical || enemyFightMan.isBreak;
+            isCritical = isCritical || enemyFightMan.isSureCritical || enemyFightMan.isBreak;
         } else {
-            isCritical = playerFightMan.isSureCritical || playerFightMan.isBreak;
+            isCritical = isCritical || playerFightMan.isSureCritical || playerFightMan.isBreak;
         }
 
         // Damage is applied at once with no projectile. It uses the caster's stats, scaled by a
@@ -1260,9 +1265,9 @@ public class BattleController : MonoBehaviour {
     public void FireSkillWithEffect45(Wugong wugong, int side, WugongEffect wugongEffect) {
         // cool down - 50%
         for (int i = 0; i < fireButtonList.Count; i++) {
-            if (wugong.id == fireButtonList[i].currentWugong.id) {
-                // Every pad button with the same wugong id gets half its cooldown taken off right
-                // after firing.
+            if (side == 0 && wugong.id == fireButtonList[i].currentWugong.id) {
+                // When the player fires, every pad button with the same wugong id gets half its
+                // cooldown taken off right after firing.
                 fireButtonList[i].AddCoolDown(-fireButtonList[i].cd / 2);
             }
         }
@@ -1281,6 +1286,10 @@ public class BattleController : MonoBehaviour {
 
         int intervelIndex = 1;
         for (int i = 0; i < paths.Length; i++) {
+            // A defeat pauses the battle, so the rest of the volley is dropped.
+            if (isBattlePause) {
+                yield break;
+            }
             int rotationSpeed = wugong.rSpeed;
             // For off-centre lanes, a wugong with type above 2 and no rotation of its own spins at
             // speed 3. Lane 1 keeps the wugong's own rSpeed.

@@ -142,7 +142,7 @@ public class BattleFightManManager : MonoBehaviour
         {
             fillAmount = 1;
         }
-        if (fillAmount <= 0)
+        if (fillAmount <= 0 || float.IsNaN(fillAmount))
         {
             fillAmount = 0;
         }
@@ -173,7 +173,7 @@ public class BattleFightManManager : MonoBehaviour
         {
             fillAmount = 1;
         }
-        if (fillAmount <= 0)
+        if (fillAmount <= 0 || float.IsNaN(fillAmount))
         {
             fillAmount = 0;
         }

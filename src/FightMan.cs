@@ -265,9 +265,9 @@ public class FightMan
         wugongList = new List<Wugong>();
         // number of wugongList that user has, if user has no more than 4, read them in, otherwise, only read the first 4.
         int length = npc.wugongList.Count > 3 ? 4 : npc.wugongList.Count;
-        // GetRange returns a new list that shares the NPC's Wugong objects, so StatusAdjust
-        // changes the levels on the NPC's own skills.
-        wugongList = npc.wugongList.GetRange(0, length);
+        // Skills are copied so level changes in combat, such as StatusAdjust, do not alter the
+        // NPC's own skills.
+        wugongList = npc.wugongList.GetRange(0, length).ConvertAll(wugong => new Wugong(wugong));
 
 
         wugongCDs = new List<float>();
@@ -312,10 +312,9 @@ public class FightMan
         currentCDs = new List<float>();
         foreach (Wugong wugo in wugongList)
         {
-            wugongCDs.Add(WugongUtils.GetCurrentCD(wugo, shenfa, 0));
-            // shenfa is still at its default of 1 here because stats are assigned later, so these
-            // cooldowns use that default and not the character's shenfa.
-            currentCDs.Add(WugongUtils.GetCurrentCD(wugo, shenfa, 0));
+            // The character's own shenfa, as the shenfa field is only assigned further down.
+            wugongCDs.Add(WugongUtils.GetCurrentCD(wugo, gameChar.shenfa, 0));
+            currentCDs.Add(WugongUtils.GetCurrentCD(wugo, gameChar.shenfa, 0));
         }
         effectsMap = getNPCStaticEffects(wugongList);
 
@@ -573,8 +572,7 @@ public class FightMan
 
             foreach (Wugong wugong in wugongList)
             {
-                // Changes the shared Wugong objects directly; player fighters hold copies, but NPC
-                // fighters share their skills with the NPC.
+                // Changes only the fighter's own skills: player and NPC fighters hold copies.
                 wugong.level = wugong.level * percentage / 100;
             }
 

@@ -251,7 +251,7 @@ public class FlyingWugong : MonoBehaviour
                         if (playerFightMan.currentCDs.Count > 0)
                         {
                             int cdIndex = Random.Range(0, playerFightMan.currentCDs.Count);
-                            battleController.AddCoolDown(cdIndex, playerFightMan.currentCDs[cdIndex]);
+                            battleController.AddCoolDown(cdIndex, playerFightMan.wugongCDs[cdIndex]);
                         }
                         break;
                     case 3:
@@ -618,7 +618,7 @@ public class FlyingWugong : MonoBehaviour
                     }
                     playerFightMan.hp -= currentWugong.damage ;
                     battleController.audioSource.PlayOneShot(damageSound);
-                    battleController.enemyManager.DamageAnimation(currentWugong.damage + string.Empty, false, false, false, 1);
+                    battleController.playerManager.DamageAnimation(currentWugong.damage + string.Empty, false, false, false, 1);
                     break;
 
                 case 19:

@@ -227,4 +227,49 @@ public class BattleTests
 		Assert.False(player.isBlind);
 		Assert.DoesNotContain("playerBuffHolder/debuffPrefab", game.Show());
 	}
+
+	[Fact]
+	public void AStrikeFromAfarKeepsItsCritRoll()
+	{
+		using var game = new TestGame();
+		BattleController battle = QuietFight(game);
+		// 乞儿刀 at level 20 strikes from afar (effect 28); its crit rate made sure.
+		Wugong strike = DatabaseWugong.LoadWugongFromIdLevel(31, 20);
+		strike.skillEffect[0].chances = new[] { 100 };
+		strike.criticalRate = 1;
+		battle.FireSkill(strike, 0, strike.flyingSpeed);
+		Text number = game.Host.Find("Battle/battleCanvas/enemyMoveInAnimator/enemyManager/aboveHeadHolder")
+			.GetComponentsInChildren<Text>().Last(t => t.name == "damageText");
+		Assert.Equal(85, number.fontSize);
+	}
+
+	[Fact]
+	public void ASingleEnemyFightEndsWhenTheEnemyFalls()
+	{
+		using var game = new TestGame();
+		BattleController battle = QuietFight(game);
+		battle.StartNewFight(UniversalClass.playerData, DatabaseNPC.LoadNPCFromId(1, 1), null);
+		battle.GetFightMan(1).hp = 0;
+		game.Run("wait 0.5");
+		Assert.Contains("battleResultText: 胜", game.Show());
+	}
+
+	[Fact]
+	public void ScalingAnNpcsFighterLeavesTheNpcsSkillsAlone()
+	{
+		NPC npc = DatabaseNPC.LoadNPCFromId(1, 10);
+		int level = npc.wugongList[0].level;
+		new FightMan(npc).StatusAdjust(60);
+		Assert.Equal(level, npc.wugongList[0].level);
+	}
+
+	[Fact]
+	public void ASavedCharactersCooldownsUseItsOwnShenfa()
+	{
+		using var game = new TestGame();
+		UniversalClass.playerData = new PlayerData();
+		var saved = new GameCharacterJson { charName = "对手", shenfa = 300, equippedSkillIds = new[] { 1 }, equippedSkillLevels = new[] { 5 } };
+		FightMan other = new FightMan(saved, 3);
+		Assert.Equal(WugongUtils.GetCurrentCD(other.wugongList[0], 300, 0), other.wugongCDs[0]);
+	}
 }
