@@ -40,6 +40,8 @@ public class ControlExpBookItem : MonoBehaviour
         number = 0;
         bookNumber.text = "0";
         this.bookId = bookId;
+        // The stack is found again below, so an unowned book keeps no earlier book's stack.
+        bookItem = null;
         // A bookId of 0 means no book is chosen; the plus and minus buttons then do nothing.
         if (bookId == 0)
         {

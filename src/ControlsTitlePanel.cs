@@ -178,6 +178,7 @@ public class ControlsTitlePanel : MonoBehaviour {
 		
 		removeButton.onClick.RemoveAllListeners();
 		removeButton.onClick.AddListener(() => {
+			if (selectedItem == null) return;
 			updateTitle(selectedItem.type, null);
 			// Only slot 1 carries stats, so only its removal resets speed and stamina regeneration
 			// to 100.

@@ -357,7 +357,7 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 				wugong.level = wugong.level - cut;
 				wugong.exp = 0;
 				wugong.limited = false;
-				afterBreakthroughNote = "突破时走火入魔，倒退 " + (cut + 1) + " 层";
+				afterBreakthroughNote = "突破时走火入魔，倒退 " + cut + " 层";
 				currentListButtonControl.wugongLevel.text = WugongUtils.getTwoLinesWugongLevel(wugong.level);
 				loaderWugong.detailController.SetupWugong(wugong, UniversalClass.playerData, new PlayerCaculatedStatus(UniversalClass.playerData), currentListButtonControl, null);
 			} else {

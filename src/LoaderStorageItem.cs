@@ -322,6 +322,7 @@ public class LoaderStorageItem : MonoBehaviour {
                 });
             } else {
                 itemDetailPanelController.effectText.text = "无";
+                itemDetailPanelController.effectsButton.onClick.RemoveAllListeners();
             }
             Button button = itemDetailPanelController.useButton;
             if (item.type != 5) {
@@ -343,7 +344,6 @@ public class LoaderStorageItem : MonoBehaviour {
                     // If the skill is already known, learnSuccess stays true, so the manual is
                     // still consumed.
                     if (!wugongs.Contains(wugong)) {
-                        taskManager.UpdateTaskStatus("10,1");
                         // Types below 7 go to the martial list, 7 to the inner list, 8 to the
                         // movement list; other types are never added but the manual is still used.
                         if (wugong.type < 7) {
@@ -361,6 +361,7 @@ public class LoaderStorageItem : MonoBehaviour {
                         } else if (wugong.type == 8) {
                             data.qinggongList.Add(wugong);
                         }
+                        if (learnSuccess) taskManager.UpdateTaskStatus("10,1");
                     }
                     if (learnSuccess) {
                         data.MinusItem(item, 1);

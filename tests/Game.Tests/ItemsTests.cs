@@ -76,6 +76,16 @@ public class ItemsTests
 	}
 
 	[Fact]
+	public void TheEffectsButtonOfAnItemWithoutEffectsOpensNoEarlierItemsEffects()
+	{
+		using var game = new TestGame();
+		Storage(game);
+		game.Run(OpenStorage, "click " + List + "/ItemButton0/button", "click " + List + "/ItemButton1/button",
+			"click MainCanvas/StoragePanel/ItemDetail/effectsButton");
+		Assert.DoesNotContain("刚猛(等级2)", game.Show());
+	}
+
+	[Fact]
 	public void UsingAManualLearnsItsWugongKeepsTheOrderAndRespectsGender()
 	{
 		using var game = new TestGame();

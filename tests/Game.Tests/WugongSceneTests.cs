@@ -200,6 +200,21 @@ public class WugongSceneTests
 	}
 
 	[Fact]
+	public void TheBookStepperOfAnUnownedBookStaysAtZero()
+	{
+		using var game = new TestGame();
+		PlayerData p = game.EnterScene("MainScene");
+		p.AddItem(DatabaseItem.LoadItemFromId(6), 2);
+		Menu(game, "wugongButton");
+		game.Run("click " + Detail + "levelUpButton");
+		var book = game.Host.Find(LevelUp + "BookItem").GetComponent<ControlExpBookItem>();
+		book.Init(p.wugongList.Find(x => x.id == 1), 6);
+		book.Init(p.wugongList.Find(x => x.id == 1), 21);
+		game.Run("click " + LevelUp + "BookItem/buttonPlus");
+		Assert.Contains(LevelUp + "BookItem/bookNumber: 0", game.Show());
+	}
+
+	[Fact]
 	public void ABreakthroughAtTheBottleneckCostsStaminaAndOpensTheNextStage()
 	{
 		using var game = new TestGame();
@@ -305,7 +320,7 @@ public class WugongSceneTests
 		Seed((roll, cut) => roll >= 302 && roll < 542 && cut == 2);
 		game.Run("click " + LevelUp + "breakThroughButton");
 		Assert.Equal((87, 0, false, 9, 75, 30), (w.level, w.exp, w.limited, w.breakThroughStage, p.stamina, p.storageItemList[0].number));
-		Assert.Contains("突破时走火入魔，倒退 3 层", game.Show());
+		Assert.Contains("突破时走火入魔，倒退 2 层", game.Show());
 
 		Bottleneck();
 		Seed((roll, cut) => roll >= 492);
