@@ -42,12 +42,8 @@ public class TutorialControl : MonoBehaviour
         for (int i = 0; i < UniversalClass.playerData.tutorialLeft.Count; i++) {
             doneIds.Add(UniversalClass.playerData.tutorialLeft[i]);
         }
-        // With no pending IDs the method returns here, so the confirm button listener below is not
-        // added in that case.
-        if (doneIds.Count == 0) {
-            // 如果所有引导都已完成，直接返回
-            return;
-        }
+        // With no pending IDs nothing below is hidden, but the confirm button is still wired, so a
+        // panel opened later can be closed.
         // 隐藏主场景里相关的按钮
         if (sceneType == 1) {
             // A pending ID only hides its buttons. Nothing here shows them again, so once the ID

@@ -332,4 +332,16 @@ public class MainSceneTests
 		Assert.Contains("taskGroupPrefab(Clone)[1]: 小有名气\\n1/10", book);
 		Assert.Contains("TaskManager/taskPanel/taskParent/taskPrefab(Clone)/description: 内外兼修\\n<color=#10B467>2/2</color>", book);
 	}
+
+	// With every tutorial done, a tutorial panel opened later still closes on its confirm button.
+	[Fact]
+	public void ATutorialOpenedAfterAllAreDoneCloses()
+	{
+		using var game = new TestGame();
+		Home(game, p => { });
+		game.Run("call TutorialControl OpenTutorial 1");
+		Assert.True(game.Host.Find("TutorialControl/tutorialPanel").activeSelf);
+		game.Run("click TutorialControl/tutorialPanel/confirmButton");
+		Assert.False(game.Host.Find("TutorialControl/tutorialPanel").activeSelf);
+	}
 }
