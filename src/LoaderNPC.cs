@@ -96,9 +96,10 @@ public class LoaderNPC : MonoBehaviour
 					detailLikeImage.fillAmount = selectedNPC.friendCredit >= selectedNPC.friendship
 						? 1
 						: selectedNPC.friendCredit / (float) selectedNPC.friendship;
+					detailLikeText.text = string.Empty + selectedNPC.friendCredit + " / " + selectedNPC.friendship;
 					
-					// This moves the "supporting" marker from the old row to the row clicked last.
-					// currentSupportObj stays null until a list row has been clicked.
+					// This moves the "supporting" marker from the old row to the selected row: the row
+					// clicked last, or the first row after the list is rebuilt.
 					if (previousSupportObj != null)
 					{
 						previousSupportObj.SetActive(false);
@@ -194,7 +195,7 @@ public class LoaderNPC : MonoBehaviour
 
 			LoaderImage.LoadWugongImage(controller.iconImage, theWugong.id, theWugong.type, theWugong.tier);
 
-			supportWugongFriendCreditText.text = string.Empty + WugongUtils.GetWugongSupportCost(theWugong);
+			supportWugongFriendCreditText.text = string.Empty + (playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? WugongUtils.GetWugongSupportCost(theWugong) / 2 : WugongUtils.GetWugongSupportCost(theWugong));
 			
 			npcDetailPanelControl.Init(allKnownNPC[0]);
 		}
@@ -210,6 +211,10 @@ public class LoaderNPC : MonoBehaviour
 			lineObj.name = "NPCButton" + i;
 			NPCListItemControl controller = lineObj.GetComponent<NPCListItemControl>();
 			controller.npc = allKnownNPC[i];
+			if (i == 0)
+			{
+				currentSupportObj = controller.supportObject;
+			}
 			controller.npcName.text = allKnownNPC[i].name;
 			controller.friendshipFillRing.fillAmount = controller.npc.friendship > 1000
 				? 1
@@ -279,7 +284,7 @@ public class LoaderNPC : MonoBehaviour
 
 				LoaderImage.LoadWugongImage(controller2.iconImage, theWugong.id, theWugong.type, theWugong.tier);
 
-				supportWugongFriendCreditText.text = string.Empty + WugongUtils.GetWugongSupportCost(theWugong);
+				supportWugongFriendCreditText.text = string.Empty + (playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? WugongUtils.GetWugongSupportCost(theWugong) / 2 : WugongUtils.GetWugongSupportCost(theWugong));
 				
 				npcDetailPanelControl.Init(controller.npc);
 			});
@@ -466,7 +471,7 @@ public class LoaderNPC : MonoBehaviour
 
 		LoaderImage.LoadWugongImage(controller2.iconImage, selectedNPC.supportWugong.id, selectedNPC.supportWugong.type, selectedNPC.supportWugong.tier);
 
-		supportWugongFriendCreditText.text = string.Empty + WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong);
+		supportWugongFriendCreditText.text = string.Empty + (playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong) / 2 : WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong));
 	}
 
 	public void FireFriendEvent(Event generatedEvent)

@@ -104,7 +104,7 @@ public class SocialPanelsTests
 		Assert.Equal("100 / 457", Line(game, Bottom + "detailLikeText"));
 		Assert.Equal(DataBase.friendShipTitles[4], Line(game, Bottom + "detailLikeTierText"));
 		Assert.Equal("罗汉拳", Line(game, Bottom + "supportWugongButton/nameText2"));
-		Assert.Equal("20", Line(game, Bottom + "supportWugongFriendCreditText"));
+		Assert.Equal("10", Line(game, Bottom + "supportWugongFriendCreditText"));
 		game.Run("click " + Friends + "scrollViewPanel/npcList/NPCButton1", "click " + Bottom + "viewButton");
 		Assert.Equal("椒图", Line(game, Bottom + "detailNameText"));
 		Assert.Equal("50 / 50", Line(game, Bottom + "detailLikeText"));
@@ -161,6 +161,7 @@ public class SocialPanelsTests
 		using var game = new TestGame();
 		PlayerData player = Enter(game);
 		NPC friend = Friend(player, 1, 1, 300, 200);
+		player.betrayedMenpai.Add(3); // the reloaded skill's full cost shows
 		foreach (Wugong w in player.wugongList.Take(4)) { w.level = 20; player.equippedWugongList.Add(w); }
 		for (int i = 0; i < 4; i++) player.wugongPadEquipped[i] = player.equippedWugongList[i].id;
 		game.Run("click StoryCanvas/friendsButton", "click " + Bottom + "fightButton");
