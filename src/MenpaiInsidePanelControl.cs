@@ -363,11 +363,10 @@ public class MenpaiInsidePanelControl : MonoBehaviour
             }
             else
             {
-                // Color takes components from 0 to 1, so these values come out as fully saturated,
-                // not as an alpha of 82/255.
-                wayPoint.GetComponent<Image>().color = new Color(255, 255, 255, 82);
+                // Color takes components from 0 to 1: white at an alpha of 82/255.
+                wayPoint.GetComponent<Image>().color = new Color(1, 1, 1, 82 / 255f);
                 GameObject button = buttonWayPoints[i - 1];
-                button.GetComponent<Image>().color = new Color(255, 255, 255, 82);
+                button.GetComponent<Image>().color = new Color(1, 1, 1, 82 / 255f);
             }
         }
     }
@@ -452,9 +451,8 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         // Convert.ToInt64 throws if the stored string is not numeric.
         long temp = Convert.ToInt64(time);
         string utcTimeString = TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().ToBinary().ToString();
-        // Only DayOfYear is compared, so the same calendar day in a different year does not count
-        // as a new day.
-        if (DateTime.FromBinary(temp).DayOfYear != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().DayOfYear)
+        // The whole date is compared, so the same calendar day in a different year is a new day.
+        if (DateTime.FromBinary(temp).Date != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().Date)
         {
             PlayerPrefs.SetString(menpaiFightDatePrefName, utcTimeString);
             PlayerPrefs.SetInt(menpaiFightLeftPrefName, dailyFightLimit);
@@ -773,7 +771,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         Debug.Log(time);
         long temp = Convert.ToInt64(time);
         string utcTimeString = TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().ToBinary().ToString();
-        if (DateTime.FromBinary(temp).DayOfYear != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().DayOfYear)
+        if (DateTime.FromBinary(temp).Date != TimeCheatPrevention.GetDateTimeUTC().ToLocalTime().Date)
         {
             PlayerPrefs.SetInt(PREF_MENPAI_EXP, 1);
             PlayerPrefs.SetInt(PREF_MENPAI_GFIT, 1);
