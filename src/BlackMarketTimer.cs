@@ -2,8 +2,8 @@
  using System;
  
  /// <summary>
- /// Counts down to local midnight and triggers a black-market refresh once when the count reaches
- /// zero.
+ /// Counts down to local midnight and triggers a black-market refresh once each time the count
+ /// reaches zero.
  /// </summary>
  public class BlackMarketTimer : MonoBehaviour
  {
@@ -38,12 +38,17 @@
          int remainSeconds = (int)Mathf.Round(timeLeft);
          int hours = remainSeconds / 3600;
          int minutes = (remainSeconds % 3600) / 60;
-         // Only an exact rounded zero fires, and it fires once per instance.
+         // Only an exact rounded zero fires, once per midnight: the flag clears once the count has
+         // left zero, so the next midnight fires too.
          if (remainSeconds == 0 && !midnightUpdated)
          {
              midnightUpdated = true;
              timeLeft += 86400f; // counts to the next midnight
              shopSceneSystem.UpdateBlackMarketAtMidnight();
+         }
+         else if (remainSeconds != 0)
+         {
+             midnightUpdated = false;
          }
          // Under an hour only minutes show, so the last 59 seconds read "0分钟".
          if (hours == 0)

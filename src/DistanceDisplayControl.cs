@@ -11,10 +11,12 @@ public class DistanceDisplayControl : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		if (UniversalClass.playerData.atHome) {
-			distanceDisplay.text = "家里蹲...";
-		} else {
-			distanceDisplay.text = "闯江湖...";
+		if (UniversalClass.playerData != null) {
+			if (UniversalClass.playerData.atHome) {
+				distanceDisplay.text = "家里蹲...";
+			} else {
+				distanceDisplay.text = "闯江湖...";
+			}
 		}
 		StartCoroutine(UpdateUI());
 	}

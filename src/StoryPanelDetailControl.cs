@@ -40,7 +40,7 @@ public class StoryPanelDetailControl : MonoBehaviour
         }
         else {
             Location location = DatabaseLocation.LoadLocationFromId(locationId);
-            locationText.text = string.Empty;
+            locationText.text = location.name;
         }
         eventNameText.text = localEvent.shortName;
         possibleDrops.text = string.Empty;
