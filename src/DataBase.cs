@@ -368,8 +368,8 @@ public class DataBase{
 	//Event generation methods start from here
 	public static Event MakeEvent(){
 		Event evt = new Event();
-		// Random.Range with int arguments excludes the upper bound, so the id is 0 to 4.
-		evt._eventId = Random.Range(0, 5);
+		// Random.Range with int arguments excludes the upper bound, so the id is -3 to -1.
+		evt._eventId = Random.Range(-3, 0);
 		 switch (evt._eventId) {
 		case -3:
 			evt._eventDisplayString = "回家咯！！！";

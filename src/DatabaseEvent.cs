@@ -478,10 +478,11 @@ public class DatabaseEvent
 
 		// The null checks look at the raw JSON field but use the local that may have had subName
 		// substituted; both are null at the same time.
+		newEvent.leftSuccessString = eventJsonObject.leftSuccessString != null ? eventJsonObject.leftSuccessString
+			.Replace("yourname", "&"+playerData.name+"&"):String.Empty;
 		newEvent.rightSuccessString = eventJsonObject.rightSuccessString != null ? eventJsonObject.rightSuccessString
 			.Replace("yourname", "&"+playerData.name+"&"):String.Empty;
-		// Unlike the condition strings, the fail strings and leftSuccessString are copied without
-		// name substitution, and leftSuccessString is never set.
+		// Unlike the condition strings, the fail strings are copied without name substitution.
 		newEvent.leftFailString = eventJsonObject.leftFailString;
 		newEvent.rightFailString = eventJsonObject.rightFailString;
 		newEvent.leftConditionSuccessString = eventJsonObject.leftConditionSuccessString != null ? leftConditionSuccessString
@@ -682,15 +683,13 @@ public class DatabaseEvent
 							newTrophy.type = Trophy.T_FRIENDSHIP;
 							newTrophy.deltaValue = 10;
 							newTrophy.entryId = npc.id;
-							// These friend trophies go into newEvent.trophyList, which is replaced
-							// by trophylist below, so they are dropped.
-							newEvent.trophyList.Add (newTrophy);
+							trophylist.Add (newTrophy);
 
 							Trophy friendTrophy = new Trophy ();
 							friendTrophy.type = Trophy.T_BECOME_FRIEND;
 							friendTrophy.deltaValue = 10;
 							friendTrophy.entryId = npc.id;
-							newEvent.trophyList.Add (friendTrophy);
+							trophylist.Add (friendTrophy);
 
 							newEvent._eventDisplayString = newEvent._eventDisplayString
 								.Replace ("friendName", npc.name)
@@ -705,8 +704,6 @@ public class DatabaseEvent
 			}
 		}
 		Debug.Log("display:" + newEvent._eventDisplayString);
-		// This replaces the list, discarding anything added to newEvent.trophyList earlier in this
-		// method.
 		newEvent.trophyList = trophylist;
 
 		return newEvent;

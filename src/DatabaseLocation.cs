@@ -98,8 +98,7 @@ public class DatabaseLocation
     }
 
     /// <summary>
-    /// Random.Range with ints excludes the upper bound, so with 6 locations this picks ids 1 to 5
-    /// and never the last count value.
+    /// Random.Range with ints excludes the upper bound, so total + 1 lets it pick ids 1 to total.
     /// </summary>
     public static Location getRandomLocation()
     {
@@ -110,7 +109,7 @@ public class DatabaseLocation
         int total = locationMap.Count;
 
         // Assumes location ids run from 1 upwards without gaps; a missing id throws.
-        return parseJsonLocationToLocation(locationMap[UnityEngine.Random.Range(1, total)]);
+        return parseJsonLocationToLocation(locationMap[UnityEngine.Random.Range(1, total + 1)]);
     }
 
     [Serializable]

@@ -152,15 +152,15 @@ public class DatabaseTitle
                             }
                         }
                         break;
-                    // Subtype 1 compares sect reputation against statusTiers, which holds
-                    // reputTitleTiers, rather than menpaiReputTitleTiers. When the player has no
-                    // sect, oldValue stays -1 and no titles are returned.
+                    // Subtype 1 compares sect reputation against the sect thresholds. When the
+                    // player has no sect, oldValue stays -1 and no titles are returned.
                     case 1:
                         if (playerData.menPaiIndex > 0)
                         {
                             //门派威望
                             oldValue = playerCopy.menPaiRep;
                             newValue = playerData.menPaiRep;
+                            statusTiers = menpaiReputTitleTiers;
                             int currentMenpaiTitleIndex = 25 + menpaiIndexToTitleOrderMap[playerData.menPaiIndex - 1] * 8;
                             titleIds = new int[8];
                             for (int i = 0; i < 8; i++)

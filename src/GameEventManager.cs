@@ -1561,6 +1561,16 @@ public class GameEventManager : MonoBehaviour
                     break;
                 case 9:
                     // deal with reaching ending
+                    if (trophy.entryId == 1)
+                    {
+                        taskManager.UpdateTaskStatus("27,1");
+                        int val = playerData.savedTasks.Find(obj => obj.id == 33).currentValue + 1;
+                        if (val >= 16)
+                        {
+                            val = 16;
+                        }
+                        taskManager.UpdateTaskStatus("33," + val);
+                    }
                     if (trophy.entryId == 2)
                     {
                         // update record play 34
@@ -1887,7 +1897,14 @@ public class GameEventManager : MonoBehaviour
                     }
                     else if (trophy.deltaValue < 0)
                     {
-                        trophyText.text += "江湖声望下降:" + finalRep + "\n";
+                        if (trophy.entryId == 0)
+                        {
+                            trophyText.text += "江湖声望下降:" + finalRep + "\n";
+                        }
+                        else
+                        {
+                            trophyText.text += "门派声望下降:" + (trophy.entryId == 1 ? trophy.deltaValue : finalRep / 2) + "\n";
+                        }
                     }
                     break;
                 case 2:
@@ -2017,13 +2034,6 @@ public class GameEventManager : MonoBehaviour
                 case 9:
                     if (trophy.entryId == 1)
                     {
-                        taskManager.UpdateTaskStatus("27,1");
-                        int val = playerData.savedTasks.Find(obj => obj.id == 33).currentValue + 1;
-                        if (val >= 16)
-                        {
-                            val = 16;
-                        }
-                        taskManager.UpdateTaskStatus("33," + val);
                         trophyText.text += "达成结局: " + ColorPicker.getRichTextWithColor(trophy.displayString, ColorPicker.colorQiYellow) + "\n";
                     }
                     else if (trophy.entryId == 2)

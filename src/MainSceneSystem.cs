@@ -241,16 +241,15 @@ public class MainSceneSystem:MonoBehaviour{
 		string reward = string.Empty;
 		bool limited = WugongUtils.levelUpWugong (wugong, exp, UniversalClass.playerData);
 		string text = string.Empty;
+		(isNei ? neigongExpBar : qinggongExpBar).fillAmount = (float)wugong.exp / (float)WugongUtils.getWugongLevelExp(wugong);
 		
 		if (levelPrevious < wugong.level) {
 			string newLevelName = WugongUtils.getLevelName(wugong.level);
 			if(isNei) {
 				neigongLevelText.text = newLevelName;
-				neigongExpBar.fillAmount = (float)wugong.exp / (float)WugongUtils.getWugongLevelExp(wugong);
 			}
 			else {
 				qinggongLevelText.text = newLevelName;
-				qinggongExpBar.fillAmount = (float)wugong.exp / (float)WugongUtils.getWugongLevelExp(wugong);
 			}
 
 			text = ColorPicker.getRichTextWithColor(wugong.name, colorString) + " 修炼至 " + ColorPicker.getRichTextWithColor(newLevelName, ColorPicker.colorLightBlue);

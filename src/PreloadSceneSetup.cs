@@ -58,8 +58,11 @@ public class PreloadSceneSetup : MonoBehaviour {
 		} else if (File.Exists (Application.persistentDataPath + "/savedPlayerData.gd")) {
 			BinaryFormatter bf = new BinaryFormatter ();
 			FileStream file = File.Open (Application.persistentDataPath + "/savedPlayerData.gd", FileMode.Open);
-			UniversalClass.playerData = (PlayerData)bf.Deserialize (file);
-			file.Close ();
+			try {
+				UniversalClass.playerData = (PlayerData)bf.Deserialize (file);
+			} finally {
+				file.Close ();
+			}
 		} else {
 			UniversalClass.playerData = new PlayerData ();
 			UniversalClass.playerData.init ();
@@ -402,7 +405,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 				}
 				break;
 			default:
-				resultString += " " + income + " 文铜钱";
+				resultString = "这一路沿街乞讨，讨得 " + income + " 文铜钱";
 				break;
 			}
 		} 
@@ -506,6 +509,8 @@ public class PreloadSceneSetup : MonoBehaviour {
 		TimeSpan calculateValue = UniversalClass.currentDate.Subtract (UniversalClass.oldDate);
 		timeDifference = calculateValue.TotalSeconds;
 		Debug.Log ("dif:" + timeDifference);
+		// The time away is applied once: the next count starts from now, not from the stored time.
+		PlayerPrefs.SetString ("timeString", UniversalClass.currentDate.ToBinary ().ToString ());
 
 		setUpBackHomeStatus (UniversalClass.playerData, timeDifference);
 	}
@@ -513,6 +518,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 	public void   StaminaTimeDifference() {
 		DateTime oldStaminaDate = UniversalClass.GetLastStaminaUpTime();
 		TimeSpan calculateValue = TimeCheatPrevention.GetDateTimeUTC ().ToLocalTime ().Subtract (oldStaminaDate);
+		UniversalClass.UpdateLastStaminaUpTime ();
 		if (calculateValue.TotalSeconds > UniversalClass.StaminaUpSecondLeft) {
 			double num = calculateValue.TotalSeconds - UniversalClass.StaminaUpSecondLeft;
 			int cycle = UniversalClass.StaminaUpCircle * 100 / UniversalClass.playerData.staminaRegSpeed;

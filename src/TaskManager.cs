@@ -96,9 +96,8 @@ public class TaskManager : MonoBehaviour
             groupButton.onClick.RemoveAllListeners();
             groupButton.onClick.AddListener(() => {
                 UpdateTaskList(index + 1);
-                // highlightGroup here is the group that was open when this button was built, not
-                // the one that was clicked.
-                if (highlightGroup != 1) {
+                // Group 1 (index 0) marks its tasks as seen in UpdateTaskList itself.
+                if (index != 0) {
                     for (int j = 0; j < groupTasks[index].Count; j++) {
                         ViewTask(taskForSavesMap[groupTasks[index][j].id]);
                     }

@@ -216,7 +216,7 @@ public class TaskRewardControl : MonoBehaviour
 
     /// <summary>
     /// Weighted pick: running sums of chance, e.g. 10,30,60 become 10,40,100. A draw from 0 to 99
-    /// then picks the first sum of at least that draw. An empty list throws.
+    /// then picks the first sum above that draw. An empty list throws.
     /// </summary>
     public Trophy GetRandomTrophy() {
         int[] chancesArray = new int[possibleTrophys.Count];
@@ -233,7 +233,7 @@ public class TaskRewardControl : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns the first index whose value is at least target, or Length when target exceeds every
+    /// Returns the first index whose value is above target, or Length when target exceeds every
     /// value.
     /// </summary>
     public int searchInsert(int[] nums, int target) {
@@ -244,9 +244,9 @@ public class TaskRewardControl : MonoBehaviour
         int high = nums.Length - 1;
         while (low < high) {
             int mid = low + (high - low) / 2;
-            // A draw equal to a running sum goes to that entry, so a draw of 0 still picks the
-            // first entry even when its chance is 0.
-            if (target > nums[mid]) {
+            // A draw equal to a running sum goes to the next entry, so an entry of chance 0 is
+            // never picked.
+            if (target >= nums[mid]) {
                 low = mid + 1;
             } else {
                 high = mid;
@@ -256,7 +256,8 @@ public class TaskRewardControl : MonoBehaviour
     }
 
     public void RedeemTrophy(Trophy trophy, int randomValue) {
-        if (trophy.type == 5) {
+        // Every type but 16 and 0 is an item, as the confirm handler shows it.
+        if (trophy.type != 16 && trophy.type != 0) {
             Item item = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
             UniversalClass.playerData.AddItem(item, item.number);
         }

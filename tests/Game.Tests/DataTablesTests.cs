@@ -148,4 +148,27 @@ public class DataTablesTests : IDisposable
 		Assert.Equal(60, player.knownBossList[7].level);
 		Assert.Contains(69, player.possibleSpecialEventIds);
 	}
+
+	[Fact]
+	public void AFriendEventRewardsFriendshipWithTheFriendItPicks()
+	{
+		player.knownNPCList.Add(DatabaseNPC.LoadNPCFromId(1, 1));
+		Event e = DatabaseEvent.LoadNormalEventJson(2020, player);
+		Assert.Contains(e.trophyList, t => t.type == Trophy.T_FRIENDSHIP && t.entryId == 1);
+		Assert.Contains(e.trophyList, t => t.type == Trophy.T_BECOME_FRIEND && t.entryId == 1);
+	}
+
+	[Fact]
+	public void ANormalEventKeepsItsLeftChoicesSuccessText()
+	{
+		var row = new DatabaseEvent.NormalEventJson { id = 1, displayString = "", conditionFailedDisplayString = "",
+			leftChoice = "左", rightChoice = "右", leftSuccessString = "yourname赢了", rightSuccessString = "yourname输了" };
+		Assert.Equal("&tester&赢了", DatabaseEvent.parseNormalJsonEventToEvent(row, player).leftSuccessString);
+	}
+
+	[Fact]
+	public void ARandomPlaceCanBeTheLastOne()
+	{
+		Assert.Contains(Enumerable.Range(0, 2000).Select(i => DatabaseLocation.getRandomLocation().id), id => id == 47);
+	}
 }

@@ -170,4 +170,16 @@ public class GameRulesTests
 		Assert.Equal((1, 6), (w.staticEffect[0].level, w.statusBonusValue[0]));
 		Assert.NotEmpty(w.skillEffect);
 	}
+
+	[Fact]
+	public void SectReputationIsMeasuredAgainstTheSectThresholds()
+	{
+		PlayerData p = NewPlayer();
+		p.menPaiIndex = 1;
+		p.menPaiRep = 50;
+		var before = new PlayerCopy(p);
+		p.menPaiRep = 150;
+		// The sect's first threshold is 100 (the general one 200); sect 1's titles start at 33.
+		Assert.Equal(new List<int> { 33 }, DatabaseTitle.getNewTitles(before, p, 1, 1));
+	}
 }

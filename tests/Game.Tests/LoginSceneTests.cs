@@ -181,6 +181,22 @@ public class LoginSceneTests
 	}
 
 	[Fact]
+	public void TheFocusGainedAfterTheStartAppliesNoTimeAwayAgain()
+	{
+		using var game = new TestGame();
+		PlayerData away = Travelling(game, "device-focus", "专注侠", 3000);
+		away.stamina = 10;
+		game.Save(away);
+		PlayerPrefs.SetString("timeString", Ago(0.25));
+		PlayerPrefs.SetString("lastStaminaUpTime", Ago(0.25));
+		game.Start();
+		// A device sends focus gained once the app has started.
+		game.Run("resume");
+		Assert.InRange(UniversalClass.playerData.travelTimeLeft, 2095, 2100);
+		Assert.Equal(10 + 900 / UniversalClass.StaminaUpCircle, UniversalClass.playerData.stamina);
+	}
+
+	[Fact]
 	public void WithNoServerTheVersionCheckFails()
 	{
 		using var game = new TestGame(false);

@@ -332,4 +332,29 @@ public class MainSceneTests
 		Assert.Contains("taskGroupPrefab(Clone)[1]: 小有名气\\n1/10", book);
 		Assert.Contains("TaskManager/taskPanel/taskParent/taskPrefab(Clone)/description: 内外兼修\\n<color=#10B467>2/2</color>", book);
 	}
+
+	[Fact]
+	public void AnEndingIsNotCountedAgainWhenItsClearedStoryIsPlayedAgain()
+	{
+		using var game = new TestGame();
+		var ending = new Event { type = 1, _eventId = 1, _eventDisplayString = "终章。" };
+		ending.trophyList.Add(new Trophy(9, 0, 1, "日出东方"));
+		PlayerData p = Home(game, p => { p.clearedSpecialEventList.Add(1); p.clearedSpecialEventOptions.Add(0); p.unCheckedEvents.Enqueue(ending); });
+		Read(game, 1);
+		Assert.Equal((0, 0), (p.savedTasks.Find(t => t.id == 27).currentValue, p.savedTasks.Find(t => t.id == 33).currentValue));
+	}
+
+	[Fact]
+	public void ALootBoxItemOfAnotherTypeReachesTheStorage()
+	{
+		using var game = new TestGame();
+		PlayerData p = Home(game, p => { });
+		game.Run("click MainCanvas/taskButton");
+		var reward = game.Host.Find("TaskManager/taskPanel/taskRewardPanel").GetComponent<TaskRewardControl>();
+		reward.gameObject.SetActive(true);
+		reward.StartLoot(new LootBox { possibleTrophys = "2/2/28/粗面馒头/100" }, p.savedTasks[0]);
+		game.Run("wait 1", "click TaskManager/taskPanel/taskRewardPanel/confirmButton");
+		Assert.Contains("GameEvents/floatingTextPrefab(Clone): 获得 <color=#f2f2f2>粗面馒头 x 2</color>", game.Show());
+		Assert.Contains(p.storageItemList, i => i.id == 28 && i.number == 2);
+	}
 }
