@@ -36,5 +36,6 @@ public class BoardNetwork : MonoBehaviour
                 callback(null);
             }
         }
+        www.Dispose();
     }
 }

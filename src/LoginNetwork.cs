@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Security.Cryptography;
 using UnityEngine;
 using UnityEngine.Networking;
 using Random = UnityEngine.Random;
@@ -41,10 +42,12 @@ public class LoginNetwork : MonoBehaviour
     public IEnumerator SignUp(Action<int> callback) {
         LoginJson loginJson = new LoginJson();
         loginJson.id = GetUniqueID();
-        loginJson.password = GetUniqueID() + "psw";
+        // A random password, made once and kept before the request, so a sign-up whose answer is lost can still log in.
+        loginJson.password = PlayerPrefs.GetString(passwordPrefName, GenerateRandomString(32));
+        PlayerPrefs.SetString(passwordPrefName, loginJson.password);
 
         string json = JsonUtility.ToJson(loginJson);
-        UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/signup", json);
+        UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/signup", json, "application/json");
         www.SetRequestHeader("Content-Type", "application/json");
         www.timeout = networkTimeOut;
         yield return www.SendWebRequest();
@@ -70,6 +73,7 @@ public class LoginNetwork : MonoBehaviour
                 callback(400);
             }
         }
+        www.Dispose();
     }
 
     public IEnumerator QuickLogin(Action<int> callback) {
@@ -80,7 +84,7 @@ public class LoginNetwork : MonoBehaviour
         loginJson.password = UserInfo.userPassword;
 
         string json = JsonUtility.ToJson(loginJson);
-        UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/login", json);
+        UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/login", json, "application/json");
         www.SetRequestHeader("Content-Type", "application/json");
         www.timeout = networkTimeOut;
         yield return www.SendWebRequest();
@@ -102,6 +106,7 @@ public class LoginNetwork : MonoBehaviour
               callback(400);
             }
         }
+        www.Dispose();
     }
 
     public IEnumerator Login(string psw, Action<int> callback) {
@@ -109,10 +114,10 @@ public class LoginNetwork : MonoBehaviour
         LoadUserInfo();
         LoginJson loginJson = new LoginJson();
         loginJson.id = UserInfo.userId;
-        loginJson.password = psw == null ? loginJson.id + "psw" : psw;
+        loginJson.password = psw == null ? UserInfo.userPassword : psw;
 
         string json = JsonUtility.ToJson(loginJson);
-        UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/login", json);
+        UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/login", json, "application/json");
         www.SetRequestHeader("Content-Type", "application/json");
         www.timeout = networkTimeOut;
         yield return www.SendWebRequest();
@@ -134,6 +139,7 @@ public class LoginNetwork : MonoBehaviour
               callback(400);
             }
         }
+        www.Dispose();
     }
 
     public IEnumerator Activate(string code, Action<int> callback) {
@@ -168,12 +174,11 @@ public class LoginNetwork : MonoBehaviour
     public IEnumerator CheckVersion(int localVersion, Action<int, string> callback) {
       VersionJson versionJson = new VersionJson();
       versionJson.clientVersion = localVersion;
-      versionJson.platform = "ios"; 
-      versionJson.platform = "android"; 
+      versionJson.platform = Application.platform == RuntimePlatform.IPhonePlayer ? "ios" : "android";
 
       string json = JsonUtility.ToJson(versionJson);
        Debug.Log("json: " + json);
-      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/system/version", json);
+      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/system/version", json, "application/json");
       www.SetRequestHeader("Content-Type", "application/json");
       www.timeout = networkTimeOut;
       yield return www.SendWebRequest();
@@ -192,6 +197,7 @@ public class LoginNetwork : MonoBehaviour
               callback(404, string.Empty);
           }
       }
+      www.Dispose();
     }
 
     public IEnumerator CheckName(string name, Action<int> callback) {
@@ -201,7 +207,7 @@ public class LoginNetwork : MonoBehaviour
       nameCheckRequest.charName = name; 
 
       string json = JsonUtility.ToJson(nameCheckRequest);
-      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/checkName", json);
+      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/checkName", json, "application/json");
       www.SetRequestHeader("Content-Type", "application/json");
       www.timeout = networkTimeOut;
       yield return www.SendWebRequest();
@@ -218,6 +224,7 @@ public class LoginNetwork : MonoBehaviour
               callback(response.intValue);
           }
       }
+      www.Dispose();
     }
 
     public IEnumerator CreateChar(PlayerData playerData, Action<int> callback) {
@@ -248,7 +255,7 @@ public class LoginNetwork : MonoBehaviour
       newCharData.gameCharacter = charJson;
 
       string json = JsonUtility.ToJson(newCharData);
-      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/createChar", json);
+      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/createChar", json, "application/json");
       www.SetRequestHeader("Content-Type", "application/json");
       www.timeout = networkTimeOut;
       yield return www.SendWebRequest();
@@ -256,6 +263,7 @@ public class LoginNetwork : MonoBehaviour
       if (www.isNetworkError || www.isHttpError)
       {
           Debug.Log(www.error);
+          callback(500);
       } else {
           NetworkResponse response = JsonUtility.FromJson<NetworkResponse>(www.downloadHandler.text);
           if(response.success) {
@@ -264,6 +272,7 @@ public class LoginNetwork : MonoBehaviour
               callback(response.intValue);
           }
       }
+      www.Dispose();
     }
 
     public IEnumerator UpdateChar(PlayerData playerData, Action<int> callback) 
@@ -329,7 +338,7 @@ public class LoginNetwork : MonoBehaviour
       newCharData.gameCharacter = charJson;
 
       string json = JsonUtility.ToJson(newCharData);
-      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/updateChar", json);
+      UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/updateChar", json, "application/json");
       www.SetRequestHeader("Content-Type", "application/json");
       www.timeout = networkTimeOut;
       yield return www.SendWebRequest();
@@ -346,6 +355,7 @@ public class LoginNetwork : MonoBehaviour
               callback(response.intValue);
           }
       }
+      www.Dispose();
     }
 
     public void LoadUserInfo()
@@ -374,7 +384,7 @@ public class LoginNetwork : MonoBehaviour
         string allowedChars = "abcdefghijklmnopqrstuvwxyz0123456789";
         for (int i = 0; i < length; i++)
         {
-            result += allowedChars[Random.Range(0, allowedChars.Length)];
+            result += allowedChars[RandomNumberGenerator.GetInt32(allowedChars.Length)];
         }
         return result;
     }

@@ -51,7 +51,7 @@ public class PVPNetwork : MonoBehaviour
 
 		Debug.Log("pvp request strength: " + myStrength);
 
-		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/getRandomOpponent", enemyJson);
+		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/getRandomOpponent", enemyJson, "application/json");
 		www.SetRequestHeader("Content-Type", "application/json");
 		www.timeout = networkTimeOut;
 		yield return www.SendWebRequest();
@@ -74,6 +74,7 @@ public class PVPNetwork : MonoBehaviour
 				callback.Invoke (www.responseCode, null, null);
 			}
 		}
+		www.Dispose();
 
 	}
 	
@@ -99,7 +100,7 @@ public class PVPNetwork : MonoBehaviour
 		
 		Debug.Log("json: " + enemyJson);
 
-		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/redeemGift", enemyJson);
+		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/redeemGift", enemyJson, "application/json");
 		www.SetRequestHeader("Content-Type", "application/json");
 		www.timeout = networkTimeOut;
 		yield return www.SendWebRequest();
@@ -132,6 +133,7 @@ public class PVPNetwork : MonoBehaviour
 				callback.Invoke (responseClass.intValue);
 			}
 		}
+		www.Dispose();
 		
 	}
 	

@@ -134,12 +134,12 @@ public class PreloadManager : MonoBehaviour
 
 
 	/// <summary>
-	/// Stores a fresh user id and its derived password, then logs in with them; on success it goes
-	/// to character creation.
+	/// Stores the device's user id beside the password kept in the prefs (the one sign-up made), then
+	/// logs in with them; on success it goes to character creation.
 	/// </summary>
 	public void ResetLogin(){
 		string user  = LoginNetwork.GetUniqueID ();
-		string password = LoginNetwork.GetUniqueID () + "psw";
+		string password = PlayerPrefs.GetString (LoginNetwork.passwordPrefName);
 
 		PlayerPrefs.SetString (LoginNetwork.userIdPrefName, user);
 		PlayerPrefs.SetString (LoginNetwork.passwordPrefName, password);
@@ -219,7 +219,7 @@ public class PreloadManager : MonoBehaviour
 
 	/// <summary>
 	/// Checks up to five times, one second apart, for loaded player data with a name; if it is
-	/// still missing after the fifth check, no save is started here.
+	/// still missing after the fifth check, the main scene loads without a save.
 	/// </summary>
 	public IEnumerator StartSaveDataThread(){
 		
@@ -228,12 +228,12 @@ public class PreloadManager : MonoBehaviour
 		for(int i =0; i< 5;i++){
 			if(UniversalClass.playerData != null && UniversalClass.playerData.name != string.Empty){
 				StartSaveDataService();
-				break;
+				yield break;
 			}else{
 				yield return new WaitForSeconds(1);
 			}
 		}
-
+		sceneFader.LoadScene("MainScene");
 	}
 
 	public void InitButtons(){

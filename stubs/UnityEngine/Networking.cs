@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-	public class UnityWebRequest
+	public class UnityWebRequest : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -33,16 +33,30 @@ namespace UnityEngine.Networking
 
 		public static UnityWebRequest Get(string uri) { return new UnityWebRequest(uri, "GET", null); }
 
-		// Unity URL-encodes postData as a form; here it goes out as the raw UTF-8 body, because the scripts
-		// then set Content-Type: application/json and the server reads the body as JSON.
+		// As Unity: postData is URL-encoded as a form (WWWTranscoder.DataEncode: space as %20, the
+		// characters below 32 or above 126 and @&;:<>=?"'/\!#%+$,{}|^[]` as %xx of their UTF-8 bytes).
 		public static UnityWebRequest Post(string uri, string postData)
 		{
-			UnityWebRequest request = new UnityWebRequest(uri, "POST", Encoding.UTF8.GetBytes(postData));
+			StringBuilder encoded = new StringBuilder();
+			foreach (byte b in Encoding.UTF8.GetBytes(postData))
+				encoded.Append(b == 32 ? "%20" : b < 32 || b > 126 || "@&;:<>=?\"'/\\!#%+$,{}|^[]`".IndexOf((char)b) >= 0 ? "%" + b.ToString("x2") : ((char)b).ToString());
+			UnityWebRequest request = new UnityWebRequest(uri, "POST", Encoding.UTF8.GetBytes(encoded.ToString()));
 			request.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
 			return request;
 		}
 
+		// As Unity 2022.2 and later: postData goes out as the raw UTF-8 body with the content type given.
+		public static UnityWebRequest Post(string uri, string postData, string contentType)
+		{
+			UnityWebRequest request = new UnityWebRequest(uri, "POST", Encoding.UTF8.GetBytes(postData));
+			request.SetRequestHeader("Content-Type", contentType);
+			return request;
+		}
+
 		public void SetRequestHeader(string name, string value) { headers[name] = value; }
+
+		// Unity frees the request's native buffers here; the stand-in holds none.
+		public void Dispose() { }
 
 		public UnityWebRequestAsyncOperation SendWebRequest() { return new UnityWebRequestAsyncOperation(Task.Run(Send)); }
 

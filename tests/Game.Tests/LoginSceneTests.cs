@@ -181,6 +181,47 @@ public class LoginSceneTests
 	}
 
 	[Fact]
+	public void SigningUpKeepsARandomPasswordThatAResetLoginUsesAgain()
+	{
+		using var game = new TestGame();
+		game.Start();
+		game.Run("wait 3", Confirm, "wait 1");
+		int status = 0;
+		GameObject preload = game.Host.Find("Preload");
+		preload.GetComponent<PreloadManager>().StartCoroutine(preload.GetComponent<LoginNetwork>().SignUp(code => status = code));
+		game.Run("wait 1");
+		Assert.Equal(200, status);
+		string password = PlayerPrefs.GetString("PASSWORD");
+		Assert.NotEqual(SystemInfo.deviceUniqueIdentifier + "psw", password);
+		game.Run("call Preload ResetLogin", "wait 1");
+		Assert.Contains("连接成功", game.Show());
+		Assert.Equal(password, PlayerPrefs.GetString("PASSWORD"));
+	}
+
+	[Fact]
+	public void LoggingInWithAPasswordBeforeAnyCharacterStillLeavesTheLoadingScreen()
+	{
+		using var game = new TestGame();
+		game.SignUp("device-nameless", "right");
+		PlayerPrefs.SetString("PASSWORD", "stale");
+		game.Start();
+		game.Run("wait 3", Confirm, "wait 3", "type " + Login + "passwordInputField right", "click " + Login + "loginButton", "wait 20");
+		Assert.Equal("MainScene", game.Host.SceneName);
+	}
+
+	[Fact]
+	public void ACharacterCreationThatCannotReachTheServerSaysSo()
+	{
+		using var game = new TestGame();
+		game.SignUp("device-offline", "pw");
+		game.Start();
+		game.Run("wait 3", Confirm, "wait 3", "type " + Creation + "nameInputField 断线侠", "click " + Creation + "charCreationViewNextButton", "wait 2");
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", "http://127.0.0.1:1/");
+		game.Run("click CharCreation/statusView/statusViewDoneButton", "wait 0.5");
+		Assert.Contains("连接失败!", game.Show());
+	}
+
+	[Fact]
 	public void WithNoServerTheVersionCheckFails()
 	{
 		using var game = new TestGame(false);
