@@ -27,7 +27,7 @@ public class ApiUtils
         {
             if (value >= rangeList[i])
             {
-                float trunkSize = (rangeList[i - 1] - rangeList[i]) / 10.0f;
+                float trunkSize = (rangeList[i - 1] - rangeList[i]) / (float)perTrunk;
                 for (int current = 0; current < perTrunk; current++)
                 {
                     if (value <= rangeList[i] + trunkSize * current)
@@ -66,7 +66,7 @@ public class ApiUtils
         {
             if (value >= rangeList[i])
             {
-                float trunkSize = (rangeList[i - 1] - rangeList[i]) / 10.0f;
+                float trunkSize = (rangeList[i - 1] - rangeList[i]) / (float)perTrunk;
                 for (int current = 0; current < perTrunk; current++)
                 {
                     if (value <= rangeList[i] + trunkSize * current)

@@ -435,7 +435,7 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		// estimate my rank 
 		int myEstimatedRank = ApiUtils.GetMyEstimateRank(myCurrentNum, boardData.rankRangeList, boardData.total, rankedList);
-		// The player's own stored row, removed below, is nobody to rank behind.
+		// The player's own stored row is nobody to rank behind.
 		int ownRow = Array.FindIndex(boardData.topList, c => c.name == UniversalClass.playerData.name);
 		if(ownRow >= 0 && ownRow < myEstimatedRank) {
 			myEstimatedRank--;
@@ -456,9 +456,9 @@ public class LeaderBoardManager : MonoBehaviour
 			boardCharJsons.Add(boardData.topList[i]);
 		}
 		
-		// remove repeated
+		// remove repeated, only when the self row takes its place below, so ten rows remain
 		for(int i = 0; i < boardCharJsons.Count; i++) {
-			if(boardCharJsons[i].name == UniversalClass.playerData.name && boardCharJsons[i].charId != "self") {
+			if(myEstimatedRank < 10 && boardCharJsons[i].name == UniversalClass.playerData.name && boardCharJsons[i].charId != "self") {
 				boardCharJsons.Remove(boardCharJsons[i]);
 				break;
 			}

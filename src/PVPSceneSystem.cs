@@ -356,6 +356,7 @@
                  singleAudioSource.PlayOneShot(audioClip);
                  mGameChar = gameCharString;
                  spinnerStartFight.gameObject.SetActive(true);
+                 currentEnemyStrength = gameCharacterJson.strength;
  
                  Debug.Log("pvp id code " + statusCode);
                  if (statusCode == 200)

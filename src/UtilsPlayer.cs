@@ -378,11 +378,14 @@ public class UtilsPlayer
         userChar.jianfa = player.jianfa;
         userChar.qimen = player.qimen;
         userChar.anqi = player.anqi;
-        // With no equipped neigong, id, tier and level are sent as 0. GetPVPEnemyFromJson reads an
-        // id of 0 or less as no neigong and loads its fallback.
+        // With no equipped neigong or qinggong, its id, tier and level are sent as 0.
+        // GetPVPEnemyFromJson reads an id of 0 or less as none and loads the fallback.
         userChar.currentNeiId = player.equippedNeigong == null ? 0 : player.equippedNeigong.id;
         userChar.currentNeiTier = player.equippedNeigong == null ? 0 : player.equippedNeigong.tier;
         userChar.currentNeiLevel = player.equippedNeigong == null ? 0 : player.equippedNeigong.level;
+        userChar.currentQingId = player.equippedQinggong == null ? 0 : player.equippedQinggong.id;
+        userChar.currentQingTier = player.equippedQinggong == null ? 0 : player.equippedQinggong.tier;
+        userChar.currentQingLevel = player.equippedQinggong == null ? 0 : player.equippedQinggong.level;
         // The three skill arrays share one length and index, and are built only when the list is
         // not null. GetPVPEnemyFromJson skips a null id array.
         if (player.equippedWugongList != null)

@@ -53,4 +53,18 @@ public class LeaderBoardTests
 		Assert.Contains(Rows + "[1]/charNameText: 榜三", shown);
 		Assert.Contains(Rows + "[2]/charNameText: 看榜侠", shown);
 	}
+
+	[Fact]
+	public void APlayerFallenBelowTheTopTenStillSeesTenRows()
+	{
+		using var game = new TestGame();
+		PlayerData p = PvpGame.Enter(game, "落榜侠");
+		// The kept reputation board has the player's last saved row first; the live value is 0.
+		var rows = new BoardCharJson[10];
+		for (int i = 0; i < 10; i++) rows[i] = new BoardCharJson { name = i == 0 ? "落榜侠" : "榜客" + i, reput = 1000 - i * 100 };
+		PlayerPrefs.SetString("board1cache", JsonUtility.ToJson(new BoardNetwork.BoardData { topList = rows, rankRangeList = new[] { 1000, 500, 400, 300, 200, 150, 100, 50, 20, 10, 5 }, total = 50 }));
+		HoursAgo("lastSaveDateBoard1", 0);
+		p.reputation = 0;
+		Assert.Contains(Rows + "[9]/charNameText: 榜客9", game.Run("wait 1", "click PVPCanvas/leaderBoard/boardButtons1", "show"));
+	}
 }

@@ -131,7 +131,7 @@ public class PlayerInfoTests
 			p.AddTitle(137);
 			p.title1 = 2;
 		});
-		// A board of 200 heroes, 150 stronger than the player: the estimate is place 156.
+		// A board of 200 heroes, 150 stronger than the player: the estimate is place 151.
 		int s = WugongUtils.GetStrengthScore(p);
 		string data = Path.Combine(game.DataPath, "server.json");
 		File.WriteAllText(data, JsonSerializer.Serialize(new
@@ -159,7 +159,7 @@ public class PlayerInfoTests
 		string shown = game.Show();
 		foreach (string l in new[] { "titleText: 默默无闻的初出茅庐", "menpaiText: 散人", "equipText: <color=#31f033>皮甲</color>",
 			"neiqingText: <color=#ffffff>基本内功</color>", "wugongText: <color=#fd34e4>白虹掌</color>，<color=#ffffff>基本拳法</color>",
-			"barHpText: 445", "barMpText: 340", "barStatusText: 16", "barWugongText: 14", "rankText: 156", "strengthText: <color=#99ff99>正九品下</color>" })
+			"barHpText: 445", "barMpText: 340", "barStatusText: 16", "barWugongText: 14", "rankText: 151", "strengthText: <color=#99ff99>正九品下</color>" })
 			Assert.Contains(Info + "/NameCard/" + l, shown);
 		Assert.Equal(445 * 0.25f / 2000, game.Host.Find(Info + "/NameCard/barHpImage").GetComponent<Image>().fillAmount, 4);
 		Assert.Contains("之前是一名<color=#cc0000>铜皮特坚</color>，刚来时虽然<color=#cc0000>薄情寡义</color>，但却<color=#cc0000>足智多谋</color>，" +

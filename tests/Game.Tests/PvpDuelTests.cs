@@ -84,6 +84,28 @@ public class PvpDuelTests
 		game.Run("click PVPCanvas/resultPanel/resultConfirmButton");
 		Assert.False(game.Host.Find("PVPCanvas/resultPanel").activeSelf);
 	}
+
+	[Fact]
+	public void WithoutAStrengthBoardKeptTheOpponentsStrengthStillCounts()
+	{
+		using var game = new TestGame();
+		PvpGame.Store("pvp-foe", "强敌", 5000);
+		PvpGame.LogIn(game, "pvp-noboard", "无榜侠");
+		PlayerPrefs.SetString("lastSaveDateBoard2", "");
+		game.Run("click PVPCanvas/difficultyButton0", "wait 1");
+		// A new player is weaker than every stored opponent: the band's full 60 on top of 120.
+		Assert.Equal(180, PvpGame.Find<PVPSceneSystem>(game, "PVPCanvas").getResultScore());
+	}
+
+	[Fact]
+	public void TheOpponentBuiltFromThePlayerKeepsTheirQinggong()
+	{
+		using var game = new TestGame();
+		PlayerData p = PvpGame.Enter(game, "轻功侠");
+		p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30);
+		NPC enemy = UtilsPlayer.GetPVPEnemyFromJson(JsonUtility.ToJson(UtilsPlayer.createUserGameChar()), 1);
+		Assert.Equal(("凌波微步", 30), (enemy.qinggongName, enemy.qinggong.level));
+	}
 }
 
 public class PvpScoreTests

@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 public class RankEstimateTests
@@ -17,5 +18,15 @@ public class RankEstimateTests
 	{
 		Assert.Equal(45, ApiUtils.GetMyEstimateRank(550, Range, 100, Top));
 		Assert.Equal(100, ApiUtils.GetMyEstimateRank(-5, Range, 100, Top));
+	}
+
+	[Fact]
+	public void ABoardOfTwoHundredSpreadsEachTrunkOverItsTwentySlots()
+	{
+		// 590 stands 18 of 20 steps up the trunk 500..600, whose ranks run 80 to 100.
+		Assert.Equal(82, ApiUtils.GetMyEstimateRank(590, Range, 200, Top));
+		// 5500..5539 is half way up the trunk 5000..6000: rank 89 or 90, then a step either way.
+		int[] wide = Array.ConvertAll(Range, v => v * 10), wideTop = Array.ConvertAll(Top, v => v * 10);
+		Assert.InRange(ApiUtils.GetPVPOpponentIndex(5600, wide, 200, wideTop, 0), 88, 91);
 	}
 }
