@@ -214,7 +214,7 @@ public class LeaderBoardManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// myRank is 0-based; from 10 on, the raw number is shown instead of a Chinese numeral.
+	/// myRank is 0-based; from 10 on, the 1-based number is shown instead of a Chinese numeral.
 	/// </summary>
 	public void LoadSelfData(int myRank, int boardIndex) {
 		string[] combineNames = DataBase.menpaiShortNames;
@@ -304,7 +304,7 @@ public class LeaderBoardManager : MonoBehaviour
 					selfControl.rankText.text = "无";
 				}
 			} else {
-				selfControl.rankText.text = myRank + string.Empty;
+				selfControl.rankText.text = (myRank + 1) + string.Empty;
 			}
 		}
 	}

@@ -295,7 +295,7 @@ public class PVPRewardControl : MonoBehaviour
 
 	/// <summary>
 	/// Weighted pick: the weights are turned into running totals, e.g. 10,30,60 becomes 10,40,100.
-	/// A draw from 0 to 99 then lands on the first total at or above it. All-zero weights throw.
+	/// A draw from 0 to 99 then lands on the first total above it. All-zero weights throw.
 	/// </summary>
 	public Trophy GetRandomTrophy()
 	{
@@ -312,7 +312,7 @@ public class PVPRewardControl : MonoBehaviour
 			}
 		}
 		int target = UnityEngine.Random.Range(0, array[array.Length - 1]);
-		int index = this.searchInsert(array, target);
+		int index = this.searchInsert(array, target + 1);
 		return this.possibleTrophys[index];
 	}
 
@@ -362,7 +362,7 @@ public class PVPRewardControl : MonoBehaviour
 			}
 		}
 		int target = UnityEngine.Random.Range(0, array3[array3.Length - 1]);
-		int index = this.searchInsert(array3, target);
+		int index = this.searchInsert(array3, target + 1);
 		return list[index];
 	}
 
@@ -468,12 +468,13 @@ public class PVPRewardControl : MonoBehaviour
 
 	/// <summary>
 	/// Box id is 20 plus the highest daily tier reached (0 to 5). PVPDailyRewardTier must have six
-	/// rising entries. A score of zero or below shows "无" while keeping the id found.
+	/// rising entries. A score below the first tier shows "无" while keeping the id found.
 	/// </summary>
 	public int GetLootboxIdFromDailyScore(int score)
 	{
 		if (score < DataBase.PVPDailyRewardTier[0])
 		{
+			this.rewardTierString.text = "无";
 			return 20;
 		}
 		int num = 20;
