@@ -323,6 +323,9 @@ public class LoginNetwork : MonoBehaviour
       charJson.currentNeiId = playerData.equippedNeigong == null ? 0 : playerData.equippedNeigong.id;
       charJson.currentNeiTier = playerData.equippedNeigong == null ? 0 : playerData.equippedNeigong.tier;
       charJson.currentNeiLevel = playerData.equippedNeigong == null ? 0 : playerData.equippedNeigong.level;
+      charJson.currentQingId = playerData.equippedQinggong == null ? 0 : playerData.equippedQinggong.id;
+      charJson.currentQingTier = playerData.equippedQinggong == null ? 0 : playerData.equippedQinggong.tier;
+      charJson.currentQingLevel = playerData.equippedQinggong == null ? 0 : playerData.equippedQinggong.level;
       if(playerData.equippedWugongList != null)
       {
           charJson.equippedSkillIds = new int[playerData.equippedWugongList.Count];

@@ -398,7 +398,8 @@ public class PVPRewardControl : MonoBehaviour
 	/// </summary>
 	public void RedeemTrophy(Trophy trophy, int randomValue)
 	{
-		if (trophy.type == 5)
+		// Every type but 16 and 0 is an item, as the confirm handler shows it.
+		if (trophy.type != 16 && trophy.type != 0)
 		{
 			Item item = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
 			UniversalClass.playerData.AddItem(item, item.number);

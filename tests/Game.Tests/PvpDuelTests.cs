@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -105,6 +106,18 @@ public class PvpDuelTests
 		p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30);
 		NPC enemy = UtilsPlayer.GetPVPEnemyFromJson(JsonUtility.ToJson(UtilsPlayer.createUserGameChar()), 1);
 		Assert.Equal(("凌波微步", 30), (enemy.qinggongName, enemy.qinggong.level));
+	}
+
+	// The character saved on the server at the start, as another player's duel is handed it.
+	[Fact]
+	public void TheCharacterSavedAtTheStartKeepsItsQinggong()
+	{
+		using var game = new TestGame();
+		PvpGame.LogIn(game, "pvp-qing", "存轻功", p => { p.bili = 1000; p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30); });
+		string board = System.Text.Json.JsonDocument.Parse(TestGame.Get("rest/board/getBoard/2")).RootElement.GetProperty("data").GetString();
+		int rank = Regex.Matches(board, "\"charId\":\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToList().IndexOf("pvp-qing");
+		string token = Regex.Match(TestGame.Post("rest/user/signup", "{\"id\":\"pvp-qing-foe\",\"password\":\"p\"}"), "\"data\":\"(\\w+)\"").Groups[1].Value;
+		Assert.Contains("\"currentQingId\":116", TestGame.Post("rest/char/getRandomOpponent", "{\"id\":\"pvp-qing-foe\",\"token\":\"" + token + "\",\"enemyIndex\":" + rank + "}"));
 	}
 }
 

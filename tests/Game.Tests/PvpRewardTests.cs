@@ -81,6 +81,18 @@ public class PvpRewardTests
 	}
 
 	[Fact]
+	public void ABoxItemOfAnotherTypeReachesTheStorage()
+	{
+		using var game = new TestGame();
+		PlayerData p = PvpGame.Enter(game, "收物侠");
+		var reward = PvpGame.Find<PVPRewardControl>(game, "PVPCanvas/pvpRewardPanel");
+		reward.gameObject.SetActive(true);
+		reward.StartLoot(new LootBox { tier = 1, possibleTrophys = "2/2/28/粗面馒头/100" }, null);
+		game.Run("click " + Panel + "confirmButton", "wait 4");
+		Assert.Contains(p.storageItemList, i => i.id == 28 && i.number == 2);
+	}
+
+	[Fact]
 	public void RewardBoxesFollowTheScoreTiers()
 	{
 		using var game = new TestGame();
