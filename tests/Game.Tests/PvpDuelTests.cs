@@ -113,7 +113,7 @@ public class PvpDuelTests
 	public void TheCharacterSavedAtTheStartKeepsItsQinggong()
 	{
 		using var game = new TestGame();
-		PvpGame.LogIn(game, "pvp-qing", "存轻功", p => { p.bili = 1000; p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30); });
+		PvpGame.LogIn(game, "pvp-qing", "存轻功", p => p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30));
 		string board = System.Text.Json.JsonDocument.Parse(TestGame.Get("rest/board/getBoard/2")).RootElement.GetProperty("data").GetString();
 		int rank = Regex.Matches(board, "\"charId\":\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToList().IndexOf("pvp-qing");
 		string token = Regex.Match(TestGame.Post("rest/user/signup", "{\"id\":\"pvp-qing-foe\",\"password\":\"p\"}"), "\"data\":\"(\\w+)\"").Groups[1].Value;
