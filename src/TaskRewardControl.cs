@@ -228,12 +228,12 @@ public class TaskRewardControl : MonoBehaviour
             }
         }
         int randomNumber = Random.Range(0, chancesArray[chancesArray.Length - 1]);
-        int chosenIndex = searchInsert(chancesArray, randomNumber);
+        int chosenIndex = searchInsert(chancesArray, randomNumber + 1);
         return possibleTrophys[chosenIndex];
     }
 
     /// <summary>
-    /// Returns the first index whose value is above target, or Length when target exceeds every
+    /// Returns the first index whose value is at least target, or Length when target exceeds every
     /// value.
     /// </summary>
     public int searchInsert(int[] nums, int target) {
@@ -244,9 +244,9 @@ public class TaskRewardControl : MonoBehaviour
         int high = nums.Length - 1;
         while (low < high) {
             int mid = low + (high - low) / 2;
-            // A draw equal to a running sum goes to the next entry, so an entry of chance 0 is
-            // never picked.
-            if (target >= nums[mid]) {
+            // A target equal to a running sum goes to that entry; GetRandomTrophy passes its draw
+            // plus one, so an entry of chance 0 is never picked.
+            if (target > nums[mid]) {
                 low = mid + 1;
             } else {
                 high = mid;
