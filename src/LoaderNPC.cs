@@ -66,11 +66,7 @@ public class LoaderNPC : MonoBehaviour
 		{
 			if (selectedNPC != null)
 			{
-				int cost = WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong);
-				// Support costs half while the player has no sect and has never betrayed one, e.g.
-				// cost 300 becomes 150 (integer division).
-				int supportCost = playerData.currentMenpai == null 
-				                  && playerData.betrayedMenpai.Count == 0 ? cost / 2 : cost;
+				int supportCost = GetSupportCost(selectedNPC.supportWugong);
 				Queue<Event> eventQueue = new Queue<Event>();
 				// if already frinended, support once
 				if (playerData.supportNpc != null && playerData.supportNpc.id == selectedNPC.id)
@@ -195,7 +191,7 @@ public class LoaderNPC : MonoBehaviour
 
 			LoaderImage.LoadWugongImage(controller.iconImage, theWugong.id, theWugong.type, theWugong.tier);
 
-			supportWugongFriendCreditText.text = string.Empty + (playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? WugongUtils.GetWugongSupportCost(theWugong) / 2 : WugongUtils.GetWugongSupportCost(theWugong));
+			supportWugongFriendCreditText.text = string.Empty + GetSupportCost(theWugong);
 			
 			npcDetailPanelControl.Init(allKnownNPC[0]);
 		}
@@ -284,7 +280,7 @@ public class LoaderNPC : MonoBehaviour
 
 				LoaderImage.LoadWugongImage(controller2.iconImage, theWugong.id, theWugong.type, theWugong.tier);
 
-				supportWugongFriendCreditText.text = string.Empty + (playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? WugongUtils.GetWugongSupportCost(theWugong) / 2 : WugongUtils.GetWugongSupportCost(theWugong));
+				supportWugongFriendCreditText.text = string.Empty + GetSupportCost(theWugong);
 				
 				npcDetailPanelControl.Init(controller.npc);
 			});
@@ -471,7 +467,15 @@ public class LoaderNPC : MonoBehaviour
 
 		LoaderImage.LoadWugongImage(controller2.iconImage, selectedNPC.supportWugong.id, selectedNPC.supportWugong.type, selectedNPC.supportWugong.tier);
 
-		supportWugongFriendCreditText.text = string.Empty + (playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong) / 2 : WugongUtils.GetWugongSupportCost(selectedNPC.supportWugong));
+		supportWugongFriendCreditText.text = string.Empty + GetSupportCost(selectedNPC.supportWugong);
+	}
+
+	// Support costs half while the player has no sect and has never betrayed one, e.g. cost 300
+	// becomes 150 (integer division).
+	int GetSupportCost(Wugong wugong)
+	{
+		int cost = WugongUtils.GetWugongSupportCost(wugong);
+		return playerData.currentMenpai == null && playerData.betrayedMenpai.Count == 0 ? cost / 2 : cost;
 	}
 
 	public void FireFriendEvent(Event generatedEvent)
