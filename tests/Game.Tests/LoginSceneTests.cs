@@ -11,16 +11,9 @@ public class LoginSceneTests
 	const string Login = "Preload/blurPanelObject/loginPanel/";
 	const string Creation = "CharCreation/charCreationView/";
 
-	// A token for an account of this test's own, made through the server's routes.
-	static string Token(string id)
-	{
-		TestGame.Post("rest/user/signup", "{\"id\":\"" + id + "\",\"password\":\"p\"}");
-		return TestGame.Post("rest/user/login", "{\"id\":\"" + id + "\",\"password\":\"p\"}").Split("\"data\":\"")[1].Split('"')[0];
-	}
-
 	// The server holds a character of that name: its name check answers 1001.
 	static bool Stored(string name) =>
-		TestGame.Post("rest/char/checkName", "{\"id\":\"checker\",\"token\":\"" + Token("checker") + "\",\"charName\":\"" + name + "\"}").Contains("1001");
+		TestGame.Post("rest/char/checkName", "{\"id\":\"checker\",\"token\":\"" + TestGame.Token("checker") + "\",\"charName\":\"" + name + "\"}").Contains("1001");
 
 	static string Ago(double hours) => DateTime.UtcNow.ToLocalTime().AddHours(-hours).ToBinary().ToString();
 
@@ -94,7 +87,7 @@ public class LoginSceneTests
 	[Fact]
 	public void CreatingACharacterChecksTheNameAndStoresItOnTheServer()
 	{
-		TestGame.Post("rest/char/createChar", "{\"id\":\"holder\",\"token\":\"" + Token("holder") + "\",\"gameCharacter\":{\"charName\":\"占名者\"}}");
+		TestGame.Post("rest/char/createChar", "{\"id\":\"holder\",\"token\":\"" + TestGame.Token("holder") + "\",\"gameCharacter\":{\"charName\":\"占名者\"}}");
 		using var game = new TestGame();
 		game.SignUp("device-create", "pw");
 		game.Start();

@@ -10,8 +10,7 @@ static class PvpGame
 	// Another account's character, as its own game would have stored it.
 	public static void Store(string id, string name, int strength, int reputation = 0)
 	{
-		string token = Regex.Match(TestGame.Post("rest/user/signup", "{\"id\":\"" + id + "\",\"password\":\"p\"}"), "\"data\":\"(\\w+)\"").Groups[1].Value;
-		Assert.Contains("\"success\":true", TestGame.Post("rest/char/createChar", "{\"id\":\"" + id + "\",\"token\":\"" + token + "\",\"gameCharacter\":{\"charName\":\""
+		Assert.Contains("\"success\":true", TestGame.Post("rest/char/createChar", "{\"id\":\"" + id + "\",\"token\":\"" + TestGame.Token(id) + "\",\"gameCharacter\":{\"charName\":\""
 			+ name + "\",\"headIndex\":3,\"strength\":" + strength + ",\"reputation\":" + reputation + ",\"hp\":100,\"mp\":100,\"bili\":10,\"qili\":10,\"gengu\":10,\"shenfa\":10,\"wuxing\":10}}"));
 	}
 
@@ -116,8 +115,7 @@ public class PvpDuelTests
 		PvpGame.LogIn(game, "pvp-qing", "存轻功", p => p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30));
 		string board = System.Text.Json.JsonDocument.Parse(TestGame.Get("rest/board/getBoard/2")).RootElement.GetProperty("data").GetString();
 		int rank = Regex.Matches(board, "\"charId\":\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToList().IndexOf("pvp-qing");
-		string token = Regex.Match(TestGame.Post("rest/user/signup", "{\"id\":\"pvp-qing-foe\",\"password\":\"p\"}"), "\"data\":\"(\\w+)\"").Groups[1].Value;
-		Assert.Contains("\"currentQingId\":116", TestGame.Post("rest/char/getRandomOpponent", "{\"id\":\"pvp-qing-foe\",\"token\":\"" + token + "\",\"enemyIndex\":" + rank + "}"));
+		Assert.Contains("\"currentQingId\":116", TestGame.Post("rest/char/getRandomOpponent", "{\"id\":\"pvp-qing-foe\",\"token\":\"" + TestGame.Token("pvp-qing-foe") + "\",\"enemyIndex\":" + rank + "}"));
 	}
 }
 

@@ -71,6 +71,13 @@ public sealed class TestGame : IDisposable
 
 	public static string Get(string route) => http.GetStringAsync(ServerUrl + route).Result;
 
+	// A token for an account of the test's own (password "p"), made through the server's routes.
+	public static string Token(string id)
+	{
+		Post("rest/user/signup", "{\"id\":\"" + id + "\",\"password\":\"p\"}");
+		return Post("rest/user/login", "{\"id\":\"" + id + "\",\"password\":\"p\"}").Split("\"data\":\"")[1].Split('"')[0];
+	}
+
 	// An account made through the server's sign-up route, with its id and password stored where
 	// the game keeps them, as a registered device has them.
 	public void SignUp(string id, string password)
