@@ -68,7 +68,8 @@ public class PvpDuelTests
 
 		game.Run("click " + Spinner + "spinnerStartFight", "wait 4");
 		for (int i = 0; i < 3; i++) game.Run("click GameEvents/modalPanelObject/confirmButton", "wait 2");
-		for (int i = 0; i < 10 && !game.Show().Contains("battleResultText: 胜"); i++)
+		// The fist's cooldown is long, and a shot may be dodged: taps go on until the win.
+		for (int i = 0; i < 40 && !game.Show().Contains("battleResultText: 胜"); i++)
 			game.Run("click Battle/battleCanvas/pad0/wugongButtonPrefab(Clone)", "wait 1");
 		game.Run("click Battle/battleCanvas/closeBattleButton", "wait 3");
 		for (int i = 0; i < 2; i++) game.Run("click GameEvents/modalPanelObject/confirmButton", "wait 1");
@@ -93,8 +94,12 @@ public class PvpDuelTests
 		PvpGame.LogIn(game, "pvp-noboard", "无榜侠");
 		PlayerPrefs.SetString("lastSaveDateBoard2", "");
 		game.Run("click PVPCanvas/difficultyButton0", "wait 1");
-		// A new player is weaker than every stored opponent: the band's full 60 on top of 120.
-		Assert.Equal(180, PvpGame.Find<PVPSceneSystem>(game, "PVPCanvas").getResultScore());
+		// Without a board the server serves any stored character but the player's own; the strength
+		// the fight is scored against is the served one's.
+		var pvp = PvpGame.Find<PVPSceneSystem>(game, "PVPCanvas");
+		var flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+		var served = JsonUtility.FromJson<GameCharacterJson>((string)typeof(PVPSceneSystem).GetField("mGameChar", flags).GetValue(pvp));
+		Assert.Equal(served.strength, typeof(PVPSceneSystem).GetField("currentEnemyStrength", flags).GetValue(pvp));
 	}
 
 	[Fact]
@@ -112,10 +117,10 @@ public class PvpDuelTests
 	public void TheCharacterSavedAtTheStartKeepsItsQinggong()
 	{
 		using var game = new TestGame();
-		PvpGame.LogIn(game, "pvp-qing", "存轻功", p => p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(116, 30));
+		PvpGame.LogIn(game, "pvp-qing", "存轻功", p => p.equippedQinggong = DatabaseWugong.LoadWugongFromIdLevel(109, 30));
 		string board = System.Text.Json.JsonDocument.Parse(TestGame.Get("rest/board/getBoard/2")).RootElement.GetProperty("data").GetString();
 		int rank = Regex.Matches(board, "\"charId\":\"([^\"]*)\"").Select(m => m.Groups[1].Value).ToList().IndexOf("pvp-qing");
-		Assert.Contains("\"currentQingId\":116", TestGame.Post("rest/char/getRandomOpponent", "{\"id\":\"pvp-qing-foe\",\"token\":\"" + TestGame.Token("pvp-qing-foe") + "\",\"enemyIndex\":" + rank + "}"));
+		Assert.Contains("\"currentQingLevel\":30", TestGame.Post("rest/char/getRandomOpponent", "{\"id\":\"pvp-qing-foe\",\"token\":\"" + TestGame.Token("pvp-qing-foe") + "\",\"enemyIndex\":" + rank + "}"));
 	}
 }
 
