@@ -30,12 +30,12 @@ public class PlayerInfoControl : MonoBehaviour
 		this.textName.text = string.Empty + myPlayerData.name;
 		// Portrait index is the stored image index, shifted by 4 for a female hero, so index 1
 		// female loads portrait 5.
-		int num = UniversalClass.playerData.imageIndex;
+		int headIndex = UniversalClass.playerData.imageIndex;
 		if (UniversalClass.playerData.genderF)
 		{
-			num += 4;
+			headIndex += 4;
 		}
-		LoaderImage.LoadUserHeadImage(this.headImage, num);
+		LoaderImage.LoadUserHeadImage(this.headImage, headIndex);
 		this.textRep.text = "声望: " + myPlayerData.reputation;
 		this.textMenpai.text = "门派: " + myPlayerData.menPaiName;
 		this.updateInfoTitleText(DatabaseTitle.LoadTitleJson(myPlayerData.title1), DatabaseTitle.LoadTitleJson(myPlayerData.title2), DatabaseTitle.LoadTitleJson(myPlayerData.title3));
@@ -47,24 +47,21 @@ public class PlayerInfoControl : MonoBehaviour
 		this.effectsLoader.updateEffectMap(staticEffects);
 		// Must run after getStaticEffects, which is what fills skillEffectWugongList.
 		this.effectsLoader.updateEffectList(this.skillEffectWugongList);
-		int speed = myPlayerData.speed;
 		// Each shown attribute is base plus bonus. The bonus alone is appended in brackets only
 		// when positive, e.g. bili 30 with biliUp 5 shows "30 (+5)".
-		int num2 = myPlayerCaculatedStatus.bili + myPlayerCaculatedStatus.biliUp;
-		int num3 = myPlayerCaculatedStatus.qili + myPlayerCaculatedStatus.qiliUp;
-		int num4 = myPlayerCaculatedStatus.gengu + myPlayerCaculatedStatus.genguUp;
-		int num5 = myPlayerCaculatedStatus.wuxing + myPlayerCaculatedStatus.wuxingUp;
-		int num6 = myPlayerCaculatedStatus.shenfa + myPlayerCaculatedStatus.shenfaUp;
-		int num7 = myPlayerCaculatedStatus.quanzhang + myPlayerCaculatedStatus.quanzhangUp;
-		int num8 = myPlayerCaculatedStatus.zhitui + myPlayerCaculatedStatus.zhituiUp;
-		int num9 = myPlayerCaculatedStatus.daofa + myPlayerCaculatedStatus.daofaUp;
-		int num10 = myPlayerCaculatedStatus.jianfa + myPlayerCaculatedStatus.jianfaUp;
-		int num11 = myPlayerCaculatedStatus.qimen + myPlayerCaculatedStatus.qimenUp;
-		int num12 = myPlayerCaculatedStatus.anqi + myPlayerCaculatedStatus.anqiUp;
+		int biliTotal = myPlayerCaculatedStatus.bili + myPlayerCaculatedStatus.biliUp;
+		int qiliTotal = myPlayerCaculatedStatus.qili + myPlayerCaculatedStatus.qiliUp;
+		int genguTotal = myPlayerCaculatedStatus.gengu + myPlayerCaculatedStatus.genguUp;
+		int wuxingTotal = myPlayerCaculatedStatus.wuxing + myPlayerCaculatedStatus.wuxingUp;
+		int shenfaTotal = myPlayerCaculatedStatus.shenfa + myPlayerCaculatedStatus.shenfaUp;
+		int quanzhangTotal = myPlayerCaculatedStatus.quanzhang + myPlayerCaculatedStatus.quanzhangUp;
+		int zhituiTotal = myPlayerCaculatedStatus.zhitui + myPlayerCaculatedStatus.zhituiUp;
+		int daofaTotal = myPlayerCaculatedStatus.daofa + myPlayerCaculatedStatus.daofaUp;
+		int jianfaTotal = myPlayerCaculatedStatus.jianfa + myPlayerCaculatedStatus.jianfaUp;
+		int qimenTotal = myPlayerCaculatedStatus.qimen + myPlayerCaculatedStatus.qimenUp;
+		int anqiTotal = myPlayerCaculatedStatus.anqi + myPlayerCaculatedStatus.anqiUp;
 		int hp = myPlayerCaculatedStatus.hp;
 		int mp = myPlayerCaculatedStatus.mp;
-		float dodgeRate = myPlayerCaculatedStatus.dodgeRate;
-		float criticalRate = myPlayerCaculatedStatus.criticalRate;
 		if (myPlayerData.genderF)
 		{
 			this.textGender.text = "性别: 女";
@@ -100,20 +97,20 @@ public class PlayerInfoControl : MonoBehaviour
 		this.textMelee.text = "每秒回内: " + myPlayerCaculatedStatus.mpGen;
 		// The cooldown reduction uses the combined shenfa value (base plus bonus), not the base
 		// alone.
-		this.textMagic.text = "冷却降低: " + (WugongUtils.GetCDReduceFromShenfa(num6) * 100f).ToString("F1") + "%";
+		this.textMagic.text = "冷却降低: " + (WugongUtils.GetCDReduceFromShenfa(shenfaTotal) * 100f).ToString("F1") + "%";
 		this.textDodge.text = "挂机效率: " + myPlayerData.speed + "%";
 		this.textCritical.text = "基础暴击: " + (myPlayerCaculatedStatus.criticalRate * 100f).ToString("F1") + "%";
-		this.textBili.text = "勇: " + num2 + ((myPlayerCaculatedStatus.biliUp > 0) ? (" (+" + myPlayerCaculatedStatus.biliUp + ")") : string.Empty);
-		this.textQili.text = "义: " + num3 + ((myPlayerCaculatedStatus.qiliUp > 0) ? (" (+" + myPlayerCaculatedStatus.qiliUp + ")") : string.Empty);
-		this.textGengu.text = "仁: " + num4 + ((myPlayerCaculatedStatus.genguUp > 0) ? (" (+" + myPlayerCaculatedStatus.genguUp + ")") : string.Empty);
-		this.textWuxing.text = "智: " + num5 + ((myPlayerCaculatedStatus.wuxingUp > 0) ? (" (+" + myPlayerCaculatedStatus.wuxingUp + ")") : string.Empty);
-		this.textShenfa.text = "敏: " + num6 + ((myPlayerCaculatedStatus.shenfaUp > 0) ? (" (+" + myPlayerCaculatedStatus.shenfaUp + ")") : string.Empty);
-		this.textQuanzhang.text = "拳掌: " + num7 + ((myPlayerCaculatedStatus.quanzhangUp > 0) ? (" (+" + myPlayerCaculatedStatus.quanzhangUp + ")") : string.Empty);
-		this.textZhitui.text = "指腿: " + num8 + ((myPlayerCaculatedStatus.zhituiUp > 0) ? (" (+" + myPlayerCaculatedStatus.zhituiUp + ")") : string.Empty);
-		this.textDaofa.text = "刀法: " + num9 + ((myPlayerCaculatedStatus.daofaUp > 0) ? (" (+" + myPlayerCaculatedStatus.daofaUp + ")") : string.Empty);
-		this.textJianfa.text = "剑法: " + num10 + ((myPlayerCaculatedStatus.jianfaUp > 0) ? (" (+" + myPlayerCaculatedStatus.jianfaUp + ")") : string.Empty);
-		this.textQimen.text = "枪棍: " + num11 + ((myPlayerCaculatedStatus.qimenUp > 0) ? (" (+" + myPlayerCaculatedStatus.qimenUp + ")") : string.Empty);
-		this.textAnqi.text = "暗器: " + num12 + ((myPlayerCaculatedStatus.anqiUp > 0) ? (" (+" + myPlayerCaculatedStatus.anqiUp + ")") : string.Empty);
+		this.textBili.text = "勇: " + biliTotal + ((myPlayerCaculatedStatus.biliUp > 0) ? (" (+" + myPlayerCaculatedStatus.biliUp + ")") : string.Empty);
+		this.textQili.text = "义: " + qiliTotal + ((myPlayerCaculatedStatus.qiliUp > 0) ? (" (+" + myPlayerCaculatedStatus.qiliUp + ")") : string.Empty);
+		this.textGengu.text = "仁: " + genguTotal + ((myPlayerCaculatedStatus.genguUp > 0) ? (" (+" + myPlayerCaculatedStatus.genguUp + ")") : string.Empty);
+		this.textWuxing.text = "智: " + wuxingTotal + ((myPlayerCaculatedStatus.wuxingUp > 0) ? (" (+" + myPlayerCaculatedStatus.wuxingUp + ")") : string.Empty);
+		this.textShenfa.text = "敏: " + shenfaTotal + ((myPlayerCaculatedStatus.shenfaUp > 0) ? (" (+" + myPlayerCaculatedStatus.shenfaUp + ")") : string.Empty);
+		this.textQuanzhang.text = "拳掌: " + quanzhangTotal + ((myPlayerCaculatedStatus.quanzhangUp > 0) ? (" (+" + myPlayerCaculatedStatus.quanzhangUp + ")") : string.Empty);
+		this.textZhitui.text = "指腿: " + zhituiTotal + ((myPlayerCaculatedStatus.zhituiUp > 0) ? (" (+" + myPlayerCaculatedStatus.zhituiUp + ")") : string.Empty);
+		this.textDaofa.text = "刀法: " + daofaTotal + ((myPlayerCaculatedStatus.daofaUp > 0) ? (" (+" + myPlayerCaculatedStatus.daofaUp + ")") : string.Empty);
+		this.textJianfa.text = "剑法: " + jianfaTotal + ((myPlayerCaculatedStatus.jianfaUp > 0) ? (" (+" + myPlayerCaculatedStatus.jianfaUp + ")") : string.Empty);
+		this.textQimen.text = "枪棍: " + qimenTotal + ((myPlayerCaculatedStatus.qimenUp > 0) ? (" (+" + myPlayerCaculatedStatus.qimenUp + ")") : string.Empty);
+		this.textAnqi.text = "暗器: " + anqiTotal + ((myPlayerCaculatedStatus.anqiUp > 0) ? (" (+" + myPlayerCaculatedStatus.anqiUp + ")") : string.Empty);
 		this.textCook.text = this.getWorkDisplay(myPlayerData, 1);
 		this.textActor.text = this.getWorkDisplay(myPlayerData, 2);
 		this.textFisher.text = this.getWorkDisplay(myPlayerData, 3);
@@ -207,16 +204,16 @@ public class PlayerInfoControl : MonoBehaviour
 	/// </summary>
 	public void UpdateEffectUI(List<WugongEffect> effects)
 	{
-		foreach (object obj in this.effectHolder.transform)
+		foreach (Transform child in this.effectHolder.transform)
 		{
 			// Destroy is deferred to the end of the frame, so old children still exist while the
 			// new ones are added in this pass.
-			UnityEngine.Object.Destroy(((Transform)obj).gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		for (int i = 0; i < effects.Count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.effectImagePrefab, Vector3.zero, Quaternion.identity);
-			EffectListImageControl component = gameObject.GetComponent<EffectListImageControl>();
+			GameObject effectImage = UnityEngine.Object.Instantiate<GameObject>(this.effectImagePrefab, Vector3.zero, Quaternion.identity);
+			EffectListImageControl component = effectImage.GetComponent<EffectListImageControl>();
 			component.nameText.text = effects[i].fullName + effects[i].displayLevel;
 			string effectColorFromScale = ColorPicker.GetEffectColorFromScale(effects[i].displayLevel, effects[i].maxLevel);
 			Color color = default(Color);
@@ -225,7 +222,7 @@ public class PlayerInfoControl : MonoBehaviour
 			component.nameText.color = color;
 			component.image.color = color;
 			// worldPositionStays false keeps the prefab's own layout inside the holder.
-			gameObject.transform.SetParent(this.effectHolder.transform, false);
+			effectImage.transform.SetParent(this.effectHolder.transform, false);
 		}
 	}
 
@@ -266,11 +263,11 @@ public class PlayerInfoControl : MonoBehaviour
 				{
 					if (map.ContainsKey(wugong.staticEffect[i].id))
 					{
-						int num = map[wugong.staticEffect[i].id].displayLevel;
-						int num2 = wugong.staticEffect[i].displayLevel;
-						int num3 = wugong.staticEffect[i].maxLevel;
+						int storedLevel = map[wugong.staticEffect[i].id].displayLevel;
+						int addedLevel = wugong.staticEffect[i].displayLevel;
+						int maxLevel = wugong.staticEffect[i].maxLevel;
 						// The cap uses the incoming effect's maxLevel, not the stored one.
-						map[wugong.staticEffect[i].id].displayLevel = ((num + num2 >= num3) ? num3 : (num + num2));
+						map[wugong.staticEffect[i].id].displayLevel = ((storedLevel + addedLevel >= maxLevel) ? maxLevel : (storedLevel + addedLevel));
 					}
 					else
 					{
@@ -303,13 +300,13 @@ public class PlayerInfoControl : MonoBehaviour
 				if (map.ContainsKey(item.effects[i].id))
 				{
 					Debug.Log(item.effects[i].name);
-					int num = map[item.effects[i].id].displayLevel;
-					int num2 = item.effects[i].displayLevel;
-					int num3 = item.effects[i].maxLevel;
-					Debug.Log("preLevel:" + num);
-					Debug.Log("addLevel:" + num2);
-					Debug.Log("maxLevel:" + num3);
-					map[item.effects[i].id].displayLevel = ((num + num2 >= num3) ? num3 : (num + num2));
+					int storedLevel = map[item.effects[i].id].displayLevel;
+					int addedLevel = item.effects[i].displayLevel;
+					int maxLevel = item.effects[i].maxLevel;
+					Debug.Log("preLevel:" + storedLevel);
+					Debug.Log("addLevel:" + addedLevel);
+					Debug.Log("maxLevel:" + maxLevel);
+					map[item.effects[i].id].displayLevel = ((storedLevel + addedLevel >= maxLevel) ? maxLevel : (storedLevel + addedLevel));
 					Debug.Log(map[item.effects[i].id].displayLevel);
 				}
 				else
@@ -336,10 +333,10 @@ public class PlayerInfoControl : MonoBehaviour
 			{
 				if (map.ContainsKey(title.effectList[i].id))
 				{
-					int num = map[title.effectList[i].id].displayLevel;
-					int num2 = title.effectList[i].displayLevel;
-					int num3 = title.effectList[i].maxLevel;
-					map[title.effectList[i].id].displayLevel = ((num + num2 >= num3) ? num3 : (num + num2));
+					int storedLevel = map[title.effectList[i].id].displayLevel;
+					int addedLevel = title.effectList[i].displayLevel;
+					int maxLevel = title.effectList[i].maxLevel;
+					map[title.effectList[i].id].displayLevel = ((storedLevel + addedLevel >= maxLevel) ? maxLevel : (storedLevel + addedLevel));
 				}
 				else
 				{
