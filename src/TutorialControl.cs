@@ -36,11 +36,11 @@ public class TutorialControl : MonoBehaviour
     public AudioSource audioSource;
     void Start() {
         // 使用HashSet存储尚未完成的引导ID
-        HashSet<int> doneIds = new HashSet<int>();
+        HashSet<int> pendingIds = new HashSet<int>();
         // Copying into a HashSet makes each Contains below a constant-time lookup, and duplicate
         // IDs collapse into one.
         for (int i = 0; i < UniversalClass.playerData.tutorialLeft.Count; i++) {
-            doneIds.Add(UniversalClass.playerData.tutorialLeft[i]);
+            pendingIds.Add(UniversalClass.playerData.tutorialLeft[i]);
         }
         // With no pending IDs nothing below is hidden, but the confirm button is still wired, so a
         // panel opened later can be closed.
@@ -48,49 +48,49 @@ public class TutorialControl : MonoBehaviour
         if (sceneType == 1) {
             // A pending ID only hides its buttons. Nothing here shows them again, so once the ID
             // leaves tutorialLeft the button keeps its scene default.
-            if (doneIds.Contains(4)) {
+            if (pendingIds.Contains(4)) {
                 yugongButton.SetActive(false);
             }
-            if (doneIds.Contains(7)) {
+            if (pendingIds.Contains(7)) {
                 wugongButton.SetActive(false);
                 neiQingObj.SetActive(false);
             }
-            if (doneIds.Contains(12)) {
+            if (pendingIds.Contains(12)) {
                 storageButton.SetActive(false);
             }
-            if (doneIds.Contains(10)) {
+            if (pendingIds.Contains(10)) {
                 fastTravelButton.SetActive(false);
             }
-            if (doneIds.Contains(14)) {
+            if (pendingIds.Contains(14)) {
                 eventStackButton.SetActive(false);
                 eventStackCancelButton.SetActive(false);
                 jianghuButton.SetActive(false);
             }
-            if (doneIds.Contains(26)) {
+            if (pendingIds.Contains(26)) {
                 pvpButton.SetActive(false);
                 shopButton.SetActive(false);
             }
         }
         else if (sceneType == 2) {
-            if (doneIds.Contains(17)) {
+            if (pendingIds.Contains(17)) {
                 subStoryButton.SetActive(false);
             }
-            if (doneIds.Contains(19)) {
+            if (pendingIds.Contains(19)) {
                 friendsButton.SetActive(false);
             }
-            if (doneIds.Contains(21)) {
+            if (pendingIds.Contains(21)) {
                 duplicateButton.SetActive(false);
             }
-            if (doneIds.Contains(23)) {
+            if (pendingIds.Contains(23)) {
                 menpaiButton.SetActive(false);
             }
             // ID 26 hides pvpButton and shopButton in both scene types, so both fields must be
             // assigned in either scene.
-            if (doneIds.Contains(26)) {
+            if (pendingIds.Contains(26)) {
                 pvpButton.SetActive(false);
                 shopButton.SetActive(false);
             }
-            if (doneIds.Contains(27)) {
+            if (pendingIds.Contains(27)) {
                 logButton.SetActive(false);
             }
         }
