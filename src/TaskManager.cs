@@ -124,20 +124,20 @@ public class TaskManager : MonoBehaviour
                 controller.detailButton.Select();
                 UpdateDetailPanel(task, taskForSavesMap[task.id]);
             }
-            string tempString = task.name + "\n";
+            string entryText = task.name + "\n";
             if (task.progress < 3) {
-                tempString += taskForSavesMap[task.id].currentValue + "/" + task.targetValue + "\n";
-                tempString += ColorPicker.getRichTextWithColor("进行中", ColorPicker.colorDamageRed);
+                entryText += taskForSavesMap[task.id].currentValue + "/" + task.targetValue + "\n";
+                entryText += ColorPicker.getRichTextWithColor("进行中", ColorPicker.colorDamageRed);
             }
             else if (task.progress == 3) {
-                tempString += ColorPicker.getRichTextWithColor(task.targetValue + "/" + task.targetValue, ColorPicker.colorGreenHp) + "\n";
-                tempString += ColorPicker.getRichTextWithColor("领取奖励", ColorPicker.colorQiYellow);
+                entryText += ColorPicker.getRichTextWithColor(task.targetValue + "/" + task.targetValue, ColorPicker.colorGreenHp) + "\n";
+                entryText += ColorPicker.getRichTextWithColor("领取奖励", ColorPicker.colorQiYellow);
             }
             else {
-                tempString += ColorPicker.getRichTextWithColor(task.targetValue + "/" + task.targetValue, ColorPicker.colorGreenHp) + "\n";
-                tempString += ColorPicker.getRichTextWithColor("已完成", ColorPicker.colorGreenHp);
+                entryText += ColorPicker.getRichTextWithColor(task.targetValue + "/" + task.targetValue, ColorPicker.colorGreenHp) + "\n";
+                entryText += ColorPicker.getRichTextWithColor("已完成", ColorPicker.colorGreenHp);
             }
-            controller.description.text = tempString;
+            controller.description.text = entryText;
             newButton.transform.SetParent(taskParent.transform, false);
         }
         // Called only when group 1 is shown; other groups do not refresh the badge here.
