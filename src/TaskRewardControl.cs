@@ -62,23 +62,15 @@ public class TaskRewardControl : MonoBehaviour
 
                 string[] propertyValues = parts[i].Split('/');
 
-                int tempType = 0;
-                int.TryParse(propertyValues[0], out tempType);
-                newTrophy.type = tempType;
+                int.TryParse(propertyValues[0], out newTrophy.type);
 
-                int tempVal = 0;
-                int.TryParse(propertyValues[1], out tempVal);
-                newTrophy.deltaValue = tempVal;
+                int.TryParse(propertyValues[1], out newTrophy.deltaValue);
 
-                int tempEntry = 0;
-                int.TryParse(propertyValues[2], out tempEntry);
-                newTrophy.entryId = tempEntry;
+                int.TryParse(propertyValues[2], out newTrophy.entryId);
 
                 newTrophy.displayString = propertyValues[3];
 
-                int tempChance = 0;
-                int.TryParse(propertyValues[4], out tempChance);
-                newTrophy.possibility = tempChance;
+                int.TryParse(propertyValues[4], out newTrophy.possibility);
 
                 possibleTrophys.Add(newTrophy);
             }
@@ -93,7 +85,7 @@ public class TaskRewardControl : MonoBehaviour
             string rewardString = string.Empty;
             // For types 0 and 16, a and b are the lower and upper bounds; Random.Range on ints
             // excludes the top, hence +1. For example 10/20 gives 10 to 20.
-            if (selectedTrophy.type == 16 || selectedTrophy.type == 0) {
+            if (selectedTrophy.type == 16 || selectedTrophy.type == Trophy.T_S) {
                 randomValue = Random.Range(selectedTrophy.deltaValue, selectedTrophy.entryId + 1);
                 if (selectedTrophy.type == 16) {
                     rewardString = "获得 " + ColorPicker.getRichTextWithColor("元宝 x " + randomValue, ColorPicker.getColorFromTier(5));
@@ -140,7 +132,7 @@ public class TaskRewardControl : MonoBehaviour
                 // Cycles through every candidate, one every 0.25 s, until confirm stops it.
                 if (index == possibleTrophys.Count) index = 0;
                 int randomValue = 0;
-                if (possibleTrophys[index].type == 16 || possibleTrophys[index].type == 0) {
+                if (possibleTrophys[index].type == 16 || possibleTrophys[index].type == Trophy.T_S) {
                     randomValue = Random.Range(possibleTrophys[index].deltaValue, possibleTrophys[index].entryId + 1);
                 }
                 UpdateRollUI(possibleTrophys[index], randomValue);
@@ -157,7 +149,7 @@ public class TaskRewardControl : MonoBehaviour
         Color newColor = new Color();
         int tier = 1;
         string imagePath = string.Empty;
-        if (trophy.type == 5) {
+        if (trophy.type == Trophy.T_ITEM) {
             Item tempItem = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
             tier = tempItem.tier;
             imagePath = LoaderImage.getItemImagePathByItem(tempItem);
@@ -183,7 +175,7 @@ public class TaskRewardControl : MonoBehaviour
             }
             rewardText.text = ColorPicker.getRichTextWithColor("元宝 x " + randomValue, ColorPicker.getColorFromTier(tier));
         }
-        else if (trophy.type == 0) {
+        else if (trophy.type == Trophy.T_S) {
             tier = 1;
             imagePath = "ItemPrefabs/Product1";
             if (trophy.deltaValue < 51) {
@@ -257,14 +249,14 @@ public class TaskRewardControl : MonoBehaviour
 
     public void RedeemTrophy(Trophy trophy, int randomValue) {
         // Every type but 16 and 0 is an item, as the confirm handler shows it.
-        if (trophy.type != 16 && trophy.type != 0) {
+        if (trophy.type != 16 && trophy.type != Trophy.T_S) {
             Item item = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
             UniversalClass.playerData.AddItem(item, item.number);
         }
         else if (trophy.type == 16) {
             UniversalClass.playerData.gold += randomValue;
         }
-        else if (trophy.type == 0) {
+        else if (trophy.type == Trophy.T_S) {
             UniversalClass.playerData.silver += randomValue;
             if (silverDisplay != null) silverDisplay.text = UniversalClass.playerData.silver.ToString();
         }
