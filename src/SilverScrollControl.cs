@@ -23,21 +23,21 @@ public class SilverScrollControl : MonoBehaviour
 	/// </summary>
 	public void ValueChangeCheck()
 	{
-		int num = (int)Mathf.Round((float)this.maxValue * this.slider.value);
+		int reservedAmount = (int)Mathf.Round(this.maxValue * this.slider.value);
 		// Reserving 50 or more reports progress to task "43,1", again on every change.
-		if (num >= 50 && this.taskManager != null)
+		if (reservedAmount >= 50 && this.taskManager != null)
 		{
 			this.taskManager.UpdateTaskStatus("43,1");
 		}
-		UniversalClass.playerData.reservedMoney = num;
-		this.silverText.text = num + "  文";
+		UniversalClass.playerData.reservedMoney = reservedAmount;
+		this.silverText.text = reservedAmount + "  文";
 		if (UniversalClass.playerData.atHome)
 		{
 			// At home, pocket money is the reserved amount, capped at the silver the hero actually
 			// has.
-			int num2 = (UniversalClass.playerData.silver >= num) ? num : UniversalClass.playerData.silver;
-			this.pocketSilverText.text = "携带盘缠:  " + num2 + "  文";
-			UniversalClass.playerData.pocketMoney = num2;
+			int pocketAmount = (UniversalClass.playerData.silver >= reservedAmount) ? reservedAmount : UniversalClass.playerData.silver;
+			this.pocketSilverText.text = "携带盘缠:  " + pocketAmount + "  文";
+			UniversalClass.playerData.pocketMoney = pocketAmount;
 		}
 	}
 
