@@ -138,13 +138,13 @@ public class NameCardControl : MonoBehaviour
         nameText.text = "" + playerStatus.name;
 
 
-        int c = UniversalClass.playerData.imageIndex;
+        int headIndex = UniversalClass.playerData.imageIndex;
         if (UniversalClass.playerData.genderF == true)
         {
             // Female portraits follow the male ones, four images later in the same index range.
-            c += 4;
+            headIndex += 4;
         }
-        LoaderImage.LoadUserHeadImage(headImage, c);
+        LoaderImage.LoadUserHeadImage(headImage, headIndex);
 
         updateInfoTitleText(titleText, DatabaseTitle.LoadTitleJson(player.title1), DatabaseTitle.LoadTitleJson(player.title2), DatabaseTitle.LoadTitleJson(player.title3));
 
@@ -377,17 +377,16 @@ public class NameCardControl : MonoBehaviour
         if (boardCache2 != string.Empty)
         {
             BoardNetwork.BoardData boardData2 = JsonUtility.FromJson<BoardNetwork.BoardData>(boardCache2);
-            int sDataScore = 0;
-            int[] xuanScores = new int[10];
-            sDataScore = WugongUtils.GetStrengthScore(UniversalClass.playerData);
+            int[] topTenScores = new int[10];
+            int strengthScore = WugongUtils.GetStrengthScore(UniversalClass.playerData);
 
             for (int i = 0; i < 10; i++)
             {
                 // Expects topList to contain at least ten entries.
-                xuanScores[i] = boardData2.topList[i].strength;
+                topTenScores[i] = boardData2.topList[i].strength;
             }
 
-            int myRank = ApiUtils.GetMyEstimateRank(sDataScore, boardData2.rankRangeList, boardData2.total, xuanScores);
+            int myRank = ApiUtils.GetMyEstimateRank(strengthScore, boardData2.rankRangeList, boardData2.total, topTenScores);
 
             string rankStr = string.Empty;
             // myRank is zero-based: rank 0 is displayed as first place.
@@ -408,14 +407,12 @@ public class NameCardControl : MonoBehaviour
                 {
                     // Builds ranks 11 to 99 as tens + "十" + units, dropping the units for round
                     // numbers; for example myRank 41 gives 42 as 四十二.
-                    int a = (myRank + 1) / 10;
-                    string aStr = WugongUtils.getChineseNumber(a);
-                    string bCapStr = "十";
-                    string cStr = string.Empty;
+                    string tensStr = WugongUtils.getChineseNumber((myRank + 1) / 10);
+                    string unitsStr = string.Empty;
                     if ((myRank + 1) % 10 != 0)
-                        cStr = WugongUtils.getChineseNumber((myRank + 1) % 10);
+                        unitsStr = WugongUtils.getChineseNumber((myRank + 1) % 10);
 
-                    rankStr = aStr + bCapStr + cStr;
+                    rankStr = tensStr + "十" + unitsStr;
                 }
             }
             else
