@@ -38,9 +38,9 @@ public class MainSceneSystem:MonoBehaviour{
 	void Start()
 	{
 		GameObject musicDDol = GameObject.FindWithTag("music_ddol");
-		BGMController bGMScript = musicDDol.GetComponent<BGMController> ();
-		if(!bGMScript.isPlayingMain) {
-			bGMScript.PlayMainMusic ();
+		BGMController bgmController = musicDDol.GetComponent<BGMController> ();
+		if(!bgmController.isPlayingMain) {
+			bgmController.PlayMainMusic ();
 		}
 
 		taskManager = GameObject.FindWithTag ("task_manager").GetComponent<TaskManager> ();
@@ -127,7 +127,7 @@ public class MainSceneSystem:MonoBehaviour{
 			yield return new WaitForSeconds(delaySeconds);
 		}
 		
-		GameObject floatingTextObject = (GameObject) Instantiate (floatingTextPrefab);
+		GameObject floatingTextObject = Instantiate (floatingTextPrefab);
 		Text floatingText = floatingTextObject.GetComponentInChildren<Text>();
 		Image floatingImage = floatingTextObject.GetComponent<Image>();
 		floatingText.text = message;
@@ -204,11 +204,11 @@ public class MainSceneSystem:MonoBehaviour{
 		}
 		String reward = string.Empty;
 
-		DateTime strCurrentDateTime = TimeCheatPrevention.GetDateTimeUTC();
+		DateTime currentDateTime = TimeCheatPrevention.GetDateTimeUTC();
 
 		// The current UTC time is moved to local time before the stored time is subtracted from
 		// it.
-		double timeDiffSeconds = strCurrentDateTime.ToLocalTime ().Subtract (neigongGetExpTime).TotalSeconds;
+		double timeDiffSeconds = currentDateTime.ToLocalTime ().Subtract (neigongGetExpTime).TotalSeconds;
 		if (timeDiffSeconds > UniversalClass.minNeigongGetExpTimeDifference) {
 			// Elapsed time is capped at the maximum. Integer maths gives, for example, 3600 s at
 			// speed 100: 3600 * 100 / 400 = 900 exp for each equipped inner and movement skill.
@@ -239,9 +239,9 @@ public class MainSceneSystem:MonoBehaviour{
 	public string UpdateNeiQingExp(Wugong wugong, int exp, float delaySeconds, string colorString, bool isNei) {
 		int levelPrevious = wugong.level;
 		string reward = string.Empty;
-		bool limited = WugongUtils.levelUpWugong (wugong, exp, UniversalClass.playerData);
+		WugongUtils.levelUpWugong (wugong, exp, UniversalClass.playerData);
 		string text = string.Empty;
-		(isNei ? neigongExpBar : qinggongExpBar).fillAmount = (float)wugong.exp / (float)WugongUtils.getWugongLevelExp(wugong);
+		(isNei ? neigongExpBar : qinggongExpBar).fillAmount = (float)wugong.exp / WugongUtils.getWugongLevelExp(wugong);
 		
 		if (levelPrevious < wugong.level) {
 			string newLevelName = WugongUtils.getLevelName(wugong.level);
@@ -267,7 +267,7 @@ public class MainSceneSystem:MonoBehaviour{
 		string reward = string.Empty;
 		foreach (Wugong wugong in UniversalClass.playerData.equippedWugongList) {
 			int levelPrevious = wugong.level;
-			bool limited = WugongUtils.levelUpWugong (wugong, exp, UniversalClass.playerData);
+			WugongUtils.levelUpWugong (wugong, exp, UniversalClass.playerData);
 			
 			if (wugong.limited) {
 				reward += ColorPicker.getRichTextWithColor(wugong.name, ColorPicker.tierTextColor[wugong.tier]) + ColorPicker.getRichTextWithColor(" 需突破！", ColorPicker.colorButtonHighlightText) + "\n";
