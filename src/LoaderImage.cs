@@ -60,7 +60,7 @@ public class LoaderImage
 		if (image != null)
 		{
 			string defaultImagePath = "Images/Characters/default_npc_1";
-			image.color = new Color32(255, 255, 255, (byte) 255);
+			image.color = new Color32(255, 255, 255, 255);
 			
 			Sprite[] allImages = Resources.LoadAll<Sprite>(imagePath);
 
@@ -110,7 +110,7 @@ public class LoaderImage
 		{
 			// The white icon is tinted black here. LoadWugongImage tints the same icon by tier
 			// instead.
-			image.color = new Color32(0, 0, 0, (byte) 255);
+			image.color = new Color32(0, 0, 0, 255);
 			image.sprite = Resources.Load<Sprite>(imagePath);
 		}
 	}
@@ -159,7 +159,7 @@ public class LoaderImage
 		string imagePath = "Images/Icons/";
 		if (image != null)
 		{
-			image.color = new Color32(255, 255, 255, (byte) 255);
+			image.color = new Color32(255, 255, 255, 255);
 			// Types 7 and 8 have their own art per tier and keep a white tint. Other types share
 			// one white icon per type, coloured by tier. The id argument is not used.
 			if (type == 7)
@@ -173,12 +173,12 @@ public class LoaderImage
 			else
 			{
 				imagePath = imagePath + "White_wugong_" + type;
-				Color tempColor = new Color();
-				string colorTmp = ColorPicker.getColorFromTier(tier);
+				Color tierColor = new Color();
+				string tierColorString = ColorPicker.getColorFromTier(tier);
 				// If the tier colour string fails to parse, the out value is the default Color,
 				// which is fully transparent.
-				ColorUtility.TryParseHtmlString(colorTmp, out tempColor);
-				image.color = tempColor;
+				ColorUtility.TryParseHtmlString(tierColorString, out tierColor);
+				image.color = tierColor;
 			}
 			
 			image.sprite = Resources.Load<Sprite>(imagePath);
@@ -191,11 +191,11 @@ public class LoaderImage
 		// Id 0 means no background: the image is made fully transparent and its sprite is kept.
 		if (id == 0 && image != null)
 		{
-			image.color = new Color32(0, 0, 0, (byte) 0);
+			image.color = new Color32(0, 0, 0, 0);
 		}
 		else if (image != null)
 		{
-			image.color = new Color32(255, 255, 255, (byte) 255);
+			image.color = new Color32(255, 255, 255, 255);
 			// Ids above 100 point at ending pictures, e.g. id 103 loads Images/Ends/ed3, the same
 			// art LoadTipsImage uses.
 			if (id > 100)
@@ -218,7 +218,7 @@ public class LoaderImage
 	/// a portrait takes frame 1. Id 0 uses 0 as the sheet id without a database lookup, and index 0
 	/// is treated as 1.
 	/// </summary>
-	public static void LoadCharacterImageByType(Image image, int npcId, bool isHead, int userHeadId)
+	public static void LoadCharacterImageByType(Image image, int npcId, bool isHead, int imageIndex)
 	{
 		if (isHead)
 		{
@@ -228,7 +228,7 @@ public class LoaderImage
 			}
 			
 			string imagePath = string.Empty;
-			int currenIndex = userHeadId == 0 ? 1 : userHeadId;
+			int currenIndex = imageIndex == 0 ? 1 : imageIndex;
 			int bigImageId = npcId;
 			
 			if (npcId != 0)
@@ -241,7 +241,7 @@ public class LoaderImage
 			if (image != null)
 			{
 				string defaultImagePath = "Images/Characters/default_npc_1";
-				image.color = new Color32(255, 255, 255, (byte) 255);
+				image.color = new Color32(255, 255, 255, 255);
 			
 				Sprite[] allImages = Resources.LoadAll<Sprite>(imagePath);
 
@@ -262,7 +262,7 @@ public class LoaderImage
 			}
 			
 			string imagePath = string.Empty;
-			int currenIndex = userHeadId == 0 ? 1 : userHeadId;
+			int currenIndex = imageIndex == 0 ? 1 : imageIndex;
 			int bigImageId = npcId;
 			
 			if (npcId != 0)
@@ -275,7 +275,7 @@ public class LoaderImage
 			if (image != null)
 			{
 				string defaultImagePath = "Images/Characters/default_npc_1";
-				image.color = new Color32(255, 255, 255, (byte) 255);
+				image.color = new Color32(255, 255, 255, 255);
 			
 				Sprite[] allImages = Resources.LoadAll<Sprite>(imagePath);
 
