@@ -78,7 +78,7 @@ public class DeskControl : MonoBehaviour {
 			
 			// An empty path uses the default book prefab, the same fallback as the book panel.
 			GameObject prefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
-			GameObject imageItem =(GameObject)Instantiate(prefab);
+			GameObject imageItem =Instantiate(prefab);
 			
 			imageItem.transform.SetParent(slotControl.imageHolder.transform);
 			imageItem.transform.localPosition = Vector3.zero;

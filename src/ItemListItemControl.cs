@@ -46,7 +46,7 @@ public class ItemListItemControl : MonoBehaviour
             path = "ItemPrefabs/Book1";
         }
         GameObject itemPrefabResource = Resources.Load(path, typeof(GameObject)) as GameObject;
-        GameObject infoItemPrefab = GameObject.Instantiate(itemPrefabResource) as GameObject;
+        GameObject infoItemPrefab = GameObject.Instantiate(itemPrefabResource);
         
         // setting the same size for the prefab image
         infoItemPrefab.transform.SetParent(imageContainer.transform);
