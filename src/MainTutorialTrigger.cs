@@ -55,8 +55,8 @@ public class MainTutorialTrigger : MonoBehaviour
     {
         // The tutorial controller is looked up by tag once, then cached.
         if(tutorialControl == null) {
-            GameObject parent = GameObject.FindWithTag("tutorial_control");
-            tutorialControl = parent.GetComponent<TutorialControl>();
+            GameObject tutorialObject = GameObject.FindWithTag("tutorial_control");
+            tutorialControl = tutorialObject.GetComponent<TutorialControl>();
         }
         Tutorial currentTutorial = DatabaseTutorial.LoadTutorialbyId(id, UniversalClass.playerData);
         

@@ -38,8 +38,8 @@ public class PageTutorialTrigger : MonoBehaviour
     {
         if (tutorialControl == null)
         {
-            GameObject gameObject = GameObject.FindWithTag("tutorial_control");
-            tutorialControl = gameObject.GetComponent<TutorialControl>();
+            GameObject tutorialObject = GameObject.FindWithTag("tutorial_control");
+            tutorialControl = tutorialObject.GetComponent<TutorialControl>();
         }
         Tutorial tutorial = DatabaseTutorial.LoadTutorialbyId(id, UniversalClass.playerData);
 
