@@ -365,17 +365,17 @@ public class LoaderStorageItem : MonoBehaviour {
                     }
                     if (learnSuccess) {
                         data.MinusItem(item, 1);
-                        string s = "领悟 " + ColorPicker.getWugongColorPrefix() + item.subName + ColorPicker.getColorEnd();
+                        string learnText = "领悟 " + ColorPicker.getWugongColorPrefix() + item.subName + ColorPicker.getColorEnd();
                         // Rebuilding before showing the text makes the list reflect the consumed
                         // manual; the column's direction is flipped back first so the order stays.
                         if (itemOrder == 1) sortOrder1 = !sortOrder1;
                         else if (itemOrder == 2) sortOrder2 = !sortOrder2;
                         else if (itemOrder == 3) sortOrder3 = !sortOrder3;
                         updateListData(itemOrder);
-                        mainSceneSystem.DisplayFloatingText(s, 0.1f);
+                        mainSceneSystem.DisplayFloatingText(learnText, 0.1f);
                     } else {
-                        string fS = ColorPicker.getRichTextWithColor("未达修行条件", ColorPicker.colorButtonHighlightText);
-                        mainSceneSystem.DisplayFloatingText(fS, 0.1f);
+                        string failText = ColorPicker.getRichTextWithColor("未达修行条件", ColorPicker.colorButtonHighlightText);
+                        mainSceneSystem.DisplayFloatingText(failText, 0.1f);
                     }
                 });
             }
