@@ -39,7 +39,7 @@ public class LoaderTitleList : MonoBehaviour
         }
         Color color;
         color = new Color();
-        string htmlString = "#ffffff";
+        string htmlString = ColorPicker.colorWhite;
         // Any type other than 1 or 2 falls through to thirdTitles.
         if (type == 1)
         {
