@@ -165,8 +165,8 @@ public class ItemPickPanelControl : MonoBehaviour
             }
 
 
-            GameObject item = this.getItemButton(clonedStorageItemList[i].type);
-            Button itemButton = item.GetComponent<Button>();
+            GameObject itemObject = this.getItemButton(clonedStorageItemList[i].type);
+            Button itemButton = itemObject.GetComponent<Button>();
 
             // set the background color
             Color tempColor = new Color();
@@ -174,7 +174,7 @@ public class ItemPickPanelControl : MonoBehaviour
             // If the tier color string does not parse, tempColor stays at its default of all
             // zeros, which is transparent black.
             ColorUtility.TryParseHtmlString(tierColor, out tempColor);
-            item.GetComponent<Image>().color = tempColor;
+            itemObject.GetComponent<Image>().color = tempColor;
 
             // Copied into a local so each listener holds its own item rather than the loop
             // variable.
@@ -195,7 +195,7 @@ public class ItemPickPanelControl : MonoBehaviour
                 this.gameObject.SetActive(false);
             });
             // reset the item number and item name.
-            ItemListItemControl itemListItemControl = item.GetComponent<ItemListItemControl>();
+            ItemListItemControl itemListItemControl = itemObject.GetComponent<ItemListItemControl>();
             itemListItemControl.item = clonedStorageItemList[i];
             itemListItemControl.itemName.text = clonedStorageItemList[i].name;
             itemListItemControl.itemNumber.text = clonedStorageItemList[i].number + string.Empty;
@@ -210,7 +210,7 @@ public class ItemPickPanelControl : MonoBehaviour
             }
             GameObject selectedItemModel = (GameObject)Resources.Load(itemPath, typeof(GameObject));
             GameObject instantiatedSelectedItem = Instantiate(selectedItemModel);
-            instantiatedSelectedItem.transform.SetParent(item.transform);
+            instantiatedSelectedItem.transform.SetParent(itemObject.transform);
             instantiatedSelectedItem.transform.localPosition = Vector3.zero;
             instantiatedSelectedItem.transform.localScale = Vector3.one;
 
@@ -220,9 +220,9 @@ public class ItemPickPanelControl : MonoBehaviour
 
             // false keeps the row's local layout instead of keeping its world position under the
             // new parent.
-            item.transform.SetParent(listContent.transform, false);
-            item.transform.localScale = Vector3.one;
-            item.name = "ItemButton" + i;
+            itemObject.transform.SetParent(listContent.transform, false);
+            itemObject.transform.localScale = Vector3.one;
+            itemObject.name = "ItemButton" + i;
         }
     }
 
