@@ -17,14 +17,13 @@ public class ButtonTextHighlightControl : MonoBehaviour
             buttons[i].onClick.AddListener(delegate {
                 UnselectOtherButtons(index);
 
-                Color tempColor = new Color();
+                Color highlightColor = new Color();
 
-                string tempString = ColorPicker.colorButtonHighlightText;
-                ColorUtility.TryParseHtmlString(tempString, out tempColor);
+                ColorUtility.TryParseHtmlString(ColorPicker.colorButtonHighlightText, out highlightColor);
 
                 // Text is expected on each button's second child.
-                var child2 = buttons[index].gameObject.transform.GetChild(1).gameObject;
-                child2.GetComponent<Text>().color = tempColor;
+                var textObject = buttons[index].gameObject.transform.GetChild(1).gameObject;
+                textObject.GetComponent<Text>().color = highlightColor;
 
             });
 
@@ -49,13 +48,12 @@ public class ButtonTextHighlightControl : MonoBehaviour
                 continue;
             }
 
-            Color tempColor = new Color();
+            Color white = new Color();
 
-            string tempString = ColorPicker.colorWhite;
-            ColorUtility.TryParseHtmlString(tempString, out tempColor);
+            ColorUtility.TryParseHtmlString(ColorPicker.colorWhite, out white);
 
-            var child2 = buttons[i].gameObject.transform.GetChild(1).gameObject;
-            child2.GetComponent<Text>().color = tempColor;
+            var textObject = buttons[i].gameObject.transform.GetChild(1).gameObject;
+            textObject.GetComponent<Text>().color = white;
         }
     }
 }
