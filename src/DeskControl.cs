@@ -64,11 +64,10 @@ public class DeskControl : MonoBehaviour {
 			slotControl.itemText.text = currentItem.name;
 
 			//set bg color
-			Color tempColor;
-			tempColor = new Color();
+			Color slotColor = new Color();
 			string colorString = ColorPicker.getColorFromTier(currentItem.tier);
-			ColorUtility.TryParseHtmlString(colorString,out tempColor);
-			slotControl.gameObject.GetComponent<Image>().color = tempColor;
+			ColorUtility.TryParseHtmlString(colorString,out slotColor);
+			slotControl.gameObject.GetComponent<Image>().color = slotColor;
 				
 			//generate icon image
 			string imagePath = LoaderImage.getItemImagePathByItem(currentItem);
@@ -92,11 +91,10 @@ public class DeskControl : MonoBehaviour {
 			}
 			
 			//set bg color
-			Color tempColor;
-			tempColor = new Color();
+			Color slotColor = new Color();
 			string colorString = ColorPicker.getColorFromTier(1);
-			ColorUtility.TryParseHtmlString(colorString,out tempColor);
-			slotControl.gameObject.GetComponent<Image>().color = tempColor;
+			ColorUtility.TryParseHtmlString(colorString,out slotColor);
+			slotControl.gameObject.GetComponent<Image>().color = slotColor;
 
 			//set text
 			slotControl.itemText.text = "空";

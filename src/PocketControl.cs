@@ -95,10 +95,10 @@ public class PocketControl : MonoBehaviour
             slotControl.itemText.text = currentItem.name;
 
             // set the icon color
-            Color tempColor = new Color();
+            Color slotColor = new Color();
             string tierColor = ColorPicker.getColorFromTier(currentItem.tier);
-            ColorUtility.TryParseHtmlString(tierColor, out tempColor);
-            slotControl.gameObject.GetComponent<Image>().color = tempColor;
+            ColorUtility.TryParseHtmlString(tierColor, out slotColor);
+            slotControl.gameObject.GetComponent<Image>().color = slotColor;
 
             // instantiate new obj
             string itemPath = LoaderImage.getItemImagePathByItem(currentItem);
@@ -119,11 +119,11 @@ public class PocketControl : MonoBehaviour
                 Destroy(childTransform.gameObject);
             }
 
-            Color tempColor = new Color();
+            Color slotColor = new Color();
             // An empty slot uses the tier 1 color.
             string tierColor = ColorPicker.getColorFromTier(1);
-            ColorUtility.TryParseHtmlString(tierColor, out tempColor);
-            slotControl.gameObject.GetComponent<Image>().color = tempColor;
+            ColorUtility.TryParseHtmlString(tierColor, out slotColor);
+            slotControl.gameObject.GetComponent<Image>().color = slotColor;
 
             slotControl.itemText.text = "空";
         }

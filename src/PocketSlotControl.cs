@@ -42,10 +42,10 @@ public class PocketSlotControl : MonoBehaviour
             if (pickItem == null)
             {
                 // set the icon color
-                Color tempColor = new Color();
+                Color slotColor = new Color();
                 string tierColor = ColorPicker.getColorFromTier(1);
-                ColorUtility.TryParseHtmlString(tierColor, out tempColor);
-                gameObject.GetComponent<Image>().color = tempColor;
+                ColorUtility.TryParseHtmlString(tierColor, out slotColor);
+                gameObject.GetComponent<Image>().color = slotColor;
 
                 this.itemText.text = "空";
 
@@ -76,10 +76,10 @@ public class PocketSlotControl : MonoBehaviour
                 newInstantiatedItemToShow.transform.localScale = Vector3.one;
 
                 // set the icon color
-                Color tempColor = new Color();
+                Color slotColor = new Color();
                 string tierColor = ColorPicker.getColorFromTier(pickItem.tier);
-                ColorUtility.TryParseHtmlString(tierColor, out tempColor);
-                gameObject.GetComponent<Image>().color = tempColor;
+                ColorUtility.TryParseHtmlString(tierColor, out slotColor);
+                gameObject.GetComponent<Image>().color = slotColor;
             }
         }) ;
     }
