@@ -169,12 +169,12 @@ public class ItemPickPanelControl : MonoBehaviour
             Button itemButton = itemObject.GetComponent<Button>();
 
             // set the background color
-            Color tempColor = new Color();
+            Color rowColor = new Color();
             string tierColor = ColorPicker.getColorFromTier(clonedStorageItemList[i].tier);
-            // If the tier color string does not parse, tempColor stays at its default of all
+            // If the tier color string does not parse, rowColor stays at its default of all
             // zeros, which is transparent black.
-            ColorUtility.TryParseHtmlString(tierColor, out tempColor);
-            itemObject.GetComponent<Image>().color = tempColor;
+            ColorUtility.TryParseHtmlString(tierColor, out rowColor);
+            itemObject.GetComponent<Image>().color = rowColor;
 
             // Copied into a local so each listener holds its own item rather than the loop
             // variable.
