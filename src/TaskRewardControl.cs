@@ -96,8 +96,8 @@ public class TaskRewardControl : MonoBehaviour
             }
             else {
                 // For other types, b is the item id and a is the count.
-                Item tempItem = DatabaseItem.LoadItemFromIdNumber(selectedTrophy.entryId, selectedTrophy.deltaValue);
-                rewardString = "获得 " + ColorPicker.getRichTextWithColor(tempItem.name + " x " + tempItem.number, ColorPicker.getColorFromTier(tempItem.tier));
+                Item rewardItem = DatabaseItem.LoadItemFromIdNumber(selectedTrophy.entryId, selectedTrophy.deltaValue);
+                rewardString = "获得 " + ColorPicker.getRichTextWithColor(rewardItem.name + " x " + rewardItem.number, ColorPicker.getColorFromTier(rewardItem.tier));
             }
             RedeemTrophy(selectedTrophy, randomValue);
             rollingLoopAudioSource.Stop();
@@ -150,11 +150,11 @@ public class TaskRewardControl : MonoBehaviour
         int tier = 1;
         string imagePath = string.Empty;
         if (trophy.type == Trophy.T_ITEM) {
-            Item tempItem = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
-            tier = tempItem.tier;
-            imagePath = LoaderImage.getItemImagePathByItem(tempItem);
+            Item rewardItem = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
+            tier = rewardItem.tier;
+            imagePath = LoaderImage.getItemImagePathByItem(rewardItem);
 
-            rewardText.text = ColorPicker.getRichTextWithColor(tempItem.name + " x " + tempItem.number, ColorPicker.getColorFromTier(tier));
+            rewardText.text = ColorPicker.getRichTextWithColor(rewardItem.name + " x " + rewardItem.number, ColorPicker.getColorFromTier(tier));
         }
         else if (trophy.type == 16) {
             tier = 5;
