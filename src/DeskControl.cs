@@ -64,11 +64,10 @@ public class DeskControl : MonoBehaviour {
 			slotControl.itemText.text = currentItem.name;
 
 			//set bg color
-			Color tempColor;
-			tempColor = new Color();
+			Color slotColor = new Color();
 			string colorString = ColorPicker.getColorFromTier(currentItem.tier);
-			ColorUtility.TryParseHtmlString(colorString,out tempColor);
-			slotControl.gameObject.GetComponent<Image>().color = tempColor;
+			ColorUtility.TryParseHtmlString(colorString,out slotColor);
+			slotControl.gameObject.GetComponent<Image>().color = slotColor;
 				
 			//generate icon image
 			string imagePath = LoaderImage.getItemImagePathByItem(currentItem);
@@ -78,7 +77,7 @@ public class DeskControl : MonoBehaviour {
 			
 			// An empty path uses the default book prefab, the same fallback as the book panel.
 			GameObject prefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
-			GameObject imageItem =(GameObject)Instantiate(prefab);
+			GameObject imageItem =Instantiate(prefab);
 			
 			imageItem.transform.SetParent(slotControl.imageHolder.transform);
 			imageItem.transform.localPosition = Vector3.zero;
@@ -92,11 +91,10 @@ public class DeskControl : MonoBehaviour {
 			}
 			
 			//set bg color
-			Color tempColor;
-			tempColor = new Color();
+			Color slotColor = new Color();
 			string colorString = ColorPicker.getColorFromTier(1);
-			ColorUtility.TryParseHtmlString(colorString,out tempColor);
-			slotControl.gameObject.GetComponent<Image>().color = tempColor;
+			ColorUtility.TryParseHtmlString(colorString,out slotColor);
+			slotControl.gameObject.GetComponent<Image>().color = slotColor;
 
 			//set text
 			slotControl.itemText.text = "空";
