@@ -136,8 +136,6 @@ public class PreloadSceneSetup : MonoBehaviour {
 
 	public void   setUpBackHomeStatus(PlayerData playerData, double dif) {
 		int singleIntervalAbsoluteTime = AverageSingleEventInterval * 10 / playerData.travelSpeed;
-		int maxTimeSeconds = stayHomeMin;
-		int minTimeSeconds = stayHomeMax;
 		if (playerData.atHome) {
 			Debug.Log ("at home");
 			if (!playerData.firstOutAlready) {
@@ -150,12 +148,12 @@ public class PreloadSceneSetup : MonoBehaviour {
 			Debug.Log ("stay left:" + playerData.stayTimeLeft);
 			if (playerData.stayTimeLeft <= 0) {
 				if (0 - playerData.stayTimeLeft > singleIntervalAbsoluteTime) {
-					long number = (0 - playerData.stayTimeLeft) / singleIntervalAbsoluteTime;
-					if (number > eventLimit)
-						number = eventLimit;
+					long elapsedIntervals = (0 - playerData.stayTimeLeft) / singleIntervalAbsoluteTime;
+					if (elapsedIntervals > eventLimit)
+						elapsedIntervals = eventLimit;
 					int realEventNumber = GetRealEventNumber (playerData.unCheckedEvents);
 					if (realEventNumber < eventLimit) {
-						long generateEventCount = realEventNumber + number <= eventLimit ? number : eventLimit - realEventNumber;
+						long generateEventCount = realEventNumber + elapsedIntervals <= eventLimit ? elapsedIntervals : eventLimit - realEventNumber;
 						for (int i = 0; i < generateEventCount; i++) {
 							playerData.unCheckedEvents.Enqueue (RandomControl.getRandomEvent(playerData));
 						}
@@ -172,7 +170,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 							playerData.unCheckedEvents.Enqueue (DatabaseEvent.MakeBackHomeEvent (resultString, income, result [2], result [0], result [1]));
 						}
 						playerData.travelTimeLeft = 0;
-						playerData.stayTimeLeft = UnityEngine.Random.Range (maxTimeSeconds, minTimeSeconds);
+						playerData.stayTimeLeft = UnityEngine.Random.Range (stayHomeMin, stayHomeMax);
 						Debug.Log ("stay left after change:" + playerData.stayTimeLeft);
 						SetupPlayerWhenBackHome ();
 					} else {
@@ -208,13 +206,13 @@ public class PreloadSceneSetup : MonoBehaviour {
 			Debug.Log ("travel left:" + playerData.travelTimeLeft);
 			if (playerData.travelTimeLeft <= 0) {
 				if (0 - playerData.travelTimeLeft > singleIntervalAbsoluteTime) {
-					long number = (0 - playerData.travelTimeLeft) / singleIntervalAbsoluteTime;
-					if (number > eventLimit)
-						number = eventLimit;
-					Debug.Log ("number:" + number);
+					long elapsedIntervals = (0 - playerData.travelTimeLeft) / singleIntervalAbsoluteTime;
+					if (elapsedIntervals > eventLimit)
+						elapsedIntervals = eventLimit;
+					Debug.Log ("number:" + elapsedIntervals);
 					int realEventNumber = GetRealEventNumber (playerData.unCheckedEvents);
 					if (realEventNumber < eventLimit) {
-						long generateEventCount = realEventNumber + number <= eventLimit ? number : eventLimit - realEventNumber;
+						long generateEventCount = realEventNumber + elapsedIntervals <= eventLimit ? elapsedIntervals : eventLimit - realEventNumber;
 						for (int i = 0; i < generateEventCount; i++) {
 							playerData.unCheckedEvents.Enqueue (RandomControl.getRandomEvent(playerData));
 						}
@@ -230,7 +228,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 							playerData.unCheckedEvents.Enqueue (DatabaseEvent.MakeBackHomeEvent (resultString, income, result [2], result [0], result [1]));
 						}
 						playerData.travelTimeLeft = 0;
-						playerData.stayTimeLeft = UnityEngine.Random.Range (maxTimeSeconds, minTimeSeconds);
+						playerData.stayTimeLeft = UnityEngine.Random.Range (stayHomeMin, stayHomeMax);
 						SetupPlayerWhenBackHome ();
 					} else {
 						Event ev = new Event ();
@@ -257,7 +255,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 					}
 					if (GetRealEventNumber (playerData.unCheckedEvents) < eventLimit) 
 						playerData.unCheckedEvents.Enqueue (RandomControl.getRandomEvent(playerData));
-					playerData.stayTimeLeft = UnityEngine.Random.Range (maxTimeSeconds, minTimeSeconds);
+					playerData.stayTimeLeft = UnityEngine.Random.Range (stayHomeMin, stayHomeMax);
 					playerData.travelTimeLeft = 0;
 					SetupPlayerWhenBackHome ();
 				}
@@ -283,7 +281,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 
 		int actualMoneyTaken = UniversalClass.playerData.silver >= UniversalClass.playerData.reservedMoney ? UniversalClass.playerData.reservedMoney : UniversalClass.playerData.silver;
 		UniversalClass.playerData.silver = UniversalClass.playerData.silver - actualMoneyTaken;
-		UniversalClass.playerData.pocketMoney = (int)actualMoneyTaken;
+		UniversalClass.playerData.pocketMoney = actualMoneyTaken;
 	}
 
 	public void SetupPlayerWhenBackHome() {
@@ -308,13 +306,11 @@ public class PreloadSceneSetup : MonoBehaviour {
 		UniversalClass.playerData.silver = UniversalClass.playerData.silver + UniversalClass.playerData.pocketMoney;
 		int actualMoneyTaken = UniversalClass.playerData.silver >= UniversalClass.playerData.reservedMoney ? UniversalClass.playerData.reservedMoney : UniversalClass.playerData.silver;
 		UniversalClass.playerData.silver = UniversalClass.playerData.silver - actualMoneyTaken;
-		UniversalClass.playerData.pocketMoney = (int)actualMoneyTaken;
+		UniversalClass.playerData.pocketMoney = actualMoneyTaken;
 	}
 
 	public static int GenerateNextTravelTime(PlayerData playerData) {
-		int maxTimeSeconds = travelMin;
-		int minTimeSeconds = travelMax;
-		int nextTravelTime = UnityEngine.Random.Range (maxTimeSeconds * 10 / playerData.travelSpeed, minTimeSeconds * 10/ playerData.travelSpeed);
+		int nextTravelTime = UnityEngine.Random.Range (travelMin * 10 / playerData.travelSpeed, travelMax * 10/ playerData.travelSpeed);
 
 		return nextTravelTime;
 	}
@@ -334,19 +330,19 @@ public class PreloadSceneSetup : MonoBehaviour {
 		int workExp = 0;
 		if (playerData.equippedWorkItem != null) {
 			switch (playerData.equippedWorkItem.subType) {
-			case 1:
+			case UtilsPlayer.WORK_TYPE_WOOD:
 				//木工，看勇 
 				workExp = playerData.equippedWorkItem.exp + UtilsPlayer.getWorkTier (playerData.biliWorkExp) * 10;
 				break;
-			case 2:
+			case UtilsPlayer.WORK_TYPE_WUSHU:
 				//铁匠，看仁
 				workExp = playerData.equippedWorkItem.exp +UtilsPlayer.getWorkTier (playerData.genguWorkExp) * 10;
 				break;
-			case 3:
+			case UtilsPlayer.WORK_TYPE_DIAOYU:
 				//街头艺人，看义 
 				workExp = playerData.equippedWorkItem.exp + UtilsPlayer.getWorkTier (playerData.qiliWorkExp) * 10;
 				break;
-			case 4:
+			case UtilsPlayer.WORK_TYPE_KUAIDI:
 				//送货，看敏
 				workExp = playerData.equippedWorkItem.exp + UtilsPlayer.getWorkTier (playerData.shenfaWorkExp) * 10;
 				break;
@@ -368,7 +364,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 		resultString += " " + income + " 文铜钱";
 		if (playerData.equippedWorkItem != null) {
 			switch (playerData.equippedWorkItem.subType) {
-			case 1:
+			case UtilsPlayer.WORK_TYPE_WOOD:
 				resultString = "树林中伐木，贩卖木材，挣得 " + income + " 文铜钱。";
 				if (powerUp != 0) {
 					resultString += "感觉手臂更加粗壮了！ 勇 +" + powerUp + "。";
@@ -377,7 +373,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 					resultString += "在伐木的过程中似乎想通了什么！ 智 +" + wuXingUp + "。";
 				}
 				break;
-			case 2:
+			case UtilsPlayer.WORK_TYPE_WUSHU:
 				resultString = "沿途卖艺，表演胸口碎大石，挣得 " + income + " 文铜钱。";
 				if (powerUp != 0) {
 					resultString += "感觉胸肌更加发达了！ 仁 +" + powerUp + "。";
@@ -386,7 +382,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 					resultString += "铁锤砸下一瞬间犹如醍醐灌顶！ 智 +" + wuXingUp + "。";
 				}
 				break;
-			case 3:
+			case UtilsPlayer.WORK_TYPE_DIAOYU:
 				resultString = "路过水边时，钓鱼贩卖，挣得 " + income + " 文铜钱。";
 				if (powerUp != 0) {
 					resultString += "感觉气息更加沉稳了！ 义 +" + powerUp + "。";
@@ -395,7 +391,7 @@ public class PreloadSceneSetup : MonoBehaviour {
 					resultString += "钓鱼过程中进入冥想状态，似乎领悟了什么！ 智 +" + wuXingUp + "。";
 				}
 				break;
-			case 4:
+			case UtilsPlayer.WORK_TYPE_KUAIDI:
 				resultString = "经过驿站时，顺路送货，挣得 " + income + " 文铜钱。";
 				if (powerUp != 0) {
 					resultString += "感觉双腿更加灵活了！ 敏 +" + powerUp + "。";
@@ -415,80 +411,80 @@ public class PreloadSceneSetup : MonoBehaviour {
 
 	public static int[] getPowerUp(PlayerData playerData) {
 		int[] result = new int[3];
-		int num1Thres1 = 5;
-		int num1Thres2 = num1Thres1 + 10;
-		int num1Thres3 = num1Thres2 + 15;
-		int num2Thres1 = 5;
+		int powerUpThres1 = 5;
+		int powerUpThres2 = powerUpThres1 + 10;
+		int powerUpThres3 = powerUpThres2 + 15;
+		int wuXingUpDivisor = 5;
 		if (playerData.equippedWorkItem == null)
 			return result;
 		int wuXingThreshold = 30;
 		result[2] = playerData.equippedWorkItem.subType;
 		switch (playerData.equippedWorkItem.subType) {
-		case 1: //砍柴球勇智
+		case UtilsPlayer.WORK_TYPE_WOOD: //砍柴球勇智
 			int randomSeedBili = UnityEngine.Random.Range (0, 50 + (playerData.biliWork + playerData.equippedWorkItem.exp) / 2);
 			if (playerData.biliWork < wuXingThreshold) {
-				if (randomSeedBili <= num1Thres1)
+				if (randomSeedBili <= powerUpThres1)
 					result [0] = 3;
-				else if (randomSeedBili <= num1Thres2)
+				else if (randomSeedBili <= powerUpThres2)
 					result [0] = 2;
-				else if (randomSeedBili <= num1Thres3)
+				else if (randomSeedBili <= powerUpThres3)
 					result [0] = 1;
 			}
 			if (playerData.wuxingWork < wuXingThreshold) {
-				if (randomSeedBili % num2Thres1 == 0)
+				if (randomSeedBili % wuXingUpDivisor == 0)
 					result [1] = 1;
-				else if (randomSeedBili % num2Thres1 == 1)
+				else if (randomSeedBili % wuXingUpDivisor == 1)
 					result [1] = 2;
 			}
 			break;
-		case 2:  //砸石头球仁智
+		case UtilsPlayer.WORK_TYPE_WUSHU:  //砸石头球仁智
 			int randomSeedGengu = UnityEngine.Random.Range (0, 50 + (playerData.genguWork + playerData.equippedWorkItem.exp) / 2);
 			if (playerData.genguWork < wuXingThreshold) {
-				if (randomSeedGengu <= num1Thres1)
+				if (randomSeedGengu <= powerUpThres1)
 					result [0] = 3;
-				else if (randomSeedGengu <= num1Thres2)
+				else if (randomSeedGengu <= powerUpThres2)
 					result [0] = 2;
-				else if (randomSeedGengu <= num1Thres3)
+				else if (randomSeedGengu <= powerUpThres3)
 					result [0] = 1;
 			}
 			if (playerData.wuxingWork < wuXingThreshold) {
-				if (randomSeedGengu % num2Thres1 == 0)
+				if (randomSeedGengu % wuXingUpDivisor == 0)
 					result [1] = 1;
-				else if (randomSeedGengu % num2Thres1 == 1)
+				else if (randomSeedGengu % wuXingUpDivisor == 1)
 					result [1] = 2;
 			}
 			break;
-		case 3: //钓鱼义智
+		case UtilsPlayer.WORK_TYPE_DIAOYU: //钓鱼义智
 			int randomSeedQili = UnityEngine.Random.Range (0, 50 + (playerData.qiliWork + playerData.equippedWorkItem.exp) / 2);
 			if (playerData.qiliWork < wuXingThreshold) {
-				if (randomSeedQili <= num1Thres1)
+				if (randomSeedQili <= powerUpThres1)
 					result [0] = 3;
-				else if (randomSeedQili <= num1Thres2)
+				else if (randomSeedQili <= powerUpThres2)
 					result [0] = 2;
-				else if (randomSeedQili <= num1Thres3)
+				else if (randomSeedQili <= powerUpThres3)
 					result [0] = 1;
 			}
 			if (playerData.wuxingWork < wuXingThreshold) {
-				if (randomSeedQili % num2Thres1 == 0)
+				if (randomSeedQili % wuXingUpDivisor == 0)
 					result [1] = 1;
-				else if (randomSeedQili % num2Thres1 == 1)
+				else if (randomSeedQili % wuXingUpDivisor == 1)
 					result [1] = 2;
 			}
 			break;
-		case 4: //送货敏智
+		case UtilsPlayer.WORK_TYPE_KUAIDI: //送货敏智
 			int randomSeedShenfa = UnityEngine.Random.Range (0, 50 + (playerData.shenfaWork + playerData.equippedWorkItem.exp) / 2);
 			if (playerData.shenfaWork < wuXingThreshold) {
-				if (randomSeedShenfa <= num1Thres1)
+				if (randomSeedShenfa <= powerUpThres1)
 					result [0] = 3;
-				else if (randomSeedShenfa <= num1Thres2)
+				else if (randomSeedShenfa <= powerUpThres2)
 					result [0] = 2;
-				else if (randomSeedShenfa <= num1Thres3)
+				else if (randomSeedShenfa <= powerUpThres3)
 					result [0] = 1;
 			}
 			if (playerData.wuxingWork < wuXingThreshold) {
-				if (randomSeedShenfa % num2Thres1 == 0)
+				if (randomSeedShenfa % wuXingUpDivisor == 0)
 					result [1] = 1;
-				else if (randomSeedShenfa % num2Thres1 == 1)
+				else if (randomSeedShenfa % wuXingUpDivisor == 1)
 					result [1] = 2;
 			}
 			break;
