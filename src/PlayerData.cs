@@ -172,16 +172,16 @@ public class PlayerData{
 		// Task ids 1 to 99 are probed. Ids with no database task are skipped, so savedTasks holds
 		// only existing tasks, in id order.
 		for(int i = 1;i <= 99; i ++){
-			TaskForSave tempTask = new TaskForSave();
-			tempTask.id = i;
-			Task dbTask = DatabaseTask.LoadTaskFromId(tempTask.id);
+			TaskForSave savedTask = new TaskForSave();
+			savedTask.id = i;
+			Task dbTask = DatabaseTask.LoadTaskFromId(savedTask.id);
 
 			if (dbTask == null) {
 				continue;
 			}
 
-			tempTask.progress = dbTask.progress;
-			savedTasks.Add(tempTask);
+			savedTask.progress = dbTask.progress;
+			savedTasks.Add(savedTask);
 		}
 
 		//add tutorial stuffs
@@ -214,7 +214,7 @@ public class PlayerData{
 		thirdTitles = new List<int>();
 		
 		
-		// Id 133 is at least 109, so it lands in thirdTitles. Line 436 reads thirdTitles[0], so
+		// Id 133 is at least 109, so it lands in thirdTitles. The next line reads thirdTitles[0], so
 		// this call must stay first and the id must stay at 109 or above, or the index throws.
 		AddTitle(133);
 		title3 = thirdTitles[0];
@@ -289,12 +289,11 @@ public class PlayerData{
 	/// </summary>
 	public void AddItem(Item item, int count){
 		if(storageItemList.Contains(item)){
-			Item temp = storageItemList.Find(delegate(Item x){return x.id == item.id; });
-			temp.number = temp.number + count;
+			Item storedItem = storageItemList.Find(delegate(Item x){return x.id == item.id; });
+			storedItem.number = storedItem.number + count;
 		}
 		else{
-			Item temp = DatabaseItem.LoadItemFromIdNumber(item.id, count);
-			storageItemList.Add(temp);
+			storageItemList.Add(DatabaseItem.LoadItemFromIdNumber(item.id, count));
 		}
 	}
 	public void MinusItem(Item item, int count){
@@ -304,12 +303,12 @@ public class PlayerData{
 		}
 		// Items not found in storage are left alone.
 		if(storageItemList.Contains(item)){
-			Item temp = storageItemList.Find(delegate(Item x){return x.id == item.id; });
-			temp.number = temp.number - count;
+			Item storedItem = storageItemList.Find(delegate(Item x){return x.id == item.id; });
+			storedItem.number = storedItem.number - count;
 			// A stack at or below zero is removed; for example, 3 minus 5 gives -2 and the entry
 			// goes.
-			if(temp.number <= 0)
-				storageItemList.Remove(temp);
+			if(storedItem.number <= 0)
+				storageItemList.Remove(storedItem);
 			
 		}
 	}
