@@ -52,13 +52,13 @@ public class RandomControl {
 
 
 	public static int findPossibleEventId(List<int> playerEventIdList, List<int> blockedEventIdList) {
-		string tempAllEvents = string.Empty;
+		string possibleEventsText = string.Empty;
 
 		List<int> realAllEventId = ShuffleList (playerEventIdList);
 		for (int i = 0; i < realAllEventId.Count; i++) {
-			tempAllEvents = tempAllEvents + realAllEventId [i] + ",";
+			possibleEventsText = possibleEventsText + realAllEventId [i] + ",";
 		}
-		Debug.Log("possible events:" + tempAllEvents);
+		Debug.Log("possible events:" + possibleEventsText);
 
 		for (int i = 0; i < blockedEventIdList.Count; i++) {
 			if (realAllEventId.Contains(blockedEventIdList[i])) {
@@ -69,7 +69,7 @@ public class RandomControl {
 		if (realAllEventId.Count > 0) { // still has that special event to pick
 			return realAllEventId[0];
 		} else {
-			return -9999;
+			return RandomResult.eventIdNoEventFind;
 		}
 	}
 
