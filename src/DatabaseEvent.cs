@@ -245,17 +245,17 @@ public class DatabaseEvent
 			for (int i = 0; i < enemyParts.Length; i++) {
 				string[] eachPart = enemyParts[i].Split ('-');
 				if (eachPart.Length == 1) {
-					int tmp = 0;
-					int.TryParse (eachPart [0], out tmp);
-					newEvent.fightNPCIdList.Add (tmp);
+					int npcId = 0;
+					int.TryParse (eachPart [0], out npcId);
+					newEvent.fightNPCIdList.Add (npcId);
 					newEvent.fightNPClevelList.Add (1);
 				} else if (eachPart.Length == 2) {
-					int tmp = 0;
-					int.TryParse (eachPart [0], out tmp);
-					newEvent.fightNPCIdList.Add (tmp);
-					int tmpLevel = 1;
-					int.TryParse (eachPart [1], out tmpLevel);
-					newEvent.fightNPClevelList.Add (tmpLevel);
+					int npcId = 0;
+					int.TryParse (eachPart [0], out npcId);
+					newEvent.fightNPCIdList.Add (npcId);
+					int npcLevel = 1;
+					int.TryParse (eachPart [1], out npcLevel);
+					newEvent.fightNPClevelList.Add (npcLevel);
 				}
 
 			}
@@ -266,9 +266,9 @@ public class DatabaseEvent
 		if (preEvents != null && preEvents.Length > 0) {
 			string[] events = preEvents.Split (',');
 			for (int i = 0; i < events.Length; i++) {
-				int tmp = 0;
-				int.TryParse (events [i], out tmp);
-				newEvent.preEventIds.Add (tmp);
+				int eventId = 0;
+				int.TryParse (events [i], out eventId);
+				newEvent.preEventIds.Add (eventId);
 			}
 		}
 
@@ -276,9 +276,9 @@ public class DatabaseEvent
 		if (postEvents != null && postEvents.Length > 0) {
 			string[] events = postEvents.Split (',');
 			for (int i = 0; i < events.Length; i++) {
-				int tmp = 0;
-				int.TryParse (events [i], out tmp);
-				newEvent.postEventIds.Add (tmp);
+				int eventId = 0;
+				int.TryParse (events [i], out eventId);
+				newEvent.postEventIds.Add (eventId);
 			}
 		}
 
@@ -304,9 +304,9 @@ public class DatabaseEvent
 		//随机战利品	
 		if (eventJsonObject.possibleTrophys != null && eventJsonObject.possibleTrophys.Length > 0) {
 			string possibleTrophysString = eventJsonObject.possibleTrophys;
-			string[] trophysString1 = possibleTrophysString.Split (',');
-			for (int i = 0; i < trophysString1.Length; i++) {
-				string[] eachParts = trophysString1 [i].Split ('/');
+			string[] possibleTrophyEntries = possibleTrophysString.Split (',');
+			for (int i = 0; i < possibleTrophyEntries.Length; i++) {
+				string[] eachParts = possibleTrophyEntries [i].Split ('/');
 				// Split always returns at least one element, so this guard never skips; an entry
 				// with fewer than five '/' fields throws at the possibility read.
 				if (eachParts.Length > 0) {
@@ -528,14 +528,14 @@ public class DatabaseEvent
 		if (eventJsonObject.trophys != null && eventJsonObject.trophys.Length > 0) {
 			// Trophy groups are chosen by subIndex, and fall back to the first group when the list
 			// has fewer groups.
-			string[] arrayString = eventJsonObject.trophys.Split (';');
-			string output = string.Empty;
-			if (subIndex >= arrayString.Length) {
-				output = arrayString [0];
+			string[] trophyGroups = eventJsonObject.trophys.Split (';');
+			string trophyGroup = string.Empty;
+			if (subIndex >= trophyGroups.Length) {
+				trophyGroup = trophyGroups [0];
 			} else {
-				output = arrayString[subIndex];
+				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = output.Split (',');
+			string[] trophysString = trophyGroup.Split (',');
 			for (int i = 0; i < trophysString.Length; i++) {
 				Trophy newTrophy = new Trophy ();
 				string[] eachParts = trophysString [i].Split ('/');
@@ -560,14 +560,14 @@ public class DatabaseEvent
 		}
 
 		if (eventJsonObject.leftTrophys != null && eventJsonObject.leftTrophys.Length > 0) {
-			string[] arrayString = eventJsonObject.leftTrophys.Split (';');
-			string output = string.Empty;
-			if (subIndex >= arrayString.Length) {
-				output = arrayString [0];
+			string[] trophyGroups = eventJsonObject.leftTrophys.Split (';');
+			string trophyGroup = string.Empty;
+			if (subIndex >= trophyGroups.Length) {
+				trophyGroup = trophyGroups [0];
 			} else {
-				output = arrayString[subIndex];
+				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = output.Split (',');
+			string[] trophysString = trophyGroup.Split (',');
 			for (int i = 0; i < trophysString.Length; i++) {
 				Trophy newTrophy = new Trophy ();
 				string[] eachParts = trophysString [i].Split ('/');
@@ -595,14 +595,14 @@ public class DatabaseEvent
 		}
 
 		if (eventJsonObject.possibleTrophys != null && eventJsonObject.possibleTrophys.Length > 0) {
-			string[] arrayString = eventJsonObject.possibleTrophys.Split (';');
-			string output = string.Empty;
-			if (subIndex >= arrayString.Length) {
-				output = arrayString [0];
+			string[] trophyGroups = eventJsonObject.possibleTrophys.Split (';');
+			string trophyGroup = string.Empty;
+			if (subIndex >= trophyGroups.Length) {
+				trophyGroup = trophyGroups [0];
 			} else {
-				output = arrayString[subIndex];
+				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = output.Split (',');
+			string[] trophysString = trophyGroup.Split (',');
 			for (int i = 0; i < trophysString.Length; i++) {
 				string[] eachParts = trophysString [i].Split ('/');
 				if (eachParts.Length > 0) {
@@ -712,7 +712,7 @@ public class DatabaseEvent
 	public static Event parseJsonEventToEvent(EventJson eventJsonObject, PlayerData playerData)
 	{
 		// Gendered forms of address fill the placeholders name1 to name4 in story text.
-		string gerichName = playerData.genderF?"小妹":"小弟";
+		string youngerName = playerData.genderF?"小妹":"小弟";
 		string gtitleName = playerData.genderF?"贤妹":"贤弟";
 		string gfriendName = playerData.genderF?"姑娘":"兄台";
 		string biggerName = playerData.genderF?"阿姐":"大哥";
@@ -728,7 +728,7 @@ public class DatabaseEvent
 		// non-null, or parsing throws.
 		newEvent._eventDisplayString = eventJsonObject.displayString
 			.Replace("yourname", "&"+playerData.name+"&")
-			.Replace("name1",gerichName)
+			.Replace("name1",youngerName)
 			.Replace("name2",gtitleName)
 			.Replace("name3",gfriendName)
 			.Replace("name4",biggerName);
@@ -748,13 +748,13 @@ public class DatabaseEvent
 		newEvent.rightChoice = eventJsonObject.rightChoice;
 		newEvent.leftSuccessString = eventJsonObject.leftSuccessString
 			.Replace("yourname", "&"+playerData.name+"&")
-			.Replace("name1",gerichName)
+			.Replace("name1",youngerName)
 			.Replace("name2",gtitleName)
 			.Replace("name3",gfriendName)
 			.Replace("name4",biggerName);
 		newEvent.rightSuccessString = eventJsonObject.rightSuccessString
 			.Replace("yourname", "&"+playerData.name+"&")
-			.Replace("name1",gerichName)
+			.Replace("name1",youngerName)
 			.Replace("name2",gtitleName)
 			.Replace("name3",gfriendName)
 			.Replace("name4",biggerName);
@@ -762,13 +762,13 @@ public class DatabaseEvent
 		newEvent.rightFailString = eventJsonObject.rightFailString;
 		newEvent.leftConditionSuccessString = eventJsonObject.leftConditionSuccessString
 			.Replace("yourname", "&"+playerData.name+"&")
-			.Replace("name1",gerichName)
+			.Replace("name1",youngerName)
 			.Replace("name2",gtitleName)
 			.Replace("name3",gfriendName)
 			.Replace("name4",biggerName);
 		newEvent.rightConditionSuccessString = eventJsonObject.rightConditionSuccessString
 			.Replace("yourname", "&"+playerData.name+"&")
-			.Replace("name1",gerichName)
+			.Replace("name1",youngerName)
 			.Replace("name2",gtitleName)
 			.Replace("name3",gfriendName)
 			.Replace("name4",biggerName);
@@ -793,8 +793,8 @@ public class DatabaseEvent
 				if (eachPart.Length == 2) {
 					int.TryParse (eachPart [1], out level);
 				}
-				int tmp = 0;
-				int.TryParse (eachPart [0], out tmp);
+				int npcId = 0;
+				int.TryParse (eachPart [0], out npcId);
 
 				// For story events 5 to 68, each cleared king raises enemy level by 7; for example
 				// 3 kings turn level 10 into level 31.
@@ -802,7 +802,7 @@ public class DatabaseEvent
 					level += playerData.clearedKings.Count * 7;
 				}
 
-				newEvent.fightNPCIdList.Add(tmp);
+				newEvent.fightNPCIdList.Add(npcId);
 				newEvent.fightNPClevelList.Add(level);
 			}
 		}
@@ -812,9 +812,9 @@ public class DatabaseEvent
 		if (preEvents != null && preEvents.Length > 0) {
 			string[] events = preEvents.Split (',');
 			for (int i = 0; i < events.Length; i++) {
-				int tmp = 0;
-				int.TryParse (events [i], out tmp);
-				newEvent.preEventIds.Add (tmp);
+				int eventId = 0;
+				int.TryParse (events [i], out eventId);
+				newEvent.preEventIds.Add (eventId);
 			}
 		}
 
@@ -822,9 +822,9 @@ public class DatabaseEvent
 		if (postEvents != null && postEvents.Length > 0) {
 			string[] events = postEvents.Split (',');
 			for (int i = 0; i < events.Length; i++) {
-				int tmp = 0;
-				int.TryParse (events [i], out tmp);
-				newEvent.postEventIds.Add (tmp);
+				int eventId = 0;
+				int.TryParse (events [i], out eventId);
+				newEvent.postEventIds.Add (eventId);
 			}
 		}
 
@@ -832,9 +832,9 @@ public class DatabaseEvent
 		if (blockEvents != null && blockEvents.Length > 0) {
 			string[] events = blockEvents.Split (',');
 			for (int i = 0; i < events.Length; i++) {
-				int tmp = 0;
-				int.TryParse (events [i], out tmp);
-				newEvent.blockEventIds.Add (tmp);
+				int eventId = 0;
+				int.TryParse (events [i], out eventId);
+				newEvent.blockEventIds.Add (eventId);
 			}
 		}
 
@@ -861,7 +861,7 @@ public class DatabaseEvent
 
 		newEvent.postEventStringSuccess = eventJsonObject.postEventStringSuccess
 			.Replace("yourname", "&"+playerData.name+"&")
-			.Replace("name1",gerichName)
+			.Replace("name1",youngerName)
 			.Replace("name2",gtitleName)
 			.Replace("name3",gfriendName)
 			.Replace("name4",biggerName);
@@ -951,12 +951,12 @@ public class DatabaseEvent
 				if (eachPart.Length == 2) {
 					int.TryParse (eachPart [1], out level);
 				}
-				int tmp = 0;
-				int.TryParse (eachPart [0], out tmp);
+				int npcId = 0;
+				int.TryParse (eachPart [0], out npcId);
 				// Side enemies with an id of 0 or less, or an unparsed id, are dropped along with
 				// their level, which keeps the two lists aligned.
-				if (tmp > 0) {
-					newEvent.leftEnemies.Add (tmp);
+				if (npcId > 0) {
+					newEvent.leftEnemies.Add (npcId);
 					newEvent.leftEnemiesLevels.Add (level);
 				}
 			}
@@ -971,10 +971,10 @@ public class DatabaseEvent
 				if (eachPart.Length == 2) {
 					int.TryParse (eachPart [1], out level);
 				}
-				int tmp = 0;
-				int.TryParse (eachPart [0], out tmp);
-				if (tmp > 0) {
-					newEvent.rightEnemies.Add (tmp);
+				int npcId = 0;
+				int.TryParse (eachPart [0], out npcId);
+				if (npcId > 0) {
+					newEvent.rightEnemies.Add (npcId);
 					newEvent.rightEnemiesLevels.Add (level);
 				}
 			}
@@ -1210,35 +1210,35 @@ public class DatabaseEvent
 		ne.type = GameEvent.E_BACK_HOME;
 		ne._eventDisplayString = display;
 
-		Trophy trophy1 = new Trophy ();
-		trophy1.type = Trophy.T_S;
-		trophy1.deltaValue = income;
-		ne.trophyList.Add (trophy1);
+		Trophy incomeTrophy = new Trophy ();
+		incomeTrophy.type = Trophy.T_S;
+		incomeTrophy.deltaValue = income;
+		ne.trophyList.Add (incomeTrophy);
 
 		if (powerUp > 0) {
-			Trophy trophy2 = new Trophy ();
-			trophy2.type = Trophy.T_POWER;
-			trophy2.entryId = powerType;
-			trophy2.deltaValue = powerUp;
-			ne.trophyList.Add (trophy2);
+			Trophy powerTrophy = new Trophy ();
+			powerTrophy.type = Trophy.T_POWER;
+			powerTrophy.entryId = powerType;
+			powerTrophy.deltaValue = powerUp;
+			ne.trophyList.Add (powerTrophy);
 		}
 
 		if (wuxingUp > 0) {
-			Trophy trophy3 = new Trophy ();
-			trophy3.type = Trophy.T_POWER;
+			Trophy wuxingTrophy = new Trophy ();
+			wuxingTrophy.type = Trophy.T_POWER;
 			// Wuxing growth is a power trophy keyed by this item constant.
-			trophy3.entryId = Item.I_AS4;
-			trophy3.deltaValue = wuxingUp;
-			ne.trophyList.Add (trophy3);
+			wuxingTrophy.entryId = Item.I_AS4;
+			wuxingTrophy.deltaValue = wuxingUp;
+			ne.trophyList.Add (wuxingTrophy);
 		}
 
 		if (powerType != GameItem.S_NULL) {
-			Trophy trophy4 = new Trophy ();
-			trophy4.type = Trophy.T_EXP;
-			trophy4.entryId = powerType;
+			Trophy expTrophy = new Trophy ();
+			expTrophy.type = Trophy.T_EXP;
+			expTrophy.entryId = powerType;
 			// Each non-null power type always earns 5 to 10 exp.
-			trophy4.deltaValue = UnityEngine.Random.Range (5, 11);
-			ne.trophyList.Add (trophy4);
+			expTrophy.deltaValue = UnityEngine.Random.Range (5, 11);
+			ne.trophyList.Add (expTrophy);
 		}
 
 		return ne;
@@ -1258,33 +1258,33 @@ public class DatabaseEvent
 		ne.type = GameEvent.E_BACK_HOME;
 		ne._eventDisplayString = display;
 
-		Trophy trophy1 = new Trophy ();
-		trophy1.type = Trophy.T_S;
-		trophy1.deltaValue = income;
-		ne.trophyList.Add (trophy1);
+		Trophy incomeTrophy = new Trophy ();
+		incomeTrophy.type = Trophy.T_S;
+		incomeTrophy.deltaValue = income;
+		ne.trophyList.Add (incomeTrophy);
 
 		if (powerUp > 0) {
-			Trophy trophy2 = new Trophy ();
-			trophy2.type = Trophy.T_POWER;
-			trophy2.entryId = powerType;
-			trophy2.deltaValue = powerUp;
-			ne.trophyList.Add (trophy2);
+			Trophy powerTrophy = new Trophy ();
+			powerTrophy.type = Trophy.T_POWER;
+			powerTrophy.entryId = powerType;
+			powerTrophy.deltaValue = powerUp;
+			ne.trophyList.Add (powerTrophy);
 		}
 
 		if (wuxingUp > 0) {
-			Trophy trophy3 = new Trophy ();
-			trophy3.type = Trophy.T_POWER;
-			trophy3.entryId = Item.I_AS4;
-			trophy3.deltaValue = wuxingUp;
-			ne.trophyList.Add (trophy3);
+			Trophy wuxingTrophy = new Trophy ();
+			wuxingTrophy.type = Trophy.T_POWER;
+			wuxingTrophy.entryId = Item.I_AS4;
+			wuxingTrophy.deltaValue = wuxingUp;
+			ne.trophyList.Add (wuxingTrophy);
 		}
 
 		if (powerType != GameItem.S_NULL) {
-			Trophy trophy4 = new Trophy ();
-			trophy4.type = Trophy.T_EXP;
-			trophy4.entryId = powerType;
-			trophy4.deltaValue = UnityEngine.Random.Range (5, 11);
-			ne.trophyList.Add (trophy4);
+			Trophy expTrophy = new Trophy ();
+			expTrophy.type = Trophy.T_EXP;
+			expTrophy.entryId = powerType;
+			expTrophy.deltaValue = UnityEngine.Random.Range (5, 11);
+			ne.trophyList.Add (expTrophy);
 		}
 
 		return ne;
