@@ -10,7 +10,7 @@ public class DatabaseWugong {
 
     /// <summary>
     /// These are indexed by wugong type, so type must be between 0 and 8. Only criticalRates is
-    /// read in the shown code.
+    /// read.
     /// </summary>
     private static float[] perfectDefRates = { 0, 0.03f, 0.01f, 0.01f, 0.03f, 0.05f, 0, 0, 0 };
     private static float[] criticalRates = { 0, 0.05f, 0.08f, 0.1f, 0.05f, 0.05f, 0.08f, 0, 0 };
@@ -40,38 +40,38 @@ public class DatabaseWugong {
     public static Wugong LoadWugongFromId(int wugongId) {
         // These defaults are always overwritten by the parse below. An id missing from the map
         // throws KeyNotFoundException instead of returning this placeholder.
-        Wugong s = new Wugong();
-        s.id = 0;
-        s.damage = 1;
-        s.qi = 1;
-        s.name = "花拳绣腿";
+        Wugong wugong = new Wugong();
+        wugong.id = 0;
+        wugong.damage = 1;
+        wugong.qi = 1;
+        wugong.name = "花拳绣腿";
 
         if (wugongMap == null)
         {
             initWugongMap();
         }
 
-        s = parseJsonWugongToWugong(wugongMap[wugongId]);
+        wugong = parseJsonWugongToWugong(wugongMap[wugongId]);
 
-        return s;
+        return wugong;
     }
 
     public static Wugong LoadWugongFromIdLevel(int wugongId, int level) {
-        Wugong s = new Wugong();
-        s.id = 0;
-        s.damage = 1;
-        s.qi = 1;
-        s.name = "花拳绣腿";
+        Wugong wugong = new Wugong();
+        wugong.id = 0;
+        wugong.damage = 1;
+        wugong.qi = 1;
+        wugong.name = "花拳绣腿";
 
         if (wugongMap == null)
         {
             initWugongMap();
         }
 
-        s = parseJsonWugongToWugong(wugongMap[wugongId]);
-        s.level = level;
+        wugong = parseJsonWugongToWugong(wugongMap[wugongId]);
+        wugong.level = level;
 
-        return s;
+        return wugong;
     }
 
     public static WugongEffect LoadWugongEffectFromId(int wugongEffectId)
@@ -91,7 +91,7 @@ public class DatabaseWugong {
 
     public static Wugong parseJsonWugongToWugong(WugongJson wugongJson) {
         Wugong parsedWugong = new Wugong();
-        //解析成item里的各種值
+        //解析成Wugong里的各種值
         parsedWugong.id = wugongJson.id;
         parsedWugong.name = wugongJson.name;
         parsedWugong.type = wugongJson.type;
@@ -252,7 +252,7 @@ public class DatabaseWugong {
     {
         WugongEffect parsedWugongEffect = new WugongEffect();
 
-        //解析成Wugong里的各種值
+        //解析成WugongEffect里的各種值
         parsedWugongEffect.id = wugongEffectJson.id;
         parsedWugongEffect.name = wugongEffectJson.name;
         parsedWugongEffect.fullName = wugongEffectJson.fullName;
@@ -314,9 +314,9 @@ public class DatabaseWugong {
 
             for (int i = 0; i < buffDurationStringList.Length; i++)
             {
-                int chance = 0;
-                int.TryParse(buffDurationStringList[i], out chance);
-                parsedBuffDurations[i] = chance;
+                int duration = 0;
+                int.TryParse(buffDurationStringList[i], out duration);
+                parsedBuffDurations[i] = duration;
             }
 
             parsedWugongEffect.buffDurations = parsedBuffDurations;
