@@ -438,8 +438,8 @@ public class DataBase{
 			// Spreads the 12 money tiers over the 43 power title colours, e.g. tier 5 gives
 			// 5*42/11 = 19 and tier 11 gives 42, the last colour. This holds only while
 			// powerTitleColors has at least as many entries as there are tiers.
-			int coloriter = (current*(powerTitleColors.Length-1))/(moneyTierValues.Length-1);
-			return ColorPicker.getRichTextWithColor(res,powerTitleColors[coloriter]);
+			int colorIndex = (current*(powerTitleColors.Length-1))/(moneyTierValues.Length-1);
+			return ColorPicker.getRichTextWithColor(res,powerTitleColors[colorIndex]);
 		}else{
 			return res;
 		}
@@ -460,8 +460,8 @@ public class DataBase{
 		}
 		if(hasColor){
 			// Same scaling as the money title: tier 11 reaches index 42, tier 0 stays at white.
-			int coloriter = (current*(powerTitleColors.Length-1))/(repTierValues.Length-1);
-			return ColorPicker.getRichTextWithColor(res,powerTitleColors[coloriter]);
+			int colorIndex = (current*(powerTitleColors.Length-1))/(repTierValues.Length-1);
+			return ColorPicker.getRichTextWithColor(res,powerTitleColors[colorIndex]);
 		}else{
 			return res;
 		}

@@ -130,7 +130,7 @@ public class Event {
         }
 
         Event eventObj = obj as Event;
-        if ((System.Object)eventObj == null)
+        if (eventObj == null)
         {
             return false;
         }
