@@ -24,7 +24,7 @@ public class DataTestManager : MonoBehaviour
         DatabaseEvent.initSpecialEventMap(playerData);
         var map = DatabaseEvent.getSpecialMap();
         foreach (var entry in map) {
-            Event e = DatabaseEvent.LoadEventJson(entry.Key, playerData);
+            DatabaseEvent.LoadEventJson(entry.Key, playerData);
         }
     }
 }

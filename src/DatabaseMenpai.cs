@@ -179,17 +179,17 @@ public class DatabaseMenpai
         if (leftTrophysString != null && leftTrophysString.Length > 0)
         {
             // A trailing ";" leaves an empty final group, which also throws.
-            string[] eventsArray = leftTrophysString.Split(';');
-            for (int i = 0; i < eventsArray.Length; i++)
+            string[] trophyGroups = leftTrophysString.Split(';');
+            for (int i = 0; i < trophyGroups.Length; i++)
             {
-                string[] eachEventArray = eventsArray[i].Split(',');
+                string[] trophyFields = trophyGroups[i].Split(',');
                 int id = 0;
-                int.TryParse(eachEventArray[0], out id);
+                int.TryParse(trophyFields[0], out id);
                 int type = 0;
-                int.TryParse(eachEventArray[1], out type);
+                int.TryParse(trophyFields[1], out type);
                 int value = 0;
-                int.TryParse(eachEventArray[2], out value);
-                string title = eachEventArray[3];
+                int.TryParse(trophyFields[2], out value);
+                string title = trophyFields[3];
                 Trophy trophy = new Trophy(id, type, value, title);
                 toReturn.leftTrophys.Add(trophy);
             }
@@ -199,17 +199,17 @@ public class DatabaseMenpai
         string rightTrophysString = eventJsonObject.rightTrophys;
         if (rightTrophysString != null && rightTrophysString.Length > 0)
         {
-            string[] eventsArray = rightTrophysString.Split(';');
-            for (int i = 0; i < eventsArray.Length; i++)
+            string[] trophyGroups = rightTrophysString.Split(';');
+            for (int i = 0; i < trophyGroups.Length; i++)
             {
-                string[] eachEventArray = eventsArray[i].Split(',');
+                string[] trophyFields = trophyGroups[i].Split(',');
                 int id = 0;
-                int.TryParse(eachEventArray[0], out id);
+                int.TryParse(trophyFields[0], out id);
                 int type = 0;
-                int.TryParse(eachEventArray[1], out type);
+                int.TryParse(trophyFields[1], out type);
                 int value = 0;
-                int.TryParse(eachEventArray[2], out value);
-                string title = eachEventArray[3];
+                int.TryParse(trophyFields[2], out value);
+                string title = trophyFields[3];
                 Trophy trophy = new Trophy(id, type, value, title);
                 toReturn.rightTrophys.Add(trophy);
             }
