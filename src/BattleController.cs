@@ -243,7 +243,7 @@ public class BattleController : MonoBehaviour {
                 }
             }
 
-            //A3, special case about Equipment effects on player
+            //special case about Equipment effects on player
             if (player.equippedSpecialItem != null && player.equippedSpecialItem.id < 219 && player.equippedSpecialItem.id > 210) {
                 switch (player.equippedSpecialItem.id) {
                 case 211:
@@ -341,10 +341,10 @@ public class BattleController : MonoBehaviour {
     }
 
     public void StartPVPFight(PlayerData player, Event localEvent) {
-        NPC[] temp =  new NPC[1];
-        temp[0] = UtilsPlayer.GetPVPEnemyFromJson(localEvent.conditionFailedDisplayString, localEvent.fightNPCIdList[0]);
-        temp[0].friendable = true;
-        battleEnemies = temp;
+        NPC[] pvpEnemies =  new NPC[1];
+        pvpEnemies[0] = UtilsPlayer.GetPVPEnemyFromJson(localEvent.conditionFailedDisplayString, localEvent.fightNPCIdList[0]);
+        pvpEnemies[0].friendable = true;
+        battleEnemies = pvpEnemies;
         currentEnemyIndex = 0;
 
         playerFightMan = new FightMan(player);
@@ -569,16 +569,12 @@ public class BattleController : MonoBehaviour {
     private void SetAutoFightText(bool isAutoFight) {
         if (isAutoFight) {
             Color color;
-            color = new Color();
-            string HTMLColour = ColorPicker.colorGreenHp;
-            ColorUtility.TryParseHtmlString(HTMLColour, out color);
+            ColorUtility.TryParseHtmlString(ColorPicker.colorGreenHp, out color);
             autoFightButtonText.text = "开";
             autoFightButtonText.color = color;
         } else {
             Color color;
-            color = new Color();
-            string HTMLColour = ColorPicker.colorDamageRed;
-            ColorUtility.TryParseHtmlString(HTMLColour, out color);
+            ColorUtility.TryParseHtmlString(ColorPicker.colorDamageRed, out color);
             autoFightButtonText.text = "关";
             autoFightButtonText.color = color;
         }
@@ -617,14 +613,14 @@ public class BattleController : MonoBehaviour {
 
             // Equipped wugongs with no pad slot get no button.
             if (availableButtonIndex.ContainsKey(currentWugong.id)) {
-                GameObject firebutton = Instantiate(wugongButtonPrefab);
-                firebutton.transform.SetParent(buttonHolders[availableButtonIndex[currentWugong.id]].transform);
-                firebutton.transform.localPosition = new Vector3(0, 0, -5.0f);
-                firebutton.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+                GameObject fireButtonObject = Instantiate(wugongButtonPrefab);
+                fireButtonObject.transform.SetParent(buttonHolders[availableButtonIndex[currentWugong.id]].transform);
+                fireButtonObject.transform.localPosition = new Vector3(0, 0, -5.0f);
+                fireButtonObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-                WugongFireButton fireButton = firebutton.GetComponent<WugongFireButton>();
+                WugongFireButton fireButton = fireButtonObject.GetComponent<WugongFireButton>();
                 fireButton.Init(currentWugong, playerFightMan);
-                Button wugongButton = firebutton.GetComponent<Button>();
+                Button wugongButton = fireButtonObject.GetComponent<Button>();
 
                 if (!isTutorial) {
                     // Outside the tutorial each button starts at half its cooldown, so nothing can
@@ -657,15 +653,15 @@ public class BattleController : MonoBehaviour {
             int friendNPCid = playerData.supportNpc.id; 
             Wugong friendWugong = playerData.supportWugong; 
 
-            GameObject firebutton = Instantiate(wugongButtonPrefab);
-            firebutton.transform.SetParent(extraButtonHolder.transform);
-            firebutton.transform.localPosition = new Vector3(0, 0, -5.0f);
-            firebutton.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
+            GameObject fireButtonObject = Instantiate(wugongButtonPrefab);
+            fireButtonObject.transform.SetParent(extraButtonHolder.transform);
+            fireButtonObject.transform.localPosition = new Vector3(0, 0, -5.0f);
+            fireButtonObject.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-            WugongFireButton friendFireButton = firebutton.GetComponent<WugongFireButton>();
+            WugongFireButton friendFireButton = fireButtonObject.GetComponent<WugongFireButton>();
             friendFireButton.InitSupport(friendWugong, playerFightMan, playerData.supportNpc);
             friendWugongButton = friendFireButton;
-            Button wugongButton = firebutton.GetComponent<Button>();
+            Button wugongButton = fireButtonObject.GetComponent<Button>();
 
             friendFireButton.StartCoolDown(WugongUtils.GetCurrentCD(friendWugong, playerFightMan.shenfa, playerFightMan.cdReduce) / 2);
 
@@ -878,11 +874,6 @@ public class BattleController : MonoBehaviour {
                         enemyFightMan.currentCDs[i] = enemyFightMan.wugongCDs[i] * randomPercentage;
 
                         int wugongSpeed = enemyFightMan.wugongList[i].flyingSpeed;
-                        int rSpeed = enemyFightMan.wugongList[i].rSpeed;
-                        int wugType = enemyFightMan.wugongList[i].type;
-                        if (wugType == 2) {
-                            rSpeed = 0;
-                        }
 
                         FireSkill(enemyFightMan.wugongList[i], 1, wugongSpeed);
                     }
@@ -1064,10 +1055,10 @@ public class BattleController : MonoBehaviour {
     // id 22 寒星逐月好手段
     public void FireSkillWithEffect22(Wugong wugong, int side, WugongEffect wugongEffect) {
         List<int> availablePaths = new List<int>();
-        GameObject[] gos = new GameObject[4]
+        GameObject[] laneParents = new GameObject[4]
             {topFlyingParent, centerFlyingParent, bottomFlyingParent, outterFlyingParent};
-        for (int i = 0; i < gos.Length; i++) {
-            foreach (FlyingWugong fw in gos[i].GetComponentsInChildren<FlyingWugong>()) {
+        for (int i = 0; i < laneParents.Length; i++) {
+            foreach (FlyingWugong fw in laneParents[i].GetComponentsInChildren<FlyingWugong>()) {
                 if (fw.side != side) {
                     // The break adds each lane at most once, when it holds at least one opposing
                     // projectile. Lanes are added in order top, center, bottom, outer.
@@ -1106,15 +1097,15 @@ public class BattleController : MonoBehaviour {
     // id 24 北风呼啸同仇敌忾
     public void FireSkillWithEffect24(Wugong wugong, int side, WugongEffect wugongEffect) {
         List<int> availablePaths = new List<int>();
-        GameObject[] gos = new GameObject[3] {topFlyingParent, centerFlyingParent, bottomFlyingParent};
-        for (int i = 0; i < gos.Length; i++) {
+        GameObject[] laneParents = new GameObject[3] {topFlyingParent, centerFlyingParent, bottomFlyingParent};
+        for (int i = 0; i < laneParents.Length; i++) {
             // Only the other inner lanes are checked. The own lane and the outer lane never
             // receive the extra shots.
             if (wugong.path == i) {
                 continue;
             }
             bool pathWugongEnemy = false;
-            foreach (FlyingWugong fw in gos[i].GetComponentsInChildren<FlyingWugong>()) {
+            foreach (FlyingWugong fw in laneParents[i].GetComponentsInChildren<FlyingWugong>()) {
                 if (fw.side != side) {
                     pathWugongEnemy = true;
                     break;
@@ -1239,10 +1230,10 @@ public class BattleController : MonoBehaviour {
     // id 41 六花拂罢人间世
     public void FireSkillWithEffect41(Wugong wugong, int side, WugongEffect wugongEffect) {
         List<FlyingWugong> fwList = new List<FlyingWugong>();
-        GameObject[] gos = new GameObject[4]
+        GameObject[] laneParents = new GameObject[4]
             {topFlyingParent, centerFlyingParent, bottomFlyingParent, outterFlyingParent};
-        for (int i = 0; i < gos.Length; i++) {
-            foreach (FlyingWugong fw in gos[i].GetComponentsInChildren<FlyingWugong>()) {
+        for (int i = 0; i < laneParents.Length; i++) {
+            foreach (FlyingWugong fw in laneParents[i].GetComponentsInChildren<FlyingWugong>()) {
                 if (fw.side != side) {
                     fwList.Add(fw);
                 }
@@ -1256,7 +1247,7 @@ public class BattleController : MonoBehaviour {
         FireSkillWithDefaultEffect(wugong, side, wugongEffect, 1, 1);
 
         if (fwList.Count > 0) {
-            CreateCombatFx(fwList[randomIndex].gameObject.gameObject.transform.localPosition, 0);
+            CreateCombatFx(fwList[randomIndex].gameObject.transform.localPosition, 0);
             Destroy(fwList[randomIndex].gameObject);
         }
     }
@@ -1615,10 +1606,10 @@ public class BattleController : MonoBehaviour {
     }
 
     public void SkillEffect36() {
-        GameObject[] gos = new GameObject[4]
+        GameObject[] laneParents = new GameObject[4]
             {topFlyingParent, centerFlyingParent, bottomFlyingParent, outterFlyingParent};
-        for (int i = 0; i < gos.Length; i++) {
-            foreach (FlyingWugong fw in gos[i].GetComponentsInChildren<FlyingWugong>()) {
+        for (int i = 0; i < laneParents.Length; i++) {
+            foreach (FlyingWugong fw in laneParents[i].GetComponentsInChildren<FlyingWugong>()) {
                 // Destroys every projectile on all four lanes, from both sides.
                 CreateCombatFx(fw.gameObject.transform.localPosition, 0);
                 Destroy(fw.gameObject);
