@@ -160,19 +160,19 @@ public class FlyingWugong : MonoBehaviour
                     case 3:
                         // values is indexed by effect level, so level must be at least 1 and
                         // within the list length.
-                        int someHpFactor = lateEffect.values[lateEffect.level - 1];
-                        float someHpFactorFloat = someHpFactor / 100f;
+                        int healPercent = lateEffect.values[lateEffect.level - 1];
+                        float healRate = healPercent / 100f;
                         // Heal is a percent of final damage, e.g. 119 * 20 / 100 = 23 after
                         // truncation.
-                        int addedHp = (int)(damage * someHpFactorFloat);
+                        int addedHp = (int)(damage * healRate);
                         battleController.playerManager.HealAnimation(addedHp);
                         // Heal is capped at maxHp.
                         playerFightMan.hp = playerFightMan.hp + addedHp > playerFightMan.maxHp ? playerFightMan.maxHp : playerFightMan.hp + addedHp;
                         break;
                     case 4:
-                        int someMpFactor = lateEffect.values[lateEffect.level - 1];
-                        float someMpFactorFloat = someMpFactor / 100f;
-                        int addedMp = (int)(damage * someMpFactorFloat);
+                        int mpGainPercent = lateEffect.values[lateEffect.level - 1];
+                        float mpGainRate = mpGainPercent / 100f;
+                        int addedMp = (int)(damage * mpGainRate);
                         battleController.playerManager.HealAnimation(addedMp, true);
                         playerFightMan.mp = playerFightMan.mp + addedMp > playerFightMan.maxMp ? playerFightMan.maxMp : playerFightMan.mp + addedMp;
                         
@@ -185,8 +185,8 @@ public class FlyingWugong : MonoBehaviour
                         {
                             // Adds the gap to the full cooldown, bringing each current cooldown up
                             // to the skill's full CD.
-                            float tempCd = enemyFightMan.wugongCDs[i] - enemyFightMan.currentCDs[i];
-                            enemyFightMan.currentCDs[i] += tempCd;
+                            float missingCd = enemyFightMan.wugongCDs[i] - enemyFightMan.currentCDs[i];
+                            enemyFightMan.currentCDs[i] += missingCd;
                         }
                         break;
                     case 30:
@@ -194,8 +194,8 @@ public class FlyingWugong : MonoBehaviour
                         {
                             // Negative amount: shortens each of the player's cooldowns by half its
                             // full CD.
-                            float tempCdDownCd = 0 - playerFightMan.wugongCDs[i] / 2f;
-                            battleController.AddCoolDown(i, tempCdDownCd);
+                            float cdReduction = 0 - playerFightMan.wugongCDs[i] / 2f;
+                            battleController.AddCoolDown(i, cdReduction);
                         }
                         break;
                     default:
@@ -255,17 +255,17 @@ public class FlyingWugong : MonoBehaviour
                         }
                         break;
                     case 3:
-                        int someHpFactor = lateEffect.values[lateEffect.level - 1];
-                        float someHpFactorFloat = someHpFactor / 100f;
-                        int addedHp = (int)(damage * someHpFactorFloat);
+                        int healPercent = lateEffect.values[lateEffect.level - 1];
+                        float healRate = healPercent / 100f;
+                        int addedHp = (int)(damage * healRate);
                         battleController.enemyManager.HealAnimation(addedHp);
                         enemyFightMan.hp = enemyFightMan.hp + addedHp > enemyFightMan.maxHp ? enemyFightMan.maxHp : enemyFightMan.hp + addedHp;
                       
                         break;
                     case 4:
-                        int someMpFactor = lateEffect.values[lateEffect.level - 1];
-                        float someMpFactorFloat = someMpFactor / 100f;
-                        int addedMp = (int)(damage * someMpFactorFloat);
+                        int mpGainPercent = lateEffect.values[lateEffect.level - 1];
+                        float mpGainRate = mpGainPercent / 100f;
+                        int addedMp = (int)(damage * mpGainRate);
                         battleController.enemyManager.HealAnimation(addedMp, true);
                         enemyFightMan.mp = enemyFightMan.mp + addedMp > enemyFightMan.maxMp ? enemyFightMan.maxMp : enemyFightMan.mp + addedMp;
 
@@ -276,23 +276,23 @@ public class FlyingWugong : MonoBehaviour
                     case 17:
                         for (int i = 0; i < playerFightMan.currentCDs.Count; i++)
                         {
-                            float tempCd = playerFightMan.wugongCDs[i] - playerFightMan.currentCDs[i];
-                            battleController.AddCoolDown(i, tempCd);
+                            float missingCd = playerFightMan.wugongCDs[i] - playerFightMan.currentCDs[i];
+                            battleController.AddCoolDown(i, missingCd);
                         }
                         break;
                     case 26:
                         for (int i = 0; i < playerFightMan.currentCDs.Count; i++)
                         {
-                            float tempCd = playerFightMan.wugongCDs[i]/2f;
-                            battleController.AddCoolDown(i, tempCd);
+                            float halfCd = playerFightMan.wugongCDs[i]/2f;
+                            battleController.AddCoolDown(i, halfCd);
                         }
                         break;
                     case 30:
                         for (int i = 0; i < enemyFightMan.currentCDs.Count; i++)
                         {
-                            float tempCd = enemyFightMan.currentCDs[i] - enemyFightMan.wugongCDs[i] / 2f;
+                            float reducedCd = enemyFightMan.currentCDs[i] - enemyFightMan.wugongCDs[i] / 2f;
                             // Cooldown is clamped at zero after halving.
-                            enemyFightMan.currentCDs[i] = tempCd < 0 ? 0 : tempCd;
+                            enemyFightMan.currentCDs[i] = reducedCd < 0 ? 0 : reducedCd;
                         }
                         break;
                     default:
@@ -393,10 +393,10 @@ public class FlyingWugong : MonoBehaviour
         missSound = LoaderSound.LoadMissSound();
 
         // Random spread of 0.80 to 1.20, since the int overload excludes 121.
-        float extra = Random.Range(80, 121) * 0.01f;
+        float spread = Random.Range(80, 121) * 0.01f;
 
         // Base damage times spread, factor and boost, e.g. 100 * 1.1 * 1 * 1.2 = 132.
-        damage = (int)(WugongUtils.GetWugongCurrentDamage(wugong, side == 0 ? playerFightMan : enemyFightMan) * extra * damageFactor * (1f + (side == 0 ? playerFightMan.dmgBoost : enemyFightMan.dmgBoost)));
+        damage = (int)(WugongUtils.GetWugongCurrentDamage(wugong, side == 0 ? playerFightMan : enemyFightMan) * spread * damageFactor * (1f + (side == 0 ? playerFightMan.dmgBoost : enemyFightMan.dmgBoost)));
 
 
         this.path = path;
@@ -759,38 +759,38 @@ public class FlyingWugong : MonoBehaviour
         if(this.lateEffect != null)
         {
             int id = this.lateEffect.id;
-            int myTempQi = enemeyFlying.qi > this.qi ? this.qi : this.qi - enemeyFlying.qi;
+            int ownLeftoverQi = enemeyFlying.qi > this.qi ? this.qi : this.qi - enemeyFlying.qi;
             if (WugongUtils.extraSkillFightEffectId.Contains(id))
             {
                 battleController.ExtraSkillFight(this.currentWugong.id, enemeyFlying.currentWugong.id, id, 0, path, 
-                    myTempQi, enemeyFlying.gameObject.GetInstanceID());
+                    ownLeftoverQi, enemeyFlying.gameObject.GetInstanceID());
             }
         }
 
         if(enemeyFlying.lateEffect != null)
         {
             int id = enemeyFlying.lateEffect.id;
-            int otherTempQi = enemeyFlying.qi > this.qi ? enemeyFlying.qi - this.qi : enemeyFlying.qi ;
+            int opponentLeftoverQi = enemeyFlying.qi > this.qi ? enemeyFlying.qi - this.qi : enemeyFlying.qi ;
             if (WugongUtils.extraSkillFightEffectId.Contains(id))
             {
                 battleController.ExtraSkillFight(enemeyFlying.currentWugong.id, this.currentWugong.id, id, 1, path,
-                    otherTempQi, gameObject.GetInstanceID());
+                    opponentLeftoverQi, gameObject.GetInstanceID());
             }
         }
     }
 
-    public void ExtraSkillFight(int tempQi, int side)
+    public void ExtraSkillFight(int clashQi, int side)
     {
         battleController.audioSource.PlayOneShot(combatSound);
         battleController.CreateCombatFx(gameObject.transform.localPosition, side);
         // Extra-clash damage equal to or above the remaining qi destroys this skill.
-        if(tempQi >= qi)
+        if(clashQi >= qi)
         {
             Destroy(gameObject);
         }
         else
         {
-            qi = qi - tempQi;
+            qi = qi - clashQi;
             qiBar.fillAmount = qi / (float)maxQi;
             wugongQiImage.gameObject.SetActive(true);
         }
