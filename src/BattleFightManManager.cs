@@ -168,7 +168,7 @@ public class BattleFightManManager : MonoBehaviour
         
         barText.text = (int) value + " / " + maxValue;
 
-        float fillAmount = (float)value / (float)maxValue;
+        float fillAmount = value / (float)maxValue;
         if (fillAmount >= 1)
         {
             fillAmount = 1;
@@ -185,8 +185,8 @@ public class BattleFightManManager : MonoBehaviour
     {
         // Base object which is going to be parent of the damage text
         var gameObj = isEnemy ?
-            (GameObject) Instantiate(floatingDamageEnemyParentPrefab):
-            (GameObject) Instantiate(floatingDamageParentPrefab);
+            Instantiate(floatingDamageEnemyParentPrefab):
+            Instantiate(floatingDamageParentPrefab);
 
         // Put under above-head holder
         gameObj.transform.SetParent(aboveHeadHolder.transform, false);
@@ -216,7 +216,7 @@ public class BattleFightManManager : MonoBehaviour
         Destroy(gameObj, clipInfo[0].clip.length);
 
         // Create attack effect
-        var effectObj = (GameObject)Instantiate(WugongUtils.getTakingDamageEffectObject(path));
+        var effectObj = Instantiate(WugongUtils.getTakingDamageEffectObject(path));
         effectObj.transform.SetParent(aboveHeadHolder.transform);
         effectObj.transform.localScale = Vector3.one;
         // Apply other effects
@@ -261,7 +261,7 @@ public class BattleFightManManager : MonoBehaviour
         
         // Create floating heal text
         GameObject gameObj =
-            (GameObject)Instantiate(floatingHealParentPrefab);
+            Instantiate(floatingHealParentPrefab);
         gameObj.transform.SetParent(aboveHeadHolder.transform, false);
         gameObj.transform.localPosition = new Vector3(0, 0, 0);
         FloatingDamageContainer floatingHeal =

@@ -51,7 +51,7 @@ public class BattleHelper
             {
                 // Chance is a percent: Random.Range(0, 100) yields 0..99, so 100 or more always
                 // triggers.
-                triggered = (Random.Range(0, 100) < effectChance) ? true: false;
+                triggered = Random.Range(0, 100) < effectChance;
             }
         }
 

@@ -172,12 +172,12 @@ public class FightMan
 
         wugongCDs = new List<float>();
         currentCDs = new List<float>();
-        foreach (Wugong wugo in wugongList)
+        foreach (Wugong wugong in wugongList)
         {
-            wugongCDs.Add(WugongUtils.GetCurrentCD(wugo, shenfa, status.cdReduce));
+            wugongCDs.Add(WugongUtils.GetCurrentCD(wugong, shenfa, status.cdReduce));
             // Both lists start with the full cooldown, so each skill is unavailable at the start
             // of the fight until it counts down.
-            currentCDs.Add(WugongUtils.GetCurrentCD(wugo, shenfa, status.cdReduce));
+            currentCDs.Add(WugongUtils.GetCurrentCD(wugong, shenfa, status.cdReduce));
         }
 
         if(supportWugong != null)
@@ -272,11 +272,11 @@ public class FightMan
 
         wugongCDs = new List<float>();
         currentCDs = new List<float>();
-        foreach (Wugong wugo in wugongList)
+        foreach (Wugong wugong in wugongList)
         {
             // NPCs get no cooldown reduction from gear.
-            wugongCDs.Add(WugongUtils.GetCurrentCD(wugo, shenfa, 0));
-            currentCDs.Add(WugongUtils.GetCurrentCD(wugo, shenfa, 0));
+            wugongCDs.Add(WugongUtils.GetCurrentCD(wugong, shenfa, 0));
+            currentCDs.Add(WugongUtils.GetCurrentCD(wugong, shenfa, 0));
         }
     }
 
@@ -310,11 +310,11 @@ public class FightMan
 
         wugongCDs = new List<float>();
         currentCDs = new List<float>();
-        foreach (Wugong wugo in wugongList)
+        foreach (Wugong wugong in wugongList)
         {
             // The character's own shenfa, as the shenfa field is only assigned further down.
-            wugongCDs.Add(WugongUtils.GetCurrentCD(wugo, gameChar.shenfa, 0));
-            currentCDs.Add(WugongUtils.GetCurrentCD(wugo, gameChar.shenfa, 0));
+            wugongCDs.Add(WugongUtils.GetCurrentCD(wugong, gameChar.shenfa, 0));
+            currentCDs.Add(WugongUtils.GetCurrentCD(wugong, gameChar.shenfa, 0));
         }
         effectsMap = getNPCStaticEffects(wugongList);
 
@@ -538,11 +538,11 @@ public class FightMan
         else if (path < 3)
         {
             // Example: 100 damage with defRate 0.3 removes 70.
-            int realDamage = hp - (int)(damage * (1f - defRates[path]));
-            hp = realDamage > 0 ? realDamage : 0;
+            int hpLeft = hp - (int)(damage * (1f - defRates[path]));
+            hp = hpLeft > 0 ? hpLeft : 0;
         }
         else
-            hp = hp - (int)damage > 0 ? hp - (int)damage : 0;
+            hp = hp - damage > 0 ? hp - damage : 0;
     }
 
     /// <summary>
