@@ -90,20 +90,17 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 		currentListButtonControl = listButtonControl;
 		previewLevel = inWugong.level;
 		
-		Color color1 = new Color();
-		string colorString1 = ColorPicker.borderColorTiers[wugong.tier];            
-        ColorUtility.TryParseHtmlString(colorString1, out color1);
-		wugongBorderImage.color = color1;
+		Color borderColor = new Color();
+        ColorUtility.TryParseHtmlString(ColorPicker.borderColorTiers[wugong.tier], out borderColor);
+		wugongBorderImage.color = borderColor;
 		
-		Color color2 = new Color();
-		string colorString2 = ColorPicker.borderOutlineColorTiers[wugong.tier];            
-        ColorUtility.TryParseHtmlString(colorString2, out color2);
-		wugongBorderOutlineImage.effectColor = color2;		
+		Color outlineColor = new Color();
+        ColorUtility.TryParseHtmlString(ColorPicker.borderOutlineColorTiers[wugong.tier], out outlineColor);
+		wugongBorderOutlineImage.effectColor = outlineColor;		
 		
-		Color color3 = new Color();
-		string colorString3 = ColorPicker.getColorFromTier(1);            
-        ColorUtility.TryParseHtmlString(colorString3, out color3);
-		bookBackgroundImage.color = color3;
+		Color bookColor = new Color();
+        ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(1), out bookColor);
+		bookBackgroundImage.color = bookColor;
 		
 		clickText.text = "点击选择";
 		
@@ -188,10 +185,9 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 				item1.bookName.text = "请选择武学心得";
 				clickText.text = "点击选择";
 				this.item1.Init(wugong, 0);
-				Color color3 = new Color();
-				string colorString3 = ColorPicker.getColorFromTier(1);            
-				ColorUtility.TryParseHtmlString(colorString3, out color3);
-				bookBackgroundImage.color = color3;
+				Color bookColor = new Color();
+				ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(1), out bookColor);
+				bookBackgroundImage.color = bookColor;
 			} else {
 				string path = LoaderImage.getItemImagePathByItem(pickItem);
 				
@@ -201,10 +197,9 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 				item1.singleExp = pickItem.exp;
 				clickText.text = string.Empty;
 				this.item1.Init(wugong, pickItem.id);
-				Color color3 = new Color();
-				string colorString3 = ColorPicker.getColorFromTier(pickItem.tier);            
-				ColorUtility.TryParseHtmlString(colorString3, out color3);
-				bookBackgroundImage.color = color3;
+				Color bookColor = new Color();
+				ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(pickItem.tier), out bookColor);
+				bookBackgroundImage.color = bookColor;
 				
 				// Items with no image path fall back to a default book prefab.
 				if (path.Equals(string.Empty)) {
@@ -324,12 +319,11 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 		float[] result = PreviewBreakTrough();
 		string afterBreakthroughNote = string.Empty;
 		
-		int randomSeed = UnityEngine.Random.Range(0, 1000);
+		int roll = UnityEngine.Random.Range(0, 1000);
 		// A roll of 0 to 999 against chance times 10 gives one decimal place of precision, e.g.
 		// 45.5% succeeds below 455.
-		if (randomSeed < result[0] * 10) {	// successful breakthrough		
-			AudioClip ac = LoaderSound.LoadBreakthroughSound(true);
-			audioSource.PlayOneShot(ac);
+		if (roll < result[0] * 10) {	// successful breakthrough		
+			audioSource.PlayOneShot(LoaderSound.LoadBreakthroughSound(true));
 			// Moves to the next stage listed for this tier; at the final entry the stage stays
 			// unchanged.
 			for (int i = 0; i < WugongUtils.wugongBreakthroughLimit[wugong.tier - 1].Length; i++) {
@@ -346,11 +340,10 @@ public class ControlsWugongLevelUp : MonoBehaviour {
 			loaderWugong.detailController.SetupWugong(wugong, UniversalClass.playerData, new PlayerCaculatedStatus(UniversalClass.playerData), currentListButtonControl, null);
 			afterBreakthroughNote = ColorPicker.getRichTextWithColor(wugong.name, ColorPicker.colorWhite) + ColorPicker.getRichTextWithColor("突破成功", ColorPicker.colorGreenHp);
 		} else {													// failed breakthrough
-			AudioClip ac = LoaderSound.LoadBreakthroughSound(false);
-			audioSource.PlayOneShot(ac);
+			audioSource.PlayOneShot(LoaderSound.LoadBreakthroughSound(false));
 			bool isBadThrough = false;
 			if (result[1] > 0)
-				isBadThrough = randomSeed < (result[0] + result[1]) * 10;
+				isBadThrough = roll < (result[0] + result[1]) * 10;
 			if (isBadThrough) {
 				// Drops 0 to 2 levels.
 				int cut = UnityEngine.Random.Range(0, 3);
