@@ -120,16 +120,15 @@ public class LoaderAllEffects : MonoBehaviour
             }
             // Parenting after setup with worldPositionStays false keeps the prefab's local layout
             // inside the list.
-            GameObject effectObj = Instantiate(effectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject effectObj = Instantiate(effectPrefab, Vector3.zero, Quaternion.identity);
             EffectListEntryControl entryControl = effectObj.GetComponent<EffectListEntryControl>();
             entryControl.nameText.text = nameText;
             entryControl.descriptionText.text = descriptionText;
             Color buttonColor;
             buttonColor = new Color();
-            string myColor = color;
             // If the color string does not parse, buttonColor comes back as default (transparent
             // black) and the name image disappears.
-            ColorUtility.TryParseHtmlString(myColor, out buttonColor);
+            ColorUtility.TryParseHtmlString(color, out buttonColor);
             entryControl.nameImage.color = buttonColor;
             effectObj.transform.SetParent(listContentObject.transform, false);
         }
@@ -229,14 +228,13 @@ public class LoaderAllEffects : MonoBehaviour
                         }
                     }
                     descriptionText = descriptionText.Replace("value", valueStr);
-                    GameObject effectObj = Instantiate(effectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                    GameObject effectObj = Instantiate(effectPrefab, Vector3.zero, Quaternion.identity);
                     EffectListEntryControl entryControl = effectObj.GetComponent<EffectListEntryControl>();
                     entryControl.nameText.text = nameText;
                     entryControl.descriptionText.text = descriptionText;
                     Color buttonColor;
                     buttonColor = new Color();
-                    string myColor = ColorPicker.tierTextColor[newWugong.tier];
-                    ColorUtility.TryParseHtmlString(myColor, out buttonColor);
+                    ColorUtility.TryParseHtmlString(ColorPicker.tierTextColor[newWugong.tier], out buttonColor);
                     entryControl.nameImage.color = buttonColor;
                     effectObj.transform.SetParent(skillListContentObject.transform, false);
                 }
@@ -269,8 +267,8 @@ public class LoaderAllEffects : MonoBehaviour
 
             string color = ColorPicker.GetEffectColorFromScale(effects[j].displayLevel, effects[j].maxLevel);
 
-            string nameText2 = ColorPicker.getRichTextWithColor(effects[j].name + level, color);
-            string descriptionText2 = effects[j].description;
+            string nameText = ColorPicker.getRichTextWithColor(effects[j].name + level, color);
+            string descriptionText = effects[j].description;
             if (effects[j].isPercent)
             {
                 string valueStr = string.Empty;
@@ -289,7 +287,7 @@ public class LoaderAllEffects : MonoBehaviour
                         valueStr += "/";
                     }
                 }
-                descriptionText2 = descriptionText2.Replace("value", valueStr);
+                descriptionText = descriptionText.Replace("value", valueStr);
             }
             else
             {
@@ -309,17 +307,16 @@ public class LoaderAllEffects : MonoBehaviour
                         valueStr += "/";
                     }
                 }
-                descriptionText2 = descriptionText2.Replace("value", valueStr);
+                descriptionText = descriptionText.Replace("value", valueStr);
             }
 
-            GameObject effectObj = Instantiate(effectPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+            GameObject effectObj = Instantiate(effectPrefab, Vector3.zero, Quaternion.identity);
             EffectListEntryControl entryControl = effectObj.GetComponent<EffectListEntryControl>();
-            entryControl.nameText.text = nameText2;
-            entryControl.descriptionText.text = descriptionText2;
+            entryControl.nameText.text = nameText;
+            entryControl.descriptionText.text = descriptionText;
             Color buttonColor;
             buttonColor = new Color();
-            string myColor = color;
-            ColorUtility.TryParseHtmlString(myColor, out buttonColor);
+            ColorUtility.TryParseHtmlString(color, out buttonColor);
             entryControl.nameImage.color = buttonColor;
             effectObj.transform.SetParent(listContentObject.transform, false);
         }

@@ -37,11 +37,11 @@ public class LoaderDragonEnhanceText : MonoBehaviour
         dragonEnhanceLevelText.text = "当前王陵难度: " + dragonList.Count;
         for (int i = 0; i < dragonList.Count; i++)
         {
-            GameObject to = GameObject.Instantiate(dragonEnhancePrefab);
-            Text text = to.GetComponent<Text>();
+            GameObject lineObject = GameObject.Instantiate(dragonEnhancePrefab);
+            Text text = lineObject.GetComponent<Text>();
             text.text = GetDragonEnhanceString(dragonList[i]);
-            to.transform.SetParent(contentListTransform, false);
-            to.transform.localScale = Vector3.one;
+            lineObject.transform.SetParent(contentListTransform, false);
+            lineObject.transform.localScale = Vector3.one;
         }
     }
 

@@ -80,7 +80,7 @@ public class LoaderWugong : MonoBehaviour {
 	}
 	
 	public GameObject getWugongButton() {
-		GameObject wugongButton = (GameObject)Instantiate (wugongButtonPrefab);
+		GameObject wugongButton = Instantiate (wugongButtonPrefab);
 		return wugongButton;
 	}
 	
@@ -206,9 +206,9 @@ public class LoaderWugong : MonoBehaviour {
 			wugongButton.transform.SetParent (gameObject.transform, false);
 			wugongButton.transform.localScale = new Vector3 (1f, 1f, 1f);
 			
-			Button yourButton = wugongButton.GetComponent<Button>();
-			yourButton.onClick.RemoveAllListeners();
-            yourButton.onClick.AddListener(() => {
+			Button listButton = wugongButton.GetComponent<Button>();
+			listButton.onClick.RemoveAllListeners();
+            listButton.onClick.AddListener(() => {
 				detailController.SetupWugong(controller.wugong, UniversalClass.playerData, playerCaculatedStatus, controller, callback);
 			});
 		}
