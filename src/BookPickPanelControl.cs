@@ -99,7 +99,7 @@ public class BookPickPanelControl : MonoBehaviour {
 				imagePath = "ItemPrefabs/Book1";
 			
 			GameObject prefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
-			GameObject imageItem =(GameObject)Instantiate(prefab);
+			GameObject imageItem =Instantiate(prefab);
 			
 			imageItem.transform.SetParent(_imageButton.transform);
 			imageItem.transform.localPosition = Vector3.zero;
@@ -119,9 +119,7 @@ public class BookPickPanelControl : MonoBehaviour {
 	}
 	
 	public GameObject getItemButton(int type) {
-		GameObject Button = Instantiate(itemPrefab) as GameObject;
-
-		return Button;
+		return Instantiate(itemPrefab);
 	}
 	
 	/// <summary>

@@ -92,8 +92,7 @@ public class NeiController : MonoBehaviour
             emptyHintText.text = (controllerType == 7 ? "内功" : "轻功");
 
             Color tempColor = new Color();
-            string col = ColorPicker.getColorFromTier(0);
-            ColorUtility.TryParseHtmlString(col, out tempColor);
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out tempColor);
 
             wugongBorder.color = tempColor;
             wugongBkg.color = tempColor;
@@ -114,8 +113,7 @@ public class NeiController : MonoBehaviour
         emptyHintText.text = string.Empty;
 
         Color borderColor = new Color();
-        string str = ColorPicker.getColorFromTier(wugong.tier);
-        ColorUtility.TryParseHtmlString(str, out borderColor);
+        ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(wugong.tier), out borderColor);
 
         wugongBorder.color = borderColor;
         wugongBkg.color = borderColor;
@@ -162,10 +160,10 @@ public class NeiController : MonoBehaviour
         // Instantiated under fxParent with a reset local transform so the effect sits centred at
         // normal scale.
         var FX = LoaderImage.GetFXPrefab(wugong);
-        GameObject g = Instantiate(FX) as GameObject;
-        g.transform.SetParent(fxParent.transform);
-        g.transform.localPosition = new Vector3(0, 0, 0);
-        g.transform.localScale = new Vector3(1, 1, 1);
+        GameObject fxObject = Instantiate(FX);
+        fxObject.transform.SetParent(fxParent.transform);
+        fxObject.transform.localPosition = new Vector3(0, 0, 0);
+        fxObject.transform.localScale = new Vector3(1, 1, 1);
 
 
 

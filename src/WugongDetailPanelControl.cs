@@ -199,10 +199,10 @@ public class WugongDetailPanelControl : MonoBehaviour
             // level 20 with a growth of 0.05 would give 200. The red number is the extra from
             // factors.
             damageNHpUpText.text = "伤害: " 
-                    + ((int)((float)wugong.damage *
+                    + ((int)(wugong.damage *
                     (1 + (wugong.level * WugongUtils.wugongDamageLevelGrowth)))) + " + " +
                     ColorPicker.getRichTextWithColor(extraDamageUp + string.Empty, ColorPicker.colorDamageRed);
-            qiNMpUpText.text = "真气: " + ((int)((float)wugong.qi *
+            qiNMpUpText.text = "真气: " + ((int)(wugong.qi *
                     (1 + (wugong.level * WugongUtils.wugongQiLevelGrowth)))) +
                     " + " +
                     ColorPicker.getRichTextWithColor(extraQiUp + string.Empty, ColorPicker.colorQiYellow);

@@ -35,12 +35,11 @@ public class WugongFireButton : MonoBehaviour
         originalCd = cd;
         mpCost = currentWugong.GetAfterMpReduceMp(fightMan.mpReduce);
        
-        Color tempColor = new Color();
-        string tempString = ColorPicker.getBattleButtonColorFromTier(currentWugong.tier);
-        ColorUtility.TryParseHtmlString(tempString, out tempColor);
-        wugongBackground.color = tempColor;
+        Color tierColor = new Color();
+        ColorUtility.TryParseHtmlString(ColorPicker.getBattleButtonColorFromTier(currentWugong.tier), out tierColor);
+        wugongBackground.color = tierColor;
         LoaderImage.LoadWugongTypeImage(typeImage, currentWugong.type);
-        typeImage.color = tempColor;
+        typeImage.color = tierColor;
         nameText1.text = currentWugong.GetAfterMpReduceMp(fightMan.mpReduce).ToString();
         nameText2.text = currentWugong.name;
         lvText.text = "LV " + currentWugong.level;
@@ -55,14 +54,13 @@ public class WugongFireButton : MonoBehaviour
         // Support skills cost no mana, so the overlay stays hidden.
         mpCost = 0;
 
-        Color tempColor = new Color();
-        string tempString = ColorPicker.getBattleButtonColorFromTier(currentWugong.tier);
-        ColorUtility.TryParseHtmlString(tempString, out tempColor);
-        wugongBackground.color = tempColor;
+        Color tierColor = new Color();
+        ColorUtility.TryParseHtmlString(ColorPicker.getBattleButtonColorFromTier(currentWugong.tier), out tierColor);
+        wugongBackground.color = tierColor;
         LoaderImage.LoadHeadImage(friendImage, npc.imageId);
 
         LoaderImage.LoadWugongTypeImage(typeImage, currentWugong.type);
-        typeImage.color = tempColor;
+        typeImage.color = tierColor;
         nameText1.text = currentWugong.GetAfterMpReduceMp(fightMan.mpReduce).ToString();
         nameText2.text = currentWugong.name;
         lvText.text = "LV " + currentWugong.level;

@@ -132,8 +132,8 @@ public class WugongPickPanelControl : MonoBehaviour
                     continue;
                 }
             }
-            GameObject targerWugongButton = getWugongButton(allWugongList[i].type);
-            Button targetWugongButton = targerWugongButton.GetComponent<Button>();
+            GameObject wugongButtonObject = getWugongButton(allWugongList[i].type);
+            Button targetWugongButton = wugongButtonObject.GetComponent<Button>();
             // Copied into a local so that each button's lambda captures its own skill rather than
             // the loop variable.
             Wugong pickWugong = allWugongList[i];
@@ -145,8 +145,8 @@ public class WugongPickPanelControl : MonoBehaviour
                 this.gameObject.SetActive(false);
 
             });
-            targerWugongButton.name = "WugongButton" + i;
-            PickWugongItemControl wugongImageButtonControl = targerWugongButton.GetComponent<PickWugongItemControl>();
+            wugongButtonObject.name = "WugongButton" + i;
+            PickWugongItemControl wugongImageButtonControl = wugongButtonObject.GetComponent<PickWugongItemControl>();
 
             // Only active skills (type below 7) show a cost. It uses the mpReduce from the equip
             // panel's last status rebuild.
@@ -160,15 +160,13 @@ public class WugongPickPanelControl : MonoBehaviour
             LoaderImage.LoadWugongImage(wugongImageButtonControl.iconImage, allWugongList[i].id, allWugongList[i].type, allWugongList[i].tier);
             wugongImageButtonControl.iconImage.color = boColor;
 
-            targerWugongButton.transform.SetParent(listContent.transform, false);
-            targerWugongButton.transform.localScale = Vector3.one;
+            wugongButtonObject.transform.SetParent(listContent.transform, false);
+            wugongButtonObject.transform.localScale = Vector3.one;
         }
     }
     public GameObject getWugongButton(int type)
     {
-        GameObject obj = Instantiate(wugongButtonPrefab);
-
-        return obj;
+        return Instantiate(wugongButtonPrefab);
     }
     /// <summary>
     /// Writes the choice into playerData, keeps equippedWugongList and the panel's count in step
@@ -288,8 +286,7 @@ public class WugongPickPanelControl : MonoBehaviour
             newPrefabButtonControl.nameText.text = effects[i].fullName + effects[i].displayLevel;
             string colorCode = ColorPicker.GetEffectColorFromScale(effects[i].displayLevel, effects[i].maxLevel);
             Color boColor = new Color();
-            string cc = colorCode;
-            ColorUtility.TryParseHtmlString(cc, out boColor);
+            ColorUtility.TryParseHtmlString(colorCode, out boColor);
             newPrefabButtonControl.nameText.color = boColor;
             newPrefabButtonControl.image.color = boColor;
 
