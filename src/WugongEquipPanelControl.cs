@@ -100,11 +100,11 @@ public class WugongEquipPanelControl : MonoBehaviour
             int localSlotType = slotControllers[i].slotType;
             // localSlotIndex is read but not used by the click handler.
             int localSlotIndex = slotControllers[i].slotIndex;
-            Button kk_Button = slotControllers[i].gameObject.GetComponent<Button>();
+            Button slotButton = slotControllers[i].gameObject.GetComponent<Button>();
             // Listeners are cleared first so that repeated setup does not stack handlers and open
             // the picker more than once per click.
-            kk_Button.onClick.RemoveAllListeners();
-            kk_Button.onClick.AddListener(() =>
+            slotButton.onClick.RemoveAllListeners();
+            slotButton.onClick.AddListener(() =>
             {
                 // A filled slot may always be reopened, to swap or clear its skill. An empty slot
                 // may be opened only while fewer than four active skills are equipped. With 4
@@ -277,9 +277,9 @@ public class WugongEquipPanelControl : MonoBehaviour
         {
             int localSlotType = slotControllers[i].slotType;
             int localSlotIndex = slotControllers[i].slotIndex;
-            Button kk_Button = slotControllers[i].gameObject.GetComponent<Button>();
-            kk_Button.onClick.RemoveAllListeners();
-            kk_Button.onClick.AddListener(() =>
+            Button slotButton = slotControllers[i].gameObject.GetComponent<Button>();
+            slotButton.onClick.RemoveAllListeners();
+            slotButton.onClick.AddListener(() =>
             {
                 if (UniversalClass.playerData.wugongPadEquipped[localSlotType - 3] != 0 || equippedWugongNumber < 4)
                 {

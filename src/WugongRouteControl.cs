@@ -52,7 +52,7 @@ public class WugongRouteControl : MonoBehaviour
             }
             // A for-loop variable is shared by every closure, so each button captures this copy
             // instead of i.
-            int wugongIndex = i;
+            int stageIndex = i;
             Button clickButton = buttons[i];
 
             clickButton.onClick.RemoveAllListeners();
@@ -73,19 +73,19 @@ public class WugongRouteControl : MonoBehaviour
                     x = 80;
                 }
                 popupScreenObj.transform.localPosition = new Vector3(x, y, 0);
-                bool isBreakthrough = breakTroughIndexArray.Contains(wugongIndex + 1);
+                bool isBreakthrough = breakTroughIndexArray.Contains(stageIndex + 1);
                 string breakThoughText = isBreakthrough ? "突破"  :"练成";
                 string limitedText = isBreakthrough ? 
                     ColorPicker.getRichTextWithColor("瓶颈\n", ColorPicker.colorEvent) : string.Empty;
-                string levelupText = wugongChone> wugongIndex ? 
+                string levelupText = wugongChone> stageIndex ? 
                     ColorPicker.getRichTextWithColor("已" + breakThoughText, ColorPicker.colorQiYellow)
                     : ColorPicker.getRichTextWithColor("未" + breakThoughText, ColorPicker.colorGrey);
-                popupText.text = limitedText + "第 " + (wugongIndex + 1) + " 重 ( " + levelupText + " )\n";
+                popupText.text = limitedText + "第 " + (stageIndex + 1) + " 重 ( " + levelupText + " )\n";
                 popupText.text += "运功增益: " + ColorPicker.getRichTextWithColor
-                    (WugongUtils.getWugongStatusBonusStringInLevel(currentWugong, wugongIndex + 1, true), 
+                    (WugongUtils.getWugongStatusBonusStringInLevel(currentWugong, stageIndex + 1, true), 
                     ColorPicker.colorLightBlue) + " \n";
                 popupText.text += "武功特技: " + ColorPicker.getRichTextWithColor
-                    (WugongUtils.getWugongEquipBonusStringInLevel(currentWugong, wugongIndex + 1),
+                    (WugongUtils.getWugongEquipBonusStringInLevel(currentWugong, stageIndex + 1),
                     ColorPicker.colorDamageRed) + " \n";
             });
             // Breakthrough stages use a larger 80-unit point and get a glow once reached; other
@@ -95,10 +95,10 @@ public class WugongRouteControl : MonoBehaviour
                 LoaderImage.LoadWugongRoutePoint(pointImages[i], 3);
                 pointImages[i].rectTransform.sizeDelta = new Vector2(80, 80);
                 if (wugongChone > i) {
-                    GameObject particleComponent = Instantiate(shinningPointPrefab);
-                    particleComponent.transform.SetParent(pointImages[i].transform);
-                    particleComponent.transform.localPosition = Vector3.zero;
-                    particleComponent.transform.localScale = new Vector3(20, 20, 1);
+                    GameObject glowObject = Instantiate(shinningPointPrefab);
+                    glowObject.transform.SetParent(pointImages[i].transform);
+                    glowObject.transform.localPosition = Vector3.zero;
+                    glowObject.transform.localScale = new Vector3(20, 20, 1);
                 }
             } else {
                 if (wugongChone > i) {
