@@ -51,13 +51,13 @@ public class ControlExpBookItem : MonoBehaviour
         {
             // generate item book from database query
             PlayerData playerData = UniversalClass.playerData;
-            Item bookItemTemp = DatabaseItem.LoadItemFromId(bookId);
-            bookName.text = bookItemTemp.name;
+            Item databaseBook = DatabaseItem.LoadItemFromId(bookId);
+            bookName.text = databaseBook.name;
             // Contains relies on Item equality, while Find matches by id to get the owned stack
             // and its count.
-            if (playerData.storageItemList.Contains(bookItemTemp))
+            if (playerData.storageItemList.Contains(databaseBook))
             {
-                bookItem = playerData.storageItemList.Find(x => x.id == bookItemTemp.id);
+                bookItem = playerData.storageItemList.Find(x => x.id == databaseBook.id);
                 hasNumber.text = "拥有:" + bookItem.number;
             }
             else
