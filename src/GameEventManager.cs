@@ -455,7 +455,7 @@ public class GameEventManager : MonoBehaviour
                 locationTypeText.text = DataBase.subStoryTitles[(localEvent._eventId - 100) / 200];
             }
         }
-        else if (localEvent.type == 2)
+        else if (localEvent.type == GameEvent.E_BACK_HOME)
         {
             location = DatabaseLocation.LoadLocationFromId(1);
             locationTypeText.text = "家";
@@ -495,8 +495,7 @@ public class GameEventManager : MonoBehaviour
         locationPanel.SetActive(true);
         locationAnimator.Play("LocationAnimation");
 
-        IEnumerator myCoroutine = WaitLocationAnimationEnd(queue, playerData);
-        StartCoroutine(myCoroutine);
+        StartCoroutine(WaitLocationAnimationEnd(queue, playerData));
 
     }
 
@@ -581,8 +580,8 @@ public class GameEventManager : MonoBehaviour
 
         if (mCurrentEvent.leftConditions.Count > 0)
         {
-            int indForus = DatabaseEvent.isAllConditionsMeet(playerData, mCurrentEvent.leftConditions);
-            if (indForus >= 0 && !isCleared)
+            int failedConditionIndex = DatabaseEvent.isAllConditionsMeet(playerData, mCurrentEvent.leftConditions);
+            if (failedConditionIndex >= 0 && !isCleared)
             {
                 isLeftConditionMeet = false;
             }
@@ -594,8 +593,8 @@ public class GameEventManager : MonoBehaviour
 
         if (mCurrentEvent.rightConditions.Count > 0)
         {
-            int indForus = DatabaseEvent.isAllConditionsMeet(playerData, mCurrentEvent.rightConditions);
-            if (indForus >= 0 && !isCleared)
+            int failedConditionIndex = DatabaseEvent.isAllConditionsMeet(playerData, mCurrentEvent.rightConditions);
+            if (failedConditionIndex >= 0 && !isCleared)
             {
                 isRightConditionMeet = false;
             }
@@ -667,13 +666,13 @@ public class GameEventManager : MonoBehaviour
         confirmButton.gameObject.SetActive(true);
         if (hasCondition)
         {
-            int indForus = DatabaseEvent.isAllConditionsMeet(playerData, mCurrentEvent.conditions);
-            if (indForus >= 0 && !isCleared)
+            int failedConditionIndex = DatabaseEvent.isAllConditionsMeet(playerData, mCurrentEvent.conditions);
+            if (failedConditionIndex >= 0 && !isCleared)
             {
                 // make trophy condition failed
-                Trophy failTrophy = new Trophy(-1, 0, 0, DatabaseEvent.GetConditionFailString(mCurrentEvent.conditions[indForus]));
-                Debug.Log(mCurrentEvent.conditions[indForus].attrType);
-                Debug.Log(mCurrentEvent.conditions[indForus].attrValue);
+                Trophy failTrophy = new Trophy(-1, 0, 0, DatabaseEvent.GetConditionFailString(mCurrentEvent.conditions[failedConditionIndex]));
+                Debug.Log(mCurrentEvent.conditions[failedConditionIndex].attrType);
+                Debug.Log(mCurrentEvent.conditions[failedConditionIndex].attrValue);
                 mCurrentEvent.trophyList = new List<Trophy>();
                 mCurrentEvent.trophyList.Add(failTrophy);
 
@@ -1180,16 +1179,16 @@ public class GameEventManager : MonoBehaviour
             {
                 Event specialEvent = DatabaseEvent.getSpecialEventById(localEvent.postEventIds[i], playerData);
 
-                bool isAllReady = false;
+                bool hasUnclearedPreEvent = false;
                 for (int j = 0; j < specialEvent.preEventIds.Count; j++)
                 {
                     if (!playerData.clearedSpecialEventList.Contains(specialEvent.preEventIds[j]))
                     {
-                        isAllReady = true;
+                        hasUnclearedPreEvent = true;
                         break;
                     }
                 }
-                if (!isAllReady)
+                if (!hasUnclearedPreEvent)
                 // add to possible list
                 {
                     if (!playerData.possibleSpecialEventIds.Contains(localEvent.postEventIds[i]))
@@ -1233,16 +1232,16 @@ public class GameEventManager : MonoBehaviour
             {
                 Event specialEvent = DatabaseEvent.getSpecialEventById(localEvent.postEventIds[i], playerData);
 
-                bool isAllReady = false;
+                bool hasUnclearedPreEvent = false;
                 for (int j = 0; j < specialEvent.preEventIds.Count; j++)
                 {
                     if (!playerData.clearedSpecialEventList.Contains(specialEvent.preEventIds[j]))
                     {
-                        isAllReady = true;
+                        hasUnclearedPreEvent = true;
                         break;
                     }
                 }
-                if (!isAllReady)
+                if (!hasUnclearedPreEvent)
                 // add to possible list
                 {
                     if (!playerData.possibleSpecialEventIds.Contains(localEvent.postEventIds[i]))
@@ -1277,10 +1276,9 @@ public class GameEventManager : MonoBehaviour
                 continue;
             }
 
-            int trophyType = trophy.type;
-            switch (trophyType)
+            switch (trophy.type)
             {
-                case 0:
+                case Trophy.T_S:
                     // deal with money
                     if (playerData.atHome)
                     {
@@ -1342,14 +1340,14 @@ public class GameEventManager : MonoBehaviour
                         }
                     }
                     break;
-                case 2:
+                case Trophy.T_POWER:
                     // deal with attr
                     switch (trophy.entryId)
                     {
                         case 1:
                             // bili
                             playerData.bili += trophy.deltaValue;
-                            if (localEvent.type == 2)
+                            if (localEvent.type == GameEvent.E_BACK_HOME)
                             {
                                 playerData.biliWork += trophy.deltaValue;
                             }
@@ -1357,7 +1355,7 @@ public class GameEventManager : MonoBehaviour
                         case 2:
                             // qili
                             playerData.qili += trophy.deltaValue;
-                            if (localEvent.type == 2)
+                            if (localEvent.type == GameEvent.E_BACK_HOME)
                             {
                                 playerData.qiliWork += trophy.deltaValue;
                             }
@@ -1365,7 +1363,7 @@ public class GameEventManager : MonoBehaviour
                         case 3:
                             // gengu
                             playerData.gengu += trophy.deltaValue;
-                            if (localEvent.type == 2)
+                            if (localEvent.type == GameEvent.E_BACK_HOME)
                             {
                                 playerData.genguWork += trophy.deltaValue;
                             }
@@ -1373,7 +1371,7 @@ public class GameEventManager : MonoBehaviour
                         case 4:
                             // wuxing
                             playerData.wuxing += trophy.deltaValue;
-                            if (localEvent.type == 2)
+                            if (localEvent.type == GameEvent.E_BACK_HOME)
                             {
                                 playerData.wuxingWork += trophy.deltaValue;
                             }
@@ -1381,7 +1379,7 @@ public class GameEventManager : MonoBehaviour
                         case 5:
                             // shenfa
                             playerData.shenfa += trophy.deltaValue;
-                            if (localEvent.type == 2)
+                            if (localEvent.type == GameEvent.E_BACK_HOME)
                             {
                                 playerData.shenfaWork += trophy.deltaValue;
                             }
@@ -1470,7 +1468,7 @@ public class GameEventManager : MonoBehaviour
                         trophy.type = -99;
                     }
                     break;
-                case 5:
+                case Trophy.T_ITEM:
                     // deal with item
                     Item tempItem = new Item();
                     tempItem.id = trophy.entryId;
@@ -1504,7 +1502,7 @@ public class GameEventManager : MonoBehaviour
                         }
                     }
                     break;
-                case 6:
+                case Trophy.T_FRIENDSHIP:
                     // deal with npc
                     // get friendship
                     NPC tempNPC = new NPC();
@@ -1586,7 +1584,7 @@ public class GameEventManager : MonoBehaviour
                     // deal with title
                     playerData.AddTitle(trophy.entryId);
                     break;
-                case 11:
+                case Trophy.T_EXP:
                     // deal with work xp
                     switch (trophy.entryId)
                     {
@@ -1629,7 +1627,7 @@ public class GameEventManager : MonoBehaviour
 
                     }
                     break;
-                case 12:
+                case Trophy.T_BECOME_FRIEND:
                     // deal with npc friendCredit
                     NPC tempNPC12 = new NPC();
                     tempNPC12.id = trophy.entryId;
@@ -1867,7 +1865,7 @@ public class GameEventManager : MonoBehaviour
                     // condition attr fail
                     trophyText.text += "事件失败\n" + trophy.displayString + "。(请满足条件再来吧!)\n";
                     break;
-                case 0:
+                case Trophy.T_S:
                     if (trophy.deltaValue > 0)
                     {
                         trophyText.text += "获得铜钱:" + trophy.deltaValue + " 文\n";
@@ -1907,7 +1905,7 @@ public class GameEventManager : MonoBehaviour
                         }
                     }
                     break;
-                case 2:
+                case Trophy.T_POWER:
                     switch (trophy.entryId)
                     {
                         case 1:
@@ -1952,9 +1950,9 @@ public class GameEventManager : MonoBehaviour
                     trophyText.text += "获得" + UtilsPlayer.getExpTierName(trophy.deltaValue - 1) + "武功经验 \n";
                     if (consumedFood != null)
                     {
-                        int expBo = WugongUtils.expRewardTier[trophy.deltaValue - 1];
-                        int expAdd = (int)(expBo * consumedFood.expFactor * (practiseWugongs.Count + levelUpWugongs.Count));
-                        Debug.Log("exp :" + expBo + " : " + consumedFood.expFactor + ": " + (practiseWugongs.Count + levelUpWugongs.Count));
+                        int baseExp = WugongUtils.expRewardTier[trophy.deltaValue - 1];
+                        int expAdd = (int)(baseExp * consumedFood.expFactor * (practiseWugongs.Count + levelUpWugongs.Count));
+                        Debug.Log("exp :" + baseExp + " : " + consumedFood.expFactor + ": " + (practiseWugongs.Count + levelUpWugongs.Count));
                         trophyText.text += "消耗 " + ColorPicker.getRichTextWithColor(consumedFood.name + " x 1", ColorPicker.tierTextColor[consumedFood.tier]) + "，\n额外获得武功经验 " + ColorPicker.getRichTextWithColor(expAdd.ToString(), ColorPicker.colorQiYellow) + "\n";
                     }
                     if (levelUpWugongs != null && levelUpWugongs.Count > 0)
@@ -1991,11 +1989,11 @@ public class GameEventManager : MonoBehaviour
                     Wugong tempWugong = DatabaseWugong.LoadWugongFromId(trophy.entryId);
                     trophyText.text += "习得武功:" + ColorPicker.getRichTextWithColor(tempWugong.name, ColorPicker.tierTextColor[tempWugong.tier]) + "\n";
                     break;
-                case 5:
+                case Trophy.T_ITEM:
                     Item tempItem = DatabaseItem.LoadItemFromId(trophy.entryId);
                     trophyText.text += "获得:" + ColorPicker.getRichTextWithColor(tempItem.name, ColorPicker.tierTextColor[tempItem.tier]) + " x " + trophy.deltaValue + "\n";
                     break;
-                case 6:
+                case Trophy.T_FRIENDSHIP:
                     NPC tempNPC = DatabaseNPC.LoadNPCFromId(trophy.entryId, 1);
                     List<NPC> mergedList = new List<NPC>();
                     mergedList.AddRange(playerData.knownNPCList);
@@ -2049,7 +2047,7 @@ public class GameEventManager : MonoBehaviour
                     // title
                     trophyText.text += "获得称号:" + ColorPicker.getMoreColorPrefix() + trophy.displayString + ColorPicker.getColorEnd() + "\n";
                     break;
-                case 11:
+                case Trophy.T_EXP:
                     if (trophy.entryId == 1)
                     {
                         trophyText.text += "厨师熟练度上升:" + trophy.deltaValue + "\n";
@@ -2067,7 +2065,7 @@ public class GameEventManager : MonoBehaviour
                         trophyText.text += "邮差熟练度上升:" + trophy.deltaValue + "\n";
                     }
                     break;
-                case 12:
+                case Trophy.T_BECOME_FRIEND:
                     NPC tempNPC1 = DatabaseNPC.LoadNPCFromId(trophy.entryId, 1);
                     List<NPC> mergedList1 = new List<NPC>();
                     mergedList1.AddRange(playerData.knownNPCList);
@@ -2118,13 +2116,11 @@ public class GameEventManager : MonoBehaviour
     }
     public void WugongGetExp(PlayerData playerData, Trophy trophy)
     {
-        int numberOfWugong = 0;
         List<Wugong> wugongCanBeChosen = new List<Wugong>();
         for (int i = 0; i < playerData.equippedWugongList.Count; i++)
         {
             if (playerData.equippedWugongList[i] != null && playerData.equippedWugongList[i].id != 0 && playerData.equippedWugongList[i].level < 100)
             {
-                numberOfWugong++;
                 wugongCanBeChosen.Add(playerData.equippedWugongList[i]);
             }
         }
@@ -2136,13 +2132,13 @@ public class GameEventManager : MonoBehaviour
         if (wugongCanBeChosen.Count < numberPracticed)
         {
             // need more wugong
-            List<int> numbs = new List<int>();
+            List<int> wugongIndices = new List<int>();
             for (var i = 0; i < playerData.wugongList.Count; i++)
             {
-                numbs.Add(i);
+                wugongIndices.Add(i);
             }
 
-            List<int> shuffledNumbers = WugongUtils.ShuffleList(numbs);
+            List<int> shuffledNumbers = WugongUtils.ShuffleList(wugongIndices);
             int remainNeed = numberPracticed - wugongCanBeChosen.Count;
             for (var i = 0; i < shuffledNumbers.Count; i++)
             {
@@ -2158,7 +2154,7 @@ public class GameEventManager : MonoBehaviour
 
             }
         }
-        int distanceEff = (int)(UtilsPlayer.getExpFactor(playerData) * WugongUtils.expRewardTier[trophy.deltaValue - 1]);
+        int practiseExp = (int)(UtilsPlayer.getExpFactor(playerData) * WugongUtils.expRewardTier[trophy.deltaValue - 1]);
         if (playerData.equippedDistanceItem != null && playerData.equippedDistanceItem.expFactor > 0)
         {
             consumedFood = playerData.equippedDistanceItem;
@@ -2178,7 +2174,7 @@ public class GameEventManager : MonoBehaviour
             if (wugongCanBeChosen.Count > 0)
             {
                 int shuffleInd = Random.Range(0, wugongCanBeChosen.Count);
-                bool levelUp = WugongUtils.levelUpWugong(wugongCanBeChosen[shuffleInd], distanceEff, playerData);
+                bool levelUp = WugongUtils.levelUpWugong(wugongCanBeChosen[shuffleInd], practiseExp, playerData);
                 if (levelUp)
                 {
                     if (!levelUpWugongs.Contains(wugongCanBeChosen[shuffleInd]))
