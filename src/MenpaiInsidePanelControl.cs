@@ -65,7 +65,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
     private static string PREF_MENPAI_GFIT = "pref_menpai_gift";
 
     /// <summary>
-    /// Gold reward per NPC slot; GenerateFriendFightEvent reads it in reverse order, so slot 0 (the
+    /// Sect reputation per NPC slot; GenerateFriendFightEvent reads it in reverse order, so slot 0 (the
     /// master) pays 600 and slot 5 pays 100.
     /// </summary>
     int[] menpaiNpcRewards = { 100, 200, 300, 400, 500, 600 };
@@ -189,7 +189,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         newEvent.type = 5;
         newEvent._eventName = "传功";
         newEvent.locationId = menpai.locationId;
-        int sprite = 3003 + menpai.id * 100;
+        int npcId = 3003 + menpai.id * 100;
 
         Wugong tempWugong = new Wugong();
         tempWugong.id = wugongId;
@@ -197,17 +197,17 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         // matches on id.
         if (wugongId == 9999)
         {
-            newEvent._eventDisplayString = sprite + "::我已没什么可以教你的了，今后自行修炼即可。";
+            newEvent._eventDisplayString = npcId + "::我已没什么可以教你的了，今后自行修炼即可。";
         }
         else if (UniversalClass.playerData.wugongList.Contains(tempWugong) ||
            UniversalClass.playerData.neigongList.Contains(tempWugong) ||
            UniversalClass.playerData.qinggongList.Contains(tempWugong))
         {
-            newEvent._eventDisplayString = sprite + "::你已学会此武功，今后自行修炼即可。";
+            newEvent._eventDisplayString = npcId + "::你已学会此武功，今后自行修炼即可。";
         }
         else if (reputEnough)
         {
-            newEvent._eventDisplayString = sprite + "::今日便教你一套新的武功, 且看好了.";
+            newEvent._eventDisplayString = npcId + "::今日便教你一套新的武功, 且看好了.";
             Trophy wugongTrophy = new Trophy();
             wugongTrophy.type = 4;
             wugongTrophy.entryId = wugongId;
@@ -216,7 +216,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         else
         {
             // The "=" splits the text into two dialogue lines from the same speaker.
-            newEvent._eventDisplayString = sprite + "::想学更高深的武功？=" + sprite + "::你资质尚浅，仍需好好历练一番.";
+            newEvent._eventDisplayString = npcId + "::想学更高深的武功？=" + npcId + "::你资质尚浅，仍需好好历练一番.";
         }
         return newEvent;
     }
@@ -245,11 +245,11 @@ public class MenpaiInsidePanelControl : MonoBehaviour
             newEvent.fightNPClevelList.Add(level);
             newEvent.postEventStringSuccess = npcId + "::好身手，将本派武学发扬光大的重担就交给你了。";
             newEvent.postEventStringFailure = npcId + "::这样就不行了？看来你仍需努力练功啊。";
-            Trophy goldTrophy = new Trophy();
-            goldTrophy.type = 1;
-            goldTrophy.entryId = 1;
-            goldTrophy.deltaValue = menpaiNpcRewards[rewardIndex - 1];
-            newEvent.trophyList.Add(goldTrophy);
+            Trophy menpaiRepTrophy = new Trophy();
+            menpaiRepTrophy.type = 1;
+            menpaiRepTrophy.entryId = 1;
+            menpaiRepTrophy.deltaValue = menpaiNpcRewards[rewardIndex - 1];
+            newEvent.trophyList.Add(menpaiRepTrophy);
 
             PlayerPrefs.SetInt(menpaiFightLeftPrefName, fightLeft - 1);
             menpaiFightLeftText.text = "今日剩余挑战次数:" + (fightLeft - 1);
@@ -649,20 +649,18 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         // Each daily pref is 1 while the action is still available and 0 once it is used. It is
         // refilled by UpdateMenpaiActionDate.
         int todayGiftLeft = PlayerPrefs.GetInt(PREF_MENPAI_GFIT);
-        bool goldEnough = todayGiftLeft <= 0;
+        bool usedToday = todayGiftLeft <= 0;
         if (todayGiftLeft > 0)
         {
             PlayerPrefs.SetInt(PREF_MENPAI_GFIT, 0);
         }
-
-        Item newItem = item;
 
         Event newEvent = new Event();
         newEvent.type = 9;
         newEvent._eventName = "贡礼";
         newEvent.locationId = UniversalClass.playerData.currentMenpai.locationId;
         int npcId = 3005 + UniversalClass.playerData.currentMenpai.id * 100;
-        if (goldEnough)
+        if (usedToday)
         {
             newEvent._eventDisplayString = npcId + "::咳。。咳。。。你一天内送这么多东西干嘛，所谓无事不登三宝殿，你这样影响不好，改日再来吧。";
             UniversalClass.playerData.AddItem(item, 1);
@@ -670,13 +668,13 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         else
         {
             newEvent._eventDisplayString = npcId + "::这礼物我就暂代师父收下了，以后好好修行，总有你功成名就的一天。";
-            Trophy expTrophy = new Trophy();
-            expTrophy.type = 1;
-            expTrophy.entryId = 1;
-            // Gold reward is ten times the gift item's exp value.
-            expTrophy.deltaValue = item.exp * 10;
-            expTrophy.displayString = string.Empty;
-            newEvent.trophyList.Add(expTrophy);
+            Trophy menpaiRepTrophy = new Trophy();
+            menpaiRepTrophy.type = 1;
+            menpaiRepTrophy.entryId = 1;
+            // Sect reputation reward is ten times the gift item's exp value.
+            menpaiRepTrophy.deltaValue = item.exp * 10;
+            menpaiRepTrophy.displayString = string.Empty;
+            newEvent.trophyList.Add(menpaiRepTrophy);
         }
         Queue<Event> newEventQueue = new Queue<Event>();
         newEventQueue.Enqueue(newEvent);
@@ -686,7 +684,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
     public void ActionGetExp()
     {
         int todayExpLeft = PlayerPrefs.GetInt(PREF_MENPAI_EXP);
-        bool goldEnough = todayExpLeft <= 0;
+        bool usedToday = todayExpLeft <= 0;
         if (todayExpLeft > 0)
         {
             PlayerPrefs.SetInt(PREF_MENPAI_EXP, 0);
@@ -697,7 +695,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         newEvent._eventName = "请教";
         newEvent.locationId = UniversalClass.playerData.currentMenpai.locationId;
         int npcId = 3004 + UniversalClass.playerData.currentMenpai.id * 100;
-        if (goldEnough)
+        if (usedToday)
         {
             newEvent._eventDisplayString = npcId + "::今日到此为止，你若还有疑问，明日再来找我吧。";
         }
@@ -723,7 +721,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
     public void ActionSayHello()
     {
         int todayHelpLeft = PlayerPrefs.GetInt(PREF_MENPAI_HELP);
-        bool goldEnough = todayHelpLeft <= 0;
+        bool usedToday = todayHelpLeft <= 0;
         if (todayHelpLeft > 0)
         {
             PlayerPrefs.SetInt(PREF_MENPAI_HELP, 0);
@@ -735,22 +733,22 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         newEvent.locationId = UniversalClass.playerData.currentMenpai.locationId;
         int npcId = 3006 + UniversalClass.playerData.currentMenpai.id * 100;
         string title = UniversalClass.playerData.genderF ? "师姐" : "师兄";
-        if (goldEnough)
+        if (usedToday)
         {
 
             newEvent._eventDisplayString = npcId + "::" + title + "，你今天已经帮我这么多忙了，怎么好意思再麻烦你呢，如果明天你也有空那再说吧，多谢。";
         }
         else
         {
-            // Picks one of the three chores. Chore n (from 0) pays 50*(n+1): 50, 100 or 150 gold.
+            // Picks one of the three chores. Chore n (from 0) pays 50*(n+1): 50, 100 or 150 reputation.
             int helpType = UnityEngine.Random.Range(0, 3);
             newEvent._eventDisplayString = npcId + "::" + title + "，你来得正好，我这里还有好多活没干完呢，" + actionHelpString[helpType] + "=0:: 小事一桩，交给我了！";
-            Trophy expTrophy = new Trophy();
-            expTrophy.type = 1;
-            expTrophy.entryId = 1;
-            expTrophy.deltaValue = 50 * (helpType + 1);
-            expTrophy.displayString = string.Empty;
-            newEvent.trophyList.Add(expTrophy);
+            Trophy menpaiRepTrophy = new Trophy();
+            menpaiRepTrophy.type = 1;
+            menpaiRepTrophy.entryId = 1;
+            menpaiRepTrophy.deltaValue = 50 * (helpType + 1);
+            menpaiRepTrophy.displayString = string.Empty;
+            newEvent.trophyList.Add(menpaiRepTrophy);
         }
         Queue<Event> newEventQueue = new Queue<Event>();
         newEventQueue.Enqueue(newEvent);
