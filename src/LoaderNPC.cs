@@ -71,20 +71,17 @@ public class LoaderNPC : MonoBehaviour
 				// if already frinended, support once
 				if (playerData.supportNpc != null && playerData.supportNpc.id == selectedNPC.id)
 				{
-					Event preEvent = GenerateSupportEvent(false, true);
-					eventQueue.Enqueue(preEvent);
+					eventQueue.Enqueue(GenerateSupportEvent(false, true));
 				}
 				else if (selectedNPC.friendCredit < supportCost)
 				{
-					Event preEvent = GenerateSupportEvent(false, false);
-					eventQueue.Enqueue(preEvent);
+					eventQueue.Enqueue(GenerateSupportEvent(false, false));
 				}
 				else
 				{
 					playerData.supportNpc = selectedNPC;
 					playerData.supportWugong = selectedNPC.supportWugong;
-					Event preEvent = GenerateSupportEvent(true, false);
-					eventQueue.Enqueue(preEvent);
+					eventQueue.Enqueue(GenerateSupportEvent(true, false));
 					// Credit is spent only on success. The bar below shows remaining credit
 					// against friendship.
 					selectedNPC.friendCredit -= supportCost;
@@ -119,8 +116,7 @@ public class LoaderNPC : MonoBehaviour
 			if (selectedNPC != null)
 			{
 				Queue<Event> eventQueue = new Queue<Event>();
-				Event preEvent = GenerateFriendFightEvent();
-				eventQueue.Enqueue(preEvent);
+				eventQueue.Enqueue(GenerateFriendFightEvent());
 				gameEventManager.EventTrigger(eventQueue, playerData);
 			}
 		});
@@ -203,7 +199,7 @@ public class LoaderNPC : MonoBehaviour
 		//generate NPC buttons
 		for (int i = 0; i < allKnownNPC.Count; i++)
 		{
-			GameObject lineObj = (GameObject) Instantiate(npcButtonPrefab);
+			GameObject lineObj = Instantiate(npcButtonPrefab);
 			lineObj.name = "NPCButton" + i;
 			NPCListItemControl controller = lineObj.GetComponent<NPCListItemControl>();
 			controller.npc = allKnownNPC[i];
@@ -355,34 +351,34 @@ public class LoaderNPC : MonoBehaviour
 		fightEvent.postEventStringFailure = selectedNPC.id + "::我还没用力，你就倒下了，今日到此为止, 回去再练过吧。";
 		
 		//trophy
-		Trophy trophy2 = new Trophy();
-		trophy2.type = 13;
-		trophy2.entryId = selectedNPC.id;
+		Trophy levelTrophy = new Trophy();
+		levelTrophy.type = 13;
+		levelTrophy.entryId = selectedNPC.id;
 		// Trophy type 13 pays 5 below level 40, 3 below 80, and 2 from 80 up. NPCs below level 100
 		// also add a type 6 trophy of 10.
 		if (selectedNPC.level < 40)
 		{
-			trophy2.deltaValue = 5;
+			levelTrophy.deltaValue = 5;
 		}
 		else if (selectedNPC.level < 80)
 		{
-			trophy2.deltaValue = 3;
+			levelTrophy.deltaValue = 3;
 		}
 		else
 		{
-			trophy2.deltaValue = 2;
+			levelTrophy.deltaValue = 2;
 		}
 		
 		if (selectedNPC.level < 100)
 		{
-			Trophy trophy3 = new Trophy();
-			trophy3.type = 6;
-			trophy3.entryId = selectedNPC.id;
-			trophy3.deltaValue = 10;
-			fightEvent.trophyList.Add(trophy3);
+			Trophy friendshipTrophy = new Trophy();
+			friendshipTrophy.type = Trophy.T_FRIENDSHIP;
+			friendshipTrophy.entryId = selectedNPC.id;
+			friendshipTrophy.deltaValue = 10;
+			fightEvent.trophyList.Add(friendshipTrophy);
 		}
 
-		fightEvent.trophyList.Add(trophy2);
+		fightEvent.trophyList.Add(levelTrophy);
 
 		return fightEvent;
 	}
@@ -400,17 +396,17 @@ public class LoaderNPC : MonoBehaviour
 		chatEvent._eventDisplayString = selectedNPC.id + "::礼物已收下，多谢。";
 		chatEvent._hasBattle = false;
 		
-		Trophy trophy2 = new Trophy();
-		trophy2.type = 6;
-		trophy2.deltaValue = pickedGiftItem.exp;
-		trophy2.entryId = selectedNPC.id;
-		chatEvent.trophyList.Add(trophy2);
+		Trophy friendshipTrophy = new Trophy();
+		friendshipTrophy.type = Trophy.T_FRIENDSHIP;
+		friendshipTrophy.deltaValue = pickedGiftItem.exp;
+		friendshipTrophy.entryId = selectedNPC.id;
+		chatEvent.trophyList.Add(friendshipTrophy);
 
-		Trophy trophy3 = new Trophy();
-		trophy3.type = 12;
-		trophy3.deltaValue = pickedGiftItem.exp;
-		trophy3.entryId = selectedNPC.id;
-		chatEvent.trophyList.Add(trophy3);
+		Trophy creditTrophy = new Trophy();
+		creditTrophy.type = Trophy.T_BECOME_FRIEND;
+		creditTrophy.deltaValue = pickedGiftItem.exp;
+		creditTrophy.entryId = selectedNPC.id;
+		chatEvent.trophyList.Add(creditTrophy);
 
 		return chatEvent;
 	}
