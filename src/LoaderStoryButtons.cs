@@ -134,13 +134,13 @@ public class LoaderStoryButtons : MonoBehaviour
         {
             for (int i = 0; i < UniversalClass.playerData.clearedSpecialEventList.Count; i++)
             {
-                int tempCheck = UniversalClass.playerData.clearedSpecialEventList[i];
-                if (tempCheck < startIndex || tempCheck > endIndex)
+                int eventId = UniversalClass.playerData.clearedSpecialEventList[i];
+                if (eventId < startIndex || eventId > endIndex)
                 {
                     continue;
                 }
                 
-                Event currentEvent = DatabaseEvent.getSpecialEventById(tempCheck, UniversalClass.playerData);
+                Event currentEvent = DatabaseEvent.getSpecialEventById(eventId, UniversalClass.playerData);
                 GameObject newButton = Instantiate(storyButtonPrefab);
                 ButtonSpecialEvent newButtonScript = newButton.GetComponent<ButtonSpecialEvent>();
                 
@@ -153,7 +153,7 @@ public class LoaderStoryButtons : MonoBehaviour
                 
                 // The click handler re-checks the cleared list at click time, so an event that was
                 // cleared after the list was built shows review instead of retry.
-                newButtonScript.Init(tempCheck, UniversalClass.playerData, () =>
+                newButtonScript.Init(eventId, UniversalClass.playerData, () =>
                 {
                     detailPanelControl.UpdateInfo(currentEvent, currentEvent.locationId);
                     if (UniversalClass.playerData.clearedSpecialEventList.Contains(currentEvent._eventId))
@@ -222,13 +222,13 @@ public class LoaderStoryButtons : MonoBehaviour
             
             for (int i = 0; i < UniversalClass.playerData.waitingSpecialEventIds.Count; i++)
             {
-                int tempCheck = UniversalClass.playerData.waitingSpecialEventIds[i];
-                if (tempCheck < startIndex || tempCheck > endIndex)
+                int eventId = UniversalClass.playerData.waitingSpecialEventIds[i];
+                if (eventId < startIndex || eventId > endIndex)
                 {
                     continue;
                 }
                 
-                Event currentEvent = DatabaseEvent.getSpecialEventById(tempCheck, UniversalClass.playerData);
+                Event currentEvent = DatabaseEvent.getSpecialEventById(eventId, UniversalClass.playerData);
                 GameObject newButton = Instantiate(storyButtonPrefab);
                 ButtonSpecialEvent newButtonScript = newButton.GetComponent<ButtonSpecialEvent>();
                 
@@ -238,7 +238,7 @@ public class LoaderStoryButtons : MonoBehaviour
                 
                 newButton.transform.SetParent(gameObject.transform);
                 newButton.transform.localScale = Vector3.one;
-                newButtonScript.Init(tempCheck, UniversalClass.playerData, () =>
+                newButtonScript.Init(eventId, UniversalClass.playerData, () =>
                 {
                     detailPanelControl.UpdateInfo(currentEvent, currentEvent.locationId);
                     if (UniversalClass.playerData.clearedSpecialEventList.Contains(currentEvent._eventId))
@@ -288,15 +288,15 @@ public class LoaderStoryButtons : MonoBehaviour
         {
             for (int i = 0; i < DatabaseEvent.fightEventIds.Count; i++)
             {
-                int tempCheck = DatabaseEvent.fightEventIds[i];
+                int eventId = DatabaseEvent.fightEventIds[i];
                 // Ids ending in 01 are the first event of a fight location; if it is not yet
                 // waiting, that location's tab is masked with question marks. Example: 3201 gives
                 // locationIndex 2.
-                if (tempCheck % 100 == 1)
+                if (eventId % 100 == 1)
                 {
-                    if (!UniversalClass.playerData.waitingFightEventIds.Contains(tempCheck))
+                    if (!UniversalClass.playerData.waitingFightEventIds.Contains(eventId))
                     {
-                        int locationIndex = (tempCheck % 1000) / 100;
+                        int locationIndex = (eventId % 1000) / 100;
                         if (locationIndex < tabButtons.Length)
                         {
                             var txt = tabButtons[locationIndex].GetComponentInChildren<Text>();
@@ -305,17 +305,17 @@ public class LoaderStoryButtons : MonoBehaviour
                         continue;
                     }
                 }
-                else if (!UniversalClass.playerData.waitingFightEventIds.Contains(tempCheck))
+                else if (!UniversalClass.playerData.waitingFightEventIds.Contains(eventId))
                 {
                     continue;
                 }
                 
-                if (tempCheck < startIndex || tempCheck > endIndex)
+                if (eventId < startIndex || eventId > endIndex)
                 {
                     continue;
                 }
                 
-                Event currentEvent = DatabaseEvent.getFightEventById(tempCheck, UniversalClass.playerData);
+                Event currentEvent = DatabaseEvent.getFightEventById(eventId, UniversalClass.playerData);
                 GameObject newButton = Instantiate(storyButtonPrefab);
                 ButtonSpecialEvent newButtonScript = newButton.GetComponent<ButtonSpecialEvent>();
                 
@@ -325,7 +325,7 @@ public class LoaderStoryButtons : MonoBehaviour
                 
                 newButton.transform.SetParent(gameObject.transform);
                 newButton.transform.localScale = Vector3.one;
-                newButtonScript.Init(tempCheck, UniversalClass.playerData, () =>
+                newButtonScript.Init(eventId, UniversalClass.playerData, () =>
                 {
                     detailPanelControl.UpdateInfo(currentEvent, currentEvent.locationId);
                     // 单独登录一个事件按钮
@@ -418,7 +418,7 @@ public class LoaderStoryButtons : MonoBehaviour
             detailPanelControl.reviewButton.onClick.RemoveAllListeners();
             detailPanelControl.reviewButton.onClick.AddListener(() =>
             {
-                taskManager.UpdateTaskStatus("14,1");;
+                taskManager.UpdateTaskStatus("14,1");
                 // 直接触发这个事件
                 Queue<Event> singleEvent = new Queue<Event>();
                 singleEvent.Enqueue(currentEvent);
