@@ -54,7 +54,7 @@ public class LoaderMenpai : MonoBehaviour
 		for (int i = 0; i < discoveredMenpai.Count; i++)
 		{
 			Menpai menpai = DatabaseMenpai.getMenpaiById(discoveredMenpai[i]);
-			GameObject lineObj = (GameObject) Instantiate(menpaiPickButtonPrefab);
+			GameObject lineObj = Instantiate(menpaiPickButtonPrefab);
 			lineObj.name = "menpaiObj" + i;
 			MenpaiPickButtonControl scriptControl = lineObj.GetComponent<MenpaiPickButtonControl>();
 			scriptControl.menpaiName.text = menpai.name;
@@ -85,7 +85,7 @@ public class LoaderMenpai : MonoBehaviour
 
 			for (int j = 0; j < wugongIndicatorCheck.Count; j++)
 			{
-				GameObject wugongIndObj = (GameObject) Instantiate(wugongIndicatorPrefab);
+				GameObject wugongIndObj = Instantiate(wugongIndicatorPrefab);
 				// Index 1 skips the Image on the indicator root. The prefab must have at least two
 				// Images.
 				Image wugongImage = wugongIndObj.GetComponentsInChildren<Image>()[1];
@@ -96,7 +96,7 @@ public class LoaderMenpai : MonoBehaviour
 				wugongIndObj.transform.SetParent(scriptControl.wugongHolder.transform, false);
 				wugongIndObj.transform.localScale = Vector3.one;
 				// Icons step 60 units to the left, one per skill type.
-				wugongIndObj.transform.localPosition = new Vector3((float)(-60 * j), 0, 0);
+				wugongIndObj.transform.localPosition = new Vector3(-60 * j, 0, 0);
 			}
 
 			Button mainButton = scriptControl.GetComponent<Button>();
