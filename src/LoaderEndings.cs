@@ -42,11 +42,11 @@ public class LoaderEndings : MonoBehaviour
         }
         for (int i = 0; i < 16; i++)
         {
-            GameObject to = GameObject.Instantiate(endingObjPrefab);
-            to.name = "endingObj" + i;
+            GameObject endingObj = GameObject.Instantiate(endingObjPrefab);
+            endingObj.name = "endingObj" + i;
             // Copy of the loop index for the click handler, so each button keeps its own index.
             int edIndex = i;
-            EndingObjControl control = to.GetComponent<EndingObjControl>();
+            EndingObjControl control = endingObj.GetComponent<EndingObjControl>();
             // Captured per button; the gallery must be rebuilt after new endings are cleared.
             bool cleared = clearedSet.Contains(endingEventIds[i]);
             if (cleared)
@@ -80,8 +80,8 @@ public class LoaderEndings : MonoBehaviour
                 }
                 detailPanel.SetActive(true);
             });
-            to.transform.SetParent(listContent.transform, false);
-            to.transform.localScale = Vector3.one;
+            endingObj.transform.SetParent(listContent.transform, false);
+            endingObj.transform.localScale = Vector3.one;
         }
     }
 }

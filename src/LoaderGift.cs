@@ -91,17 +91,17 @@ public class LoaderGift : MonoBehaviour
             {
                 continue;
             }
-            GameObject to = getItemButton(allItemSortList[i].type);
-            Button button = to.GetComponent<Button>();
+            GameObject itemButtonObj = getItemButton(allItemSortList[i].type);
+            Button button = itemButtonObj.GetComponent<Button>();
 
             Color buttonColor;
             buttonColor = new Color();
             string myColor = ColorPicker.getColorFromTier(allItemSortList[i].tier);
             ColorUtility.TryParseHtmlString(myColor, out buttonColor);
-            to.GetComponent<Image>().color = buttonColor;
+            itemButtonObj.GetComponent<Image>().color = buttonColor;
             // Per-iteration copies so each click handler keeps its own item and controller.
             Item pickItem = allItemSortList[i];
-            GiftListItemControl controller = to.GetComponent<GiftListItemControl>();
+            GiftListItemControl controller = itemButtonObj.GetComponent<GiftListItemControl>();
             controller.itemName.text = allItemSortList[i].name;
             controller.itemNumber.text = allItemSortList[i].number + string.Empty;
             button.onClick.RemoveAllListeners();
@@ -141,15 +141,15 @@ public class LoaderGift : MonoBehaviour
             }
             GameObject itemPrefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
             GameObject itemDetail = GameObject.Instantiate(itemPrefab);
-            itemDetail.transform.SetParent(to.transform);
+            itemDetail.transform.SetParent(itemButtonObj.transform);
             itemDetail.transform.localPosition = Vector3.zero;
             itemDetail.transform.localScale = Vector3.one;
             // Moves the labels after the image child so they draw on top of it.
             controller.itemName.transform.SetAsLastSibling();
             controller.itemNumber.transform.SetAsLastSibling();
-            to.transform.SetParent(listContent.transform, false);
-            to.transform.localScale = Vector3.one;
-            to.name = "ItemButton" + i;
+            itemButtonObj.transform.SetParent(listContent.transform, false);
+            itemButtonObj.transform.localScale = Vector3.one;
+            itemButtonObj.name = "ItemButton" + i;
         }
     }
     public GameObject itemPrefab;
@@ -158,8 +158,7 @@ public class LoaderGift : MonoBehaviour
     /// </summary>
     public GameObject getItemButton(int type)
     {
-        GameObject itemObj = GameObject.Instantiate(itemPrefab);
-        return itemObj;
+        return GameObject.Instantiate(itemPrefab);
     }
     /// <summary>
     /// Slot types 1 to 6 map to equip fields; any other value changes nothing.
