@@ -37,8 +37,8 @@ public class NPCDetailPanelControl : MonoBehaviour
         npcQingText.text = ("【" + ColorPicker.getRichTextWithColor(npc.qinggong.name, ColorPicker.colorTiers[npc.qinggong.tier]) + "】");
 
         // Combines the base value with leveled attributes (10 per gengu, 5 per bili) plus growth
-        // and bonuses from the internal skill; the stray unary plus has no effect.
-        int finalHp = npc.hp + 10 *  + WugongUtils.GetLeveledValue(npc.gengu, WugongUtils.npcStatusGrowth, npc.level) + 5 * WugongUtils.GetLeveledValue(npc.bili, WugongUtils.npcStatusGrowth, npc.level) + npc.neigong.hpGrowth * npc.level + npc.neigong.hpUp;
+        // and bonuses from the internal skill.
+        int finalHp = npc.hp + 10 * WugongUtils.GetLeveledValue(npc.gengu, WugongUtils.npcStatusGrowth, npc.level) + 5 * WugongUtils.GetLeveledValue(npc.bili, WugongUtils.npcStatusGrowth, npc.level) + npc.neigong.hpGrowth * npc.level + npc.neigong.hpUp;
 
         int finalMp = npc.mp + 5 * WugongUtils.GetLeveledValue(npc.qili, WugongUtils.npcStatusGrowth, npc.level) + npc.neigong.mpGrowth * npc.level + npc.neigong.mpUp;
         npcHpText.text = ("气血:" + finalHp);

@@ -54,13 +54,13 @@ public class StoryPanelDetailControl : MonoBehaviour
         HashSet<int> occured = new HashSet<int>();
         foreach (Trophy trophyItem in localTrophys) {
             switch (trophyItem.type) {
-                case 0:
+                case Trophy.T_S:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "铜钱\n";
                     break;
                 case 1:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "声望\n";
                     break;
-                case 2:
+                case Trophy.T_POWER:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "永久属性\n";
                     break;
                 case 3:
@@ -69,10 +69,10 @@ public class StoryPanelDetailControl : MonoBehaviour
                 case 4:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "武功\n";
                     break;
-                case 5:
+                case Trophy.T_ITEM:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "道具装备\n";
                     break;
-                case 6:
+                case Trophy.T_FRIENDSHIP:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "人物好感\n";
                     break;
                 case 7:
@@ -85,10 +85,10 @@ public class StoryPanelDetailControl : MonoBehaviour
                 case 10:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "称号\n";
                     break;
-                case 11:
+                case Trophy.T_EXP:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "打工熟练度\n";
                     break;
-                case 12:
+                case Trophy.T_BECOME_FRIEND:
                     if (!occured.Contains(trophyItem.type)) possibleDrops.text += "人情\n";
                     break;
                 default:
@@ -101,7 +101,6 @@ public class StoryPanelDetailControl : MonoBehaviour
         // the same enemy; a shorter level list throws.
         List<int> allFightNPCs = localEvent.fightNPCIdList.Concat(localEvent.leftEnemies).Concat(localEvent.rightEnemies).ToList();
         List<int> allFightNPCsLevels = localEvent.fightNPClevelList.Concat(localEvent.leftEnemiesLevels).Concat(localEvent.rightEnemiesLevels).ToList();
-        HashSet<int> occured2 = new HashSet<int>();
         for (int i=0; i<allFightNPCs.Count; i++) {
             // An id of 0 marks an empty enemy slot.
             if (allFightNPCs[i] == 0) continue;
