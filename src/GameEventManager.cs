@@ -1513,19 +1513,19 @@ public class GameEventManager : MonoBehaviour
                     if (mergedList.Contains(tempNPC))
                     {
                         NPC currentNPC = mergedList.Find(x => x.id == tempNPC.id);
-                        int deltaVal = currentNPC.friendship + trophy.deltaValue;
-                        currentNPC.friendship = deltaVal <= 1 ? 1 : deltaVal;
+                        int newFriendship = currentNPC.friendship + trophy.deltaValue;
+                        currentNPC.friendship = newFriendship <= 1 ? 1 : newFriendship;
 
                         if (trophy.deltaValue > 0)
                         {
-                            int deltaCredit = currentNPC.friendCredit + trophy.deltaValue;
-                            if (deltaCredit < deltaVal)
+                            int newCredit = currentNPC.friendCredit + trophy.deltaValue;
+                            if (newCredit < newFriendship)
                             {
-                                currentNPC.friendCredit = deltaCredit;
+                                currentNPC.friendCredit = newCredit;
                             }
                             else
                             {
-                                currentNPC.friendCredit = deltaVal;
+                                currentNPC.friendCredit = newFriendship;
                             }
                         }
 
@@ -1562,12 +1562,12 @@ public class GameEventManager : MonoBehaviour
                     if (trophy.entryId == 1)
                     {
                         taskManager.UpdateTaskStatus("27,1");
-                        int val = playerData.savedTasks.Find(obj => obj.id == 33).currentValue + 1;
-                        if (val >= 16)
+                        int endingCount = playerData.savedTasks.Find(obj => obj.id == 33).currentValue + 1;
+                        if (endingCount >= 16)
                         {
-                            val = 16;
+                            endingCount = 16;
                         }
-                        taskManager.UpdateTaskStatus("33," + val);
+                        taskManager.UpdateTaskStatus("33," + endingCount);
                     }
                     if (trophy.entryId == 2)
                     {
@@ -1637,12 +1637,12 @@ public class GameEventManager : MonoBehaviour
                     if (mergedList12.Contains(tempNPC12))
                     {
                         NPC currentNPC = mergedList12.Find(x => x.id == tempNPC12.id);
-                        int deltaVal = currentNPC.friendCredit + trophy.deltaValue;
-                        if (deltaVal > currentNPC.friendship)
+                        int newCredit = currentNPC.friendCredit + trophy.deltaValue;
+                        if (newCredit > currentNPC.friendship)
                         {
-                            deltaVal = currentNPC.friendship;
+                            newCredit = currentNPC.friendship;
                         }
-                        currentNPC.friendCredit = deltaVal <= 0 ? 0 : deltaVal;
+                        currentNPC.friendCredit = newCredit <= 0 ? 0 : newCredit;
 
                     }
                     break;
