@@ -293,45 +293,45 @@ public class LoaderNPC : MonoBehaviour
 	/// </summary>
 	private Event GenerateSupportEvent(bool isCreditEnough, bool isDulicateHelp)
 	{
-		Event studyEvent = new Event();
-		studyEvent.type = 5;
-		studyEvent._eventName = "好友来信";
+		Event supportEvent = new Event();
+		supportEvent.type = 5;
+		supportEvent._eventName = "好友来信";
 
 		if (isDulicateHelp)
 		{
 			if (selectedNPC.id > 1000)
 			{
-				studyEvent._eventDisplayString = selectedNPC.id + "::吾等随时待命，无需多言。";
+				supportEvent._eventDisplayString = selectedNPC.id + "::吾等随时待命，无需多言。";
 			}
 			else
 			{
-				studyEvent._eventDisplayString = selectedNPC.id + "::我既已答应帮你，无需多言。";
+				supportEvent._eventDisplayString = selectedNPC.id + "::我既已答应帮你，无需多言。";
 			}
 		}
 		else if (isCreditEnough)
 		{
 			if (selectedNPC.id > 1000)
 			{
-				studyEvent._eventDisplayString = selectedNPC.id + "::小友需要吾等相助？只需在交战之时心中默念吾名，吾便会成为你的助力。";
+				supportEvent._eventDisplayString = selectedNPC.id + "::小友需要吾等相助？只需在交战之时心中默念吾名，吾便会成为你的助力。";
 			}
 			else
 			{
-				studyEvent._eventDisplayString = selectedNPC.id + "::你既书信求援，我怎有不来之理。";
+				supportEvent._eventDisplayString = selectedNPC.id + "::你既书信求援，我怎有不来之理。";
 			}
 		}
 		else
 		{
 			if (selectedNPC.id > 1000)
 			{
-				studyEvent._eventDisplayString = selectedNPC.id + "::吾等虽是咱寄小友识海之内，但身前也算帝王之身，怎容得后辈如此呼来唤去，休要再提。";
+				supportEvent._eventDisplayString = selectedNPC.id + "::吾等虽是咱寄小友识海之内，但身前也算帝王之身，怎容得后辈如此呼来唤去，休要再提。";
 			}
 			else
 			{
-				studyEvent._eventDisplayString = selectedNPC.id + "::我尚有要事在身，以后再说";
+				supportEvent._eventDisplayString = selectedNPC.id + "::我尚有要事在身，以后再说";
 			}
 		}
 
-		return studyEvent;
+		return supportEvent;
 	}
 	
 	private Event GenerateFriendFightEvent()

@@ -165,9 +165,9 @@ public class MenpaiInsidePanelControl : MonoBehaviour
                 {
                     // The event is built on click, not beforehand, because building it uses up one
                     // spar from the daily count.
-                    Event talkEvent = GenerateFriendFightEvent(npcId, level, menpai);
+                    Event fightEvent = GenerateFriendFightEvent(npcId, level, menpai);
                     Queue<Event> eventQueue = new Queue<Event>();
-                    eventQueue.Enqueue(talkEvent);
+                    eventQueue.Enqueue(fightEvent);
                     gameEventManager.EventTrigger(eventQueue, UniversalClass.playerData);
                 });
 
