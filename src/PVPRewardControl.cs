@@ -54,43 +54,43 @@ public class PVPRewardControl : MonoBehaviour
 			this.weekTierObj.SetActive(false);
 		}
 		this.possibleTrophys = new List<Trophy>();
-		string text = string.Empty;
+		string trophyText = string.Empty;
 		if (lootBox != null)
 		{
-			text = lootBox.possibleTrophys;
+			trophyText = lootBox.possibleTrophys;
 		}
 		else
 		{
-			text = weekBox.possibleTrophys;
+			trophyText = weekBox.possibleTrophys;
 		}
-		if (text != null && text.Length > 0)
+		if (trophyText != null && trophyText.Length > 0)
 		{
 			// Each entry is "type/delta/entryId/text/weight", comma separated. An entry with fewer
 			// than five parts throws; a bad number becomes 0.
-			string[] array = text.Split(new char[]
+			string[] entries = trophyText.Split(new char[]
 			{
 				','
 			});
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < entries.Length; i++)
 			{
 				Trophy trophy = new Trophy();
-				string[] array2 = array[i].Split(new char[]
+				string[] parts = entries[i].Split(new char[]
 				{
 					'/'
 				});
-				int num = 0;
-				int.TryParse(array2[0], out num);
-				trophy.type = num;
-				int num2 = 0;
-				int.TryParse(array2[1], out num2);
-				trophy.deltaValue = num2;
-				int num3 = 0;
-				int.TryParse(array2[2], out num3);
-				trophy.entryId = num3;
-				trophy.displayString = array2[3];
-				int num4 = 0;
-				int.TryParse(array2[4], out num4);
-				trophy.possibility = num4;
+				int type = 0;
+				int.TryParse(parts[0], out type);
+				trophy.type = type;
+				int deltaValue = 0;
+				int.TryParse(parts[1], out deltaValue);
+				trophy.deltaValue = deltaValue;
+				int entryId = 0;
+				int.TryParse(parts[2], out entryId);
+				trophy.entryId = entryId;
+				trophy.displayString = parts[3];
+				int possibility = 0;
+				int.TryParse(parts[4], out possibility);
+				trophy.possibility = possibility;
 				this.possibleTrophys.Add(trophy);
 			}
 		}
@@ -107,72 +107,72 @@ public class PVPRewardControl : MonoBehaviour
 			base.StopCoroutine("StartRoll");
 			// Number of draws: 4 with both boxes (1 daily plus 3 weekly), 3 with weekly only, 1
 			// with daily only.
-			int num6 = 4;
+			int drawCount = 4;
 			if (lootBox == null)
 			{
-				num6 = 3;
+				drawCount = 3;
 			}
 			else if (weekBox == null)
 			{
-				num6 = 1;
+				drawCount = 1;
 			}
-			string[] array4 = new string[num6];
-			Trophy[] array5 = new Trophy[num6];
-			int[] array6 = new int[num6];
-			for (int j = 0; j < num6; j++)
+			string[] displayStrings = new string[drawCount];
+			Trophy[] trophies = new Trophy[drawCount];
+			int[] randomValues = new int[drawCount];
+			for (int j = 0; j < drawCount; j++)
 			{
-				Trophy trophy2 = new Trophy();
+				Trophy drawnTrophy = new Trophy();
 				if (weekBox == null)
 				{
-					trophy2 = this.GetRandomTrophy();
+					drawnTrophy = this.GetRandomTrophy();
 				}
 				else if (lootBox == null)
 				{
-					trophy2 = this.GetRandomWeekTrophy(weekBox);
+					drawnTrophy = this.GetRandomWeekTrophy(weekBox);
 				}
 				else if (j == 0)
 				{
-					trophy2 = this.GetRandomTrophy();
+					drawnTrophy = this.GetRandomTrophy();
 				}
 				else
 				{
-					trophy2 = this.GetRandomWeekTrophy(weekBox);
+					drawnTrophy = this.GetRandomWeekTrophy(weekBox);
 				}
-				int num7 = 0;
-				string text2 = string.Empty;
+				int randomValue = 0;
+				string displayString = string.Empty;
 				// For money types (16 and 0), delta and entryId are the inclusive minimum and
 				// maximum. Range's upper bound is exclusive, hence the +1.
-				if (trophy2.type == 16 || trophy2.type == 0)
+				if (drawnTrophy.type == 16 || drawnTrophy.type == Trophy.T_S)
 				{
-					num7 = UnityEngine.Random.Range(trophy2.deltaValue, trophy2.entryId + 1);
-					array6[j] = num7;
-					if (trophy2.type == 16)
+					randomValue = UnityEngine.Random.Range(drawnTrophy.deltaValue, drawnTrophy.entryId + 1);
+					randomValues[j] = randomValue;
+					if (drawnTrophy.type == 16)
 					{
-						text2 = "获得 " + ColorPicker.getRichTextWithColor("元宝 x " + num7, ColorPicker.getColorFromTier(5));
+						displayString = "获得 " + ColorPicker.getRichTextWithColor("元宝 x " + randomValue, ColorPicker.getColorFromTier(5));
 					}
 					else
 					{
-						text2 = "获得 " + ColorPicker.getRichTextWithColor("铜钱 x " + num7, ColorPicker.getColorFromTier(1));
+						displayString = "获得 " + ColorPicker.getRichTextWithColor("铜钱 x " + randomValue, ColorPicker.getColorFromTier(1));
 					}
 				}
 				else
 				{
-					Item item = DatabaseItem.LoadItemFromIdNumber(trophy2.entryId, trophy2.deltaValue);
-					text2 = "获得 " + ColorPicker.getRichTextWithColor(item.name + " x " + item.number, ColorPicker.getColorFromTier(item.tier));
+					Item item = DatabaseItem.LoadItemFromIdNumber(drawnTrophy.entryId, drawnTrophy.deltaValue);
+					displayString = "获得 " + ColorPicker.getRichTextWithColor(item.name + " x " + item.number, ColorPicker.getColorFromTier(item.tier));
 				}
-				array4[j] = text2;
-				array5[j] = trophy2;
+				displayStrings[j] = displayString;
+				trophies[j] = drawnTrophy;
 				// Rewards are granted here, before the animation plays, so closing early still
 				// keeps them.
-				this.RedeemTrophy(trophy2, num7);
+				this.RedeemTrophy(drawnTrophy, randomValue);
 			}
 			if (lootBox == null)
 			{
-				base.StartCoroutine(this.DisplayRewards(array5, array4, array6, weekBox.tier));
+				base.StartCoroutine(this.DisplayRewards(trophies, displayStrings, randomValues, weekBox.tier));
 			}
 			else
 			{
-				base.StartCoroutine(this.DisplayRewards(array5, array4, array6, lootBox.tier));
+				base.StartCoroutine(this.DisplayRewards(trophies, displayStrings, randomValues, lootBox.tier));
 			}
 		});
 		this.cancelButton.onClick.RemoveAllListeners();
@@ -190,7 +190,7 @@ public class PVPRewardControl : MonoBehaviour
 	/// </summary>
 	public IEnumerator StartRoll()
 	{
-		int num = 0;
+		int index = 0;
 		this.rollingLoopAudioSource.volume = 0.5f;
 		this.rollingLoopAudioSource.Play();
 		if (this.possibleTrophys == null || this.possibleTrophys.Count == 0)
@@ -201,18 +201,18 @@ public class PVPRewardControl : MonoBehaviour
 		{
 			for (;;)
 			{
-				if (num == this.possibleTrophys.Count)
+				if (index == this.possibleTrophys.Count)
 				{
-					num = 0;
+					index = 0;
 				}
 				int randomValue = 0;
-				if (this.possibleTrophys[num].type == 16 || this.possibleTrophys[num].type == 0)
+				if (this.possibleTrophys[index].type == 16 || this.possibleTrophys[index].type == Trophy.T_S)
 				{
-					randomValue = UnityEngine.Random.Range(this.possibleTrophys[num].deltaValue, this.possibleTrophys[num].entryId + 1);
+					randomValue = UnityEngine.Random.Range(this.possibleTrophys[index].deltaValue, this.possibleTrophys[index].entryId + 1);
 				}
-				this.UpdateRollUI(this.possibleTrophys[num], randomValue);
+				this.UpdateRollUI(this.possibleTrophys[index], randomValue);
 				yield return new WaitForSeconds(0.25f);
-				num++;
+				index++;
 			}
 		}
 		yield break;
@@ -220,77 +220,77 @@ public class PVPRewardControl : MonoBehaviour
 
 	public void UpdateRollUI(Trophy trophy, int randomValue)
 	{
-		foreach (object obj in this.imageHolder.transform)
+		foreach (Transform child in this.imageHolder.transform)
 		{
-			UnityEngine.Object.Destroy(((Transform)obj).gameObject);
+			UnityEngine.Object.Destroy(child.gameObject);
 		}
 		Color color = default(Color);
-		int num = 1;
-		string text = string.Empty;
+		int tier = 1;
+		string prefabPath = string.Empty;
 		// Type 5 is an item whose image comes from the item. Money types pick an icon by their
 		// minimum amount. Any other type falls back to the book icon.
-		if (trophy.type == 5)
+		if (trophy.type == Trophy.T_ITEM)
 		{
 			Item item = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
-			num = item.tier;
-			text = LoaderImage.getItemImagePathByItem(item);
-			this.rewardText.text = ColorPicker.getRichTextWithColor(item.name + " x " + item.number, ColorPicker.getColorFromTier(num));
+			tier = item.tier;
+			prefabPath = LoaderImage.getItemImagePathByItem(item);
+			this.rewardText.text = ColorPicker.getRichTextWithColor(item.name + " x " + item.number, ColorPicker.getColorFromTier(tier));
 		}
 		else if (trophy.type == 16)
 		{
-			num = 5;
-			text = "ItemPrefabs/Product4";
+			tier = 5;
+			prefabPath = "ItemPrefabs/Product4";
 			if (trophy.deltaValue < 6)
 			{
-				num = 5;
-				text = "ItemPrefabs/Product4";
+				tier = 5;
+				prefabPath = "ItemPrefabs/Product4";
 			}
 			else if (trophy.deltaValue < 21)
 			{
-				num = 5;
-				text = "ItemPrefabs/Product5";
+				tier = 5;
+				prefabPath = "ItemPrefabs/Product5";
 			}
 			else if (trophy.deltaValue < 51)
 			{
-				num = 5;
-				text = "ItemPrefabs/Product6";
+				tier = 5;
+				prefabPath = "ItemPrefabs/Product6";
 			}
-			this.rewardText.text = ColorPicker.getRichTextWithColor("元宝 x " + randomValue, ColorPicker.getColorFromTier(num));
+			this.rewardText.text = ColorPicker.getRichTextWithColor("元宝 x " + randomValue, ColorPicker.getColorFromTier(tier));
 		}
-		else if (trophy.type == 0)
+		else if (trophy.type == Trophy.T_S)
 		{
-			num = 1;
-			text = "ItemPrefabs/Product1";
+			tier = 1;
+			prefabPath = "ItemPrefabs/Product1";
 			if (trophy.deltaValue < 51)
 			{
-				num = 1;
-				text = "ItemPrefabs/Product1";
+				tier = 1;
+				prefabPath = "ItemPrefabs/Product1";
 			}
 			else if (trophy.deltaValue < 151)
 			{
-				num = 1;
-				text = "ItemPrefabs/Product2";
+				tier = 1;
+				prefabPath = "ItemPrefabs/Product2";
 			}
 			else if (trophy.deltaValue < 301)
 			{
-				num = 1;
-				text = "ItemPrefabs/Product3";
+				tier = 1;
+				prefabPath = "ItemPrefabs/Product3";
 			}
-			this.rewardText.text = ColorPicker.getRichTextWithColor("铜钱 x " + randomValue, ColorPicker.getColorFromTier(num));
+			this.rewardText.text = ColorPicker.getRichTextWithColor("铜钱 x " + randomValue, ColorPicker.getColorFromTier(tier));
 		}
-		string colorFromTier = ColorPicker.getColorFromTier(num);
+		string colorFromTier = ColorPicker.getColorFromTier(tier);
 		ColorUtility.TryParseHtmlString(colorFromTier, out color);
 		this.imageHolder.GetComponent<Image>().color = color;
-		if (text.Equals(string.Empty))
+		if (prefabPath.Equals(string.Empty))
 		{
-			text = "ItemPrefabs/Book1";
+			prefabPath = "ItemPrefabs/Book1";
 		}
-		GameObject gameObject = (GameObject)Resources.Load(text, typeof(GameObject));
-		GameObject gameObject2 = UnityEngine.Object.Instantiate<GameObject>(gameObject);
-		gameObject2.transform.SetParent(this.imageHolder.transform);
-		gameObject2.transform.localPosition = Vector3.zero;
-		gameObject2.transform.localScale = Vector3.one;
-		gameObject2.transform.SetAsFirstSibling();
+		GameObject prefab = (GameObject)Resources.Load(prefabPath, typeof(GameObject));
+		GameObject rewardImage = UnityEngine.Object.Instantiate<GameObject>(prefab);
+		rewardImage.transform.SetParent(this.imageHolder.transform);
+		rewardImage.transform.localPosition = Vector3.zero;
+		rewardImage.transform.localScale = Vector3.one;
+		rewardImage.transform.SetAsFirstSibling();
 	}
 
 	/// <summary>
@@ -299,70 +299,70 @@ public class PVPRewardControl : MonoBehaviour
 	/// </summary>
 	public Trophy GetRandomTrophy()
 	{
-		int[] array = new int[this.possibleTrophys.Count];
+		int[] cumulativeWeights = new int[this.possibleTrophys.Count];
 		for (int i = 0; i < this.possibleTrophys.Count; i++)
 		{
 			if (i == 0)
 			{
-				array[i] = this.possibleTrophys[i].possibility;
+				cumulativeWeights[i] = this.possibleTrophys[i].possibility;
 			}
 			else
 			{
-				array[i] = this.possibleTrophys[i].possibility + array[i - 1];
+				cumulativeWeights[i] = this.possibleTrophys[i].possibility + cumulativeWeights[i - 1];
 			}
 		}
-		int target = UnityEngine.Random.Range(0, array[array.Length - 1]);
-		int index = this.searchInsert(array, target + 1);
+		int target = UnityEngine.Random.Range(0, cumulativeWeights[cumulativeWeights.Length - 1]);
+		int index = this.searchInsert(cumulativeWeights, target + 1);
 		return this.possibleTrophys[index];
 	}
 
 	public Trophy GetRandomWeekTrophy(LootBox weekLootBox)
 	{
 		List<Trophy> list = new List<Trophy>();
-		string text = weekLootBox.possibleTrophys;
-		if (text != null && text.Length > 0)
+		string trophyText = weekLootBox.possibleTrophys;
+		if (trophyText != null && trophyText.Length > 0)
 		{
-			string[] array = text.Split(new char[]
+			string[] entries = trophyText.Split(new char[]
 			{
 				','
 			});
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < entries.Length; i++)
 			{
 				Trophy trophy = new Trophy();
-				string[] array2 = array[i].Split(new char[]
+				string[] parts = entries[i].Split(new char[]
 				{
 					'/'
 				});
-				int num = 0;
-				int.TryParse(array2[0], out num);
-				trophy.type = num;
-				int num2 = 0;
-				int.TryParse(array2[1], out num2);
-				trophy.deltaValue = num2;
-				int num3 = 0;
-				int.TryParse(array2[2], out num3);
-				trophy.entryId = num3;
-				trophy.displayString = array2[3];
-				int num4 = 0;
-				int.TryParse(array2[4], out num4);
-				trophy.possibility = num4;
+				int type = 0;
+				int.TryParse(parts[0], out type);
+				trophy.type = type;
+				int deltaValue = 0;
+				int.TryParse(parts[1], out deltaValue);
+				trophy.deltaValue = deltaValue;
+				int entryId = 0;
+				int.TryParse(parts[2], out entryId);
+				trophy.entryId = entryId;
+				trophy.displayString = parts[3];
+				int possibility = 0;
+				int.TryParse(parts[4], out possibility);
+				trophy.possibility = possibility;
 				list.Add(trophy);
 			}
 		}
-		int[] array3 = new int[list.Count];
+		int[] cumulativeWeights = new int[list.Count];
 		for (int j = 0; j < list.Count; j++)
 		{
 			if (j == 0)
 			{
-				array3[j] = list[j].possibility;
+				cumulativeWeights[j] = list[j].possibility;
 			}
 			else
 			{
-				array3[j] = list[j].possibility + array3[j - 1];
+				cumulativeWeights[j] = list[j].possibility + cumulativeWeights[j - 1];
 			}
 		}
-		int target = UnityEngine.Random.Range(0, array3[array3.Length - 1]);
-		int index = this.searchInsert(array3, target + 1);
+		int target = UnityEngine.Random.Range(0, cumulativeWeights[cumulativeWeights.Length - 1]);
+		int index = this.searchInsert(cumulativeWeights, target + 1);
 		return list[index];
 	}
 
@@ -376,21 +376,21 @@ public class PVPRewardControl : MonoBehaviour
 		{
 			return nums.Length;
 		}
-		int i = 0;
-		int num = nums.Length - 1;
-		while (i < num)
+		int low = 0;
+		int high = nums.Length - 1;
+		while (low < high)
 		{
-			int num2 = i + (num - i) / 2;
-			if (target > nums[num2])
+			int mid = low + (high - low) / 2;
+			if (target > nums[mid])
 			{
-				i = num2 + 1;
+				low = mid + 1;
 			}
 			else
 			{
-				num = num2;
+				high = mid;
 			}
 		}
-		return i;
+		return low;
 	}
 
 	/// <summary>
@@ -399,7 +399,7 @@ public class PVPRewardControl : MonoBehaviour
 	public void RedeemTrophy(Trophy trophy, int randomValue)
 	{
 		// Every type but 16 and 0 is an item, as the confirm handler shows it.
-		if (trophy.type != 16 && trophy.type != 0)
+		if (trophy.type != 16 && trophy.type != Trophy.T_S)
 		{
 			Item item = DatabaseItem.LoadItemFromIdNumber(trophy.entryId, trophy.deltaValue);
 			UniversalClass.playerData.AddItem(item, item.number);
@@ -408,7 +408,7 @@ public class PVPRewardControl : MonoBehaviour
 		{
 			UniversalClass.playerData.gold += randomValue;
 		}
-		else if (trophy.type == 0)
+		else if (trophy.type == Trophy.T_S)
 		{
 			UniversalClass.playerData.silver += randomValue;
 			if (this.silverDisplay != null)
@@ -444,8 +444,7 @@ public class PVPRewardControl : MonoBehaviour
 			this.UpdateRollUI(trophies[i], randomValues[i]);
 			yield return new WaitForSeconds(1.5f);
 			this.shineObject.SetActive(false);
-			int num = i;
-			i = num + 1;
+			i++;
 		}
 		Trophy moneyTropy = new Trophy();
 		int money = 0;
@@ -478,12 +477,12 @@ public class PVPRewardControl : MonoBehaviour
 			this.rewardTierString.text = "无";
 			return 20;
 		}
-		int num = 20;
+		int lootboxId = 20;
 		for (int i = 5; i >= 0; i--)
 		{
 			if (score >= DataBase.PVPDailyRewardTier[i])
 			{
-				num += i;
+				lootboxId += i;
 				this.rewardTierString.text = ColorPicker.getRichTextWithColor(DatabaseItem.lootBoxTierName[i] + "级", ColorPicker.tierTextColor[i + 1]);
 				break;
 			}
@@ -492,7 +491,7 @@ public class PVPRewardControl : MonoBehaviour
 		{
 			this.rewardTierString.text = "无";
 		}
-		return num;
+		return lootboxId;
 	}
 
 	/// <summary>
