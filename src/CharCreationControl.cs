@@ -194,7 +194,6 @@ public class CharCreationControl : MonoBehaviour
         // 2.
         int maxValueAllowed = (gamePlus - 1) * 20 + 30;
         int[] _statusValues = new int[5];
-        int[] _statusValuesMaxConstrain = { maxValueAllowed, maxValueAllowed, maxValueAllowed, maxValueAllowed, maxValueAllowed };
         // The pool is spent in order, so later attributes tend to be lower. Example at gamePlus 1:
         // total 80 and a cap of 30 give at most 30+30+20+0+0.
         int total = (gamePlus - 1) * 50 + UnityEngine.Random.Range(70, 90);
@@ -234,7 +233,6 @@ public class CharCreationControl : MonoBehaviour
     {
         int maxValueAllowed = (gamePlus - 1) * 20 + 30;
         int[] _wugongValues = new int[6];
-        int[] _wugongValuesMaxConstrain = { maxValueAllowed, maxValueAllowed, maxValueAllowed, maxValueAllowed, maxValueAllowed, maxValueAllowed};
         int total = (gamePlus - 1) * 50 + UnityEngine.Random.Range(80, 100);
         for (int i = 0; i < 6; i++)
         {
@@ -285,7 +283,7 @@ public class CharCreationControl : MonoBehaviour
             string colorHexStr = ColorPicker.colorHeadSelectBkg;
             int loadImageIndex = 0;
             // A copy of i is captured so that each click handler keeps its own slot index.
-            var tempIndex = i;
+            var slotIndex = i;
             if (i == selectedHeadindex - 1)
             {
                 // highlight with color
@@ -326,12 +324,11 @@ public class CharCreationControl : MonoBehaviour
             resetButton.onClick.AddListener(delegate
             {
                 // remove green
-                if(selectedHeadindex != tempIndex + 1)
+                if(selectedHeadindex != slotIndex + 1)
                 {
                     // remove old mask
                     Color whiteColor = new Color();
-                    string color = "#FFFFFF";
-                    color = ColorPicker.colorHeadSelectBkg;
+                    string color = ColorPicker.colorHeadSelectBkg;
                     ColorUtility.TryParseHtmlString(color, out whiteColor);
                     headMasks[selectedHeadindex - 1].color = whiteColor;
 
@@ -347,9 +344,9 @@ public class CharCreationControl : MonoBehaviour
                     }
 
                     ColorUtility.TryParseHtmlString(colorHexStr, out heighlightColor);
-                    headMasks[tempIndex].color = heighlightColor;
+                    headMasks[slotIndex].color = heighlightColor;
                 }
-                selectedHeadindex = tempIndex + 1;
+                selectedHeadindex = slotIndex + 1;
             });
 
         }
@@ -472,9 +469,9 @@ public class CharCreationControl : MonoBehaviour
         wugongMap.Add(4, playerData.jianfa);
         wugongMap.Add(5, playerData.qimen);
         wugongMap.Add(6, playerData.anqi);
-        var wuoboardWugong = wugongMap.Aggregate((l, r) => l.Value > r.Value ? l : r).Key;
-        playerData.bornExtremStatus[4] = wuoboardWugong;
-        playerData.bornExtremStatus[5] = wugongMap[wuoboardWugong];
+        var topWugong = wugongMap.Aggregate((l, r) => l.Value > r.Value ? l : r).Key;
+        playerData.bornExtremStatus[4] = topWugong;
+        playerData.bornExtremStatus[5] = wugongMap[topWugong];
     }
 
     /// <summary>
