@@ -170,8 +170,8 @@ public class LeaderBoardManager : MonoBehaviour
 				}
 				color = new Color();
 				// Ranks 0, 1, 2 take title-tier colours 6, 5, 4.
-				string htmlStringTmp = ColorPicker.colorTitleTiers[2 - i + 4];
-				ColorUtility.TryParseHtmlString(htmlStringTmp, out color);
+				string rankColorHex = ColorPicker.colorTitleTiers[2 - i + 4];
+				ColorUtility.TryParseHtmlString(rankColorHex, out color);
 				
 				boardCharControl.top3Text1.color = color;
 				boardCharControl.top3Text2.color = color;
@@ -275,8 +275,8 @@ public class LeaderBoardManager : MonoBehaviour
 				selfControl.top3Text2.text = "花";
 			}
 			color = new Color();
-			string htmlStringTmp = ColorPicker.colorTitleTiers[2 - index + 4];
-			ColorUtility.TryParseHtmlString(htmlStringTmp, out color);
+			string rankColorHex = ColorPicker.colorTitleTiers[2 - index + 4];
+			ColorUtility.TryParseHtmlString(rankColorHex, out color);
 			
 			selfControl.top3Text1.color = color;
 			selfControl.top3Text2.color = color;
@@ -336,15 +336,14 @@ public class LeaderBoardManager : MonoBehaviour
 		}
 		// Timestamps are stored as DateTime.ToBinary strings; a missing key becomes MinValue, so
 		// the first check always triggers a save.
-		long temp = Convert.ToInt64(lastSaveOnServer);
+		long lastSaveBinary = Convert.ToInt64(lastSaveOnServer);
 		// 获取 timeData 的 DateTime格式
-		System.DateTime cacheTime = DateTime.FromBinary(temp);
+		System.DateTime cacheTime = DateTime.FromBinary(lastSaveBinary);
 		// 获取两时间差
 		TimeSpan diffTime = currentTime.Subtract(cacheTime);
-		// Despite the name, this is in seconds: a save is sent once 120 s have passed since the
-		// last successful one.
-		double diffHour  = diffTime.TotalSeconds;
-		if(diffHour >= 120) {
+		// A save is sent once 120 s have passed since the last successful one.
+		double diffSeconds  = diffTime.TotalSeconds;
+		if(diffSeconds >= 120) {
 			StartCoroutine(loginNetwork.UpdateChar(UniversalClass.playerData, (statusCode)=>
 			{
 				Debug.Log("SAVE!!!! status " + statusCode);
@@ -377,9 +376,9 @@ public class LeaderBoardManager : MonoBehaviour
 		if(lastBoardSave == null || lastBoardSave.Equals(String.Empty)) {
 			lastBoardSave = System.DateTime.MinValue.ToBinary() + string.Empty;
 		}
-		long temp = Convert.ToInt64(lastBoardSave);
+		long lastBoardSaveBinary = Convert.ToInt64(lastBoardSave);
 		// 获取 timeData 的 DateTime格式
-		System.DateTime cacheTime = DateTime.FromBinary(temp);
+		System.DateTime cacheTime = DateTime.FromBinary(lastBoardSaveBinary);
 		// 获取两时间差
 		TimeSpan diffTime = currentTime.Subtract(cacheTime);
 		double diffHour  = diffTime.TotalHours;  // 小时数
@@ -450,7 +449,6 @@ public class LeaderBoardManager : MonoBehaviour
 		LoadSelfData(myEstimatedRank, index);
 		
 		// load board data
-		BoardCharJson[] topTenArr = new BoardCharJson[10];
 		List<BoardCharJson> boardCharJsons = new List<BoardCharJson>();
 		for(int i = 0; i < 10; i++) {
 			boardCharJsons.Add(boardData.topList[i]);
