@@ -100,8 +100,8 @@ public class ShopDetailControl : MonoBehaviour
             itemImagePath = "ItemPrefabs/Book1";
         }
 
-        GameObject obj = (GameObject)(GameObject)Resources.Load(itemImagePath, typeof(GameObject));
-        GameObject itemImageObj = Instantiate(obj) as GameObject;
+        GameObject itemImagePrefab = (GameObject)Resources.Load(itemImagePath, typeof(GameObject));
+        GameObject itemImageObj = Instantiate(itemImagePrefab);
         itemImageObj.transform.SetParent(imageParent.transform);
         itemImageObj.transform.localPosition = Vector3.zero;
         itemImageObj.transform.localScale = Vector3.one;

@@ -25,8 +25,8 @@ public class ShopItemControl : MonoBehaviour
     /// </summary>
     public void OpenShopItemDetail()
     {
-        GameObject tempShopSystem = GameObject.Find("ShopSystem");
-        tempShopSystem.GetComponent<ShopSceneSystem>().OpenDetail(item, this.gameObject);
+        GameObject shopSystem = GameObject.Find("ShopSystem");
+        shopSystem.GetComponent<ShopSceneSystem>().OpenDetail(item, this.gameObject);
 
     }
 

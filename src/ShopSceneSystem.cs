@@ -186,52 +186,52 @@ public class ShopSceneSystem : MonoBehaviour
         {
             for (int i = 0; i < itemList.Count; i++)
             {
-                GameObject newItem = Instantiate(itemPrefab) as GameObject;
+                GameObject newItem = Instantiate(itemPrefab);
                 newItem.name = "ItemButton" + i;
-                ShopItemControl controlTemp = newItem.GetComponent<ShopItemControl>();
-                controlTemp.item = itemList[i];
-                controlTemp.itemName.text = itemList[i].name;
-                controlTemp.unitImage.gameObject.SetActive(true);
+                ShopItemControl itemControl = newItem.GetComponent<ShopItemControl>();
+                itemControl.item = itemList[i];
+                itemControl.itemName.text = itemList[i].name;
+                itemControl.unitImage.gameObject.SetActive(true);
 
                 if (itemList[i].isBlackMarket)
                 {
                     if (itemList[i].price < 0)
                     {
-                        controlTemp.itemPrice.text = "已购买";
+                        itemControl.itemPrice.text = "已购买";
                     }
                     else if (itemList[i].cashPrice > 0)
                     {
-                        controlTemp.unitImage.gameObject.SetActive(false);
-                        controlTemp.itemPrice.text = itemList[i].cashPrice.ToString();
+                        itemControl.unitImage.gameObject.SetActive(false);
+                        itemControl.itemPrice.text = itemList[i].cashPrice.ToString();
                     }
                     else if(itemList[i].goldPrice > 0)
                     {
-                        LoaderImage.LoadItemPriceImage(controlTemp.unitImage,true);
-                        controlTemp.itemPrice.text = itemList[i].goldPrice.ToString();
+                        LoaderImage.LoadItemPriceImage(itemControl.unitImage,true);
+                        itemControl.itemPrice.text = itemList[i].goldPrice.ToString();
                     }
                     else
                     {
-                        controlTemp.itemPrice.text = itemList[i].price.ToString();
+                        itemControl.itemPrice.text = itemList[i].price.ToString();
                     }
                 }
                 else if (itemList[i].type != 1 && UniversalClass.playerData.storageItemList.Contains(itemList[i]))
                 {
-                    controlTemp.itemPrice.text = "已购买";
+                    itemControl.itemPrice.text = "已购买";
                 }
                 else if (itemList[i].cashPrice > 0)
                 {
-                    controlTemp.unitImage.gameObject.SetActive(false);
-                    controlTemp.itemPrice.text = itemList[i].cashPrice.ToString();
+                    itemControl.unitImage.gameObject.SetActive(false);
+                    itemControl.itemPrice.text = itemList[i].cashPrice.ToString();
                 }
                 else if (itemList[i].goldPrice > 0)
                 {
-                    LoaderImage.LoadItemPriceImage(controlTemp.unitImage, true);
-                    controlTemp.itemPrice.text = itemList[i].goldPrice.ToString();
+                    LoaderImage.LoadItemPriceImage(itemControl.unitImage, true);
+                    itemControl.itemPrice.text = itemList[i].goldPrice.ToString();
 
                 }
                 else
                 {
-                    controlTemp.itemPrice.text = itemList[i].price.ToString();
+                    itemControl.itemPrice.text = itemList[i].price.ToString();
                 }
 
 
@@ -240,24 +240,24 @@ public class ShopSceneSystem : MonoBehaviour
                 newItem.transform.SetParent(listContent, false);
                 newItem.transform.localScale = Vector3.one; // Very important
 
-                controlTemp.itemNumber.text = "x" + itemList[i].number.ToString();
+                itemControl.itemNumber.text = "x" + itemList[i].number.ToString();
 
                 // change color
                 Color myColor = new Color();
-                string choice = ColorPicker.getColorFromTier(controlTemp.item.tier);
+                string choice = ColorPicker.getColorFromTier(itemControl.item.tier);
                 ColorUtility.TryParseHtmlString(choice, out myColor);
                 newItem.GetComponent<Image>().color = myColor;
 
                 // load item image from full data
-                string itemImagePath = LoaderImage.getItemImagePathByItem(controlTemp.item);
+                string itemImagePath = LoaderImage.getItemImagePathByItem(itemControl.item);
                 if (itemImagePath.Equals(string.Empty))
                 {
                     itemImagePath = "ItemPrefabs/Book1";
                 }
 
 
-                GameObject obj = (GameObject)(GameObject)Resources.Load(itemImagePath, typeof(GameObject));
-                GameObject itemImageObj = Instantiate(obj) as GameObject;
+                GameObject itemImagePrefab = (GameObject)Resources.Load(itemImagePath, typeof(GameObject));
+                GameObject itemImageObj = Instantiate(itemImagePrefab);
                 itemImageObj.transform.SetParent(newItem.transform);
                 itemImageObj.transform.localPosition = Vector3.zero;
                 itemImageObj.transform.localScale = Vector3.one;
@@ -267,8 +267,8 @@ public class ShopSceneSystem : MonoBehaviour
                 itemImageObj.transform.SetAsFirstSibling();
 
                 // keep text at most front
-                controlTemp.itemName.transform.SetAsLastSibling();
-                controlTemp.itemNumber.transform.SetAsLastSibling();
+                itemControl.itemName.transform.SetAsLastSibling();
+                itemControl.itemNumber.transform.SetAsLastSibling();
             }
         }
 
@@ -288,7 +288,7 @@ public class ShopSceneSystem : MonoBehaviour
     /// </summary>
     public IEnumerator AddPurcahseFloatingText(string message)
     {
-        GameObject floatingTextObject = Instantiate(floatingTextPrefab) as GameObject;
+        GameObject floatingTextObject = Instantiate(floatingTextPrefab);
         Text floatingText = floatingTextObject.GetComponentInChildren<Text>();
         Image floatingImage = floatingTextObject.GetComponent<Image>();
 
@@ -412,23 +412,23 @@ public class ShopSceneSystem : MonoBehaviour
         // flags go by slot, not by list position.
         if (forthItemShow)
         {
-            int temp = (int)(seed / 170 % 9);
+            int roll = (int)(seed / 170 % 9);
 
             int itemId = 301;
-            // temp 0 to 7 gives ids 301 to 308. temp 8 draws from 308 to 311, so 308 can come from
+            // roll 0 to 7 gives ids 301 to 308. roll 8 draws from 308 to 311, so 308 can come from
             // either branch.
-            if (temp < 6)//non equip
+            if (roll < 6)//non equip
             {
-                itemId += temp;
+                itemId += roll;
             }
-            else if (temp < 8)//UL old book
+            else if (roll < 8)//UL old book
             {
-                itemId += temp;
+                itemId += roll;
             }
             else
             {
-                int temp2 = (int)(seed / 230 % 4);
-                itemId = 308 + temp2; // 308 - 311 id
+                int offset = (int)(seed / 230 % 4);
+                itemId = 308 + offset; // 308 - 311 id
             }
             // This slot and the fifth keep full price and always have a quantity of 1.
             Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, 1);
@@ -465,25 +465,25 @@ public class ShopSceneSystem : MonoBehaviour
 
         if (fifthItemShow)
         {
-            int temp = (int)(seed / 510 % 9);
+            int roll = (int)(seed / 510 % 9);
 
             int itemId = rareEquip[0];
-            // temp runs 0 to 8: rare on 6 of 9 values, very rare on 2 and super rare on 1. The
+            // roll runs 0 to 8: rare on 6 of 9 values, very rare on 2 and super rare on 1. The
             // same seed/203 digit picks the index within the chosen pool.
-            if (temp < 6)
+            if (roll < 6)
             {
-                int temp2 = (int)(seed / 203 % rareEquip.Length);
-                itemId = rareEquip[temp2];
+                int poolIndex = (int)(seed / 203 % rareEquip.Length);
+                itemId = rareEquip[poolIndex];
             }
-            else if (temp < 8)
+            else if (roll < 8)
             {
-                int temp2 = (int)(seed / 203 % veryRareEquip.Length);
-                itemId = veryRareEquip[temp2];
+                int poolIndex = (int)(seed / 203 % veryRareEquip.Length);
+                itemId = veryRareEquip[poolIndex];
             }
             else
             {
-                int temp2 = (int)(seed / 203 % superRareEquip.Length);
-                itemId = superRareEquip[temp2];
+                int poolIndex = (int)(seed / 203 % superRareEquip.Length);
+                itemId = superRareEquip[poolIndex];
             }
 
             Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, 1);
