@@ -164,16 +164,16 @@
  
          currentSumScore = PlayerPrefs.GetInt(currentSumScoreName);
          todayHighScore = PlayerPrefs.GetInt(todayHighScoreName);
-         int temp = PlayerPrefs.GetInt(currentSessionIndexName);
+         int storedSessionIndex = PlayerPrefs.GetInt(currentSessionIndexName);
          // A stored 0 becomes 5 so that the first fight wraps into round 1 in UpdatePVPResult.
-         currentSessionIndex = temp == 0 ? 5 : temp;
+         currentSessionIndex = storedSessionIndex == 0 ? 5 : storedSessionIndex;
          seasonSumScore = PlayerPrefs.GetInt(currentSeasonScoreName);
          isLastWin = PlayerPrefs.GetInt(lastFightWinPref) == 1;
          isCurrentWin = PlayerPrefs.GetInt(currentFightWinPref) == 1;
  
          // Shows "1 / 5" on a fresh start because the stored 5 is only a marker that a new round
          // is due.
-         currentSessionIndexText.text = (temp == 0) ? "1 / 5" : (currentSessionIndex + " / 5");
+         currentSessionIndexText.text = (storedSessionIndex == 0) ? "1 / 5" : (currentSessionIndex + " / 5");
          currentScoreText.text = currentSumScore.ToString();
          highScoreText.text = todayHighScore.ToString();
          // The season total shown includes today's best, which is not added to the stored season
@@ -424,37 +424,37 @@
      /// </summary>
      public Event GeneratePVPEvent(string gameCharacterString, int sessionIndex)
      {
-         Event f = new Event();
+         Event pvpEvent = new Event();
  
          GameCharacterJson gameCharacterJson = JsonUtility.FromJson<GameCharacterJson>(gameCharacterString);
  
          // event variables
-         f.type = (int)Event.Type.PVP;
-         f._eventName = "论剑";
-         f.locationId = sessionIndex;
+         pvpEvent.type = (int)Event.Type.PVP;
+         pvpEvent._eventName = "论剑";
+         pvpEvent.locationId = sessionIndex;
          if (gameCharacterJson.charName.Equals(UniversalClass.playerData.name))
          {
              gameCharacterJson.charName = "神秘人";
              
          }
-         f.shortName = gameCharacterJson.charName;
-         f._eventDisplayString = 9999 + "::在下 &" + gameCharacterJson.charName + "&。请赐教！=0::擂台比武，点到即止，请！";
-         f.conditionFailedDisplayString = gameCharacterString;
+         pvpEvent.shortName = gameCharacterJson.charName;
+         pvpEvent._eventDisplayString = 9999 + "::在下 &" + gameCharacterJson.charName + "&。请赐教！=0::擂台比武，点到即止，请！";
+         pvpEvent.conditionFailedDisplayString = gameCharacterString;
  
-         f._hasBattle = true;
+         pvpEvent._hasBattle = true;
          // The enemy head index doubles as the fight NPC id.
-         f.fightNPCIdList.Add(enemyHeadIndex);
+         pvpEvent.fightNPCIdList.Add(enemyHeadIndex);
  
-         f.postEventStringSuccess = 9999 + "::阁下武功高强，在下心服口服。=0::承让。";
-         f.postEventStringFailure = 0 + "::在下技不如人，告辞！";
+         pvpEvent.postEventStringSuccess = 9999 + "::阁下武功高强，在下心服口服。=0::承让。";
+         pvpEvent.postEventStringFailure = 0 + "::在下技不如人，告辞！";
  
          Trophy newTrophy = new Trophy();
          newTrophy.type = (int)Trophy.Type.PVP;
          newTrophy.entryId = 0;
          newTrophy.deltaValue = 0;
          newTrophy.displayString = "论剑获胜";
-         f.trophyList.Add(newTrophy);
-         return f;
+         pvpEvent.trophyList.Add(newTrophy);
+         return pvpEvent;
      }
  
      public void TriggerPVPEvent(string gameCharacterString, int playerStatus, int enemyStatus)
@@ -565,12 +565,12 @@
      /// </summary>
      public IEnumerator PVPResultCoroutine(bool win, int score, int sumScore)
      {
-         int tempScore = 0; 
-         resultScoreText.text = "+" + tempScore;
+         int shownScore = 0; 
+         resultScoreText.text = "+" + shownScore;
          for (int i = 0; i < 20; i++)
          {
-             tempScore += (score/20);
-             resultScoreText.text = "+" + tempScore;
+             shownScore += (score/20);
+             resultScoreText.text = "+" + shownScore;
              yield return new WaitForSeconds(0.05f);
          }
          resultScoreText.text = "+" + score;
@@ -585,8 +585,8 @@
              {
                  // Grows about 2% a step purely for effect; the label then snaps to the real
                  // currentMatchScore.
-                 tempScore += (tempScore / 50);
-                 resultScoreText.text = "+" + tempScore;
+                 shownScore += (shownScore / 50);
+                 resultScoreText.text = "+" + shownScore;
                  yield return new WaitForSeconds(0.05f);
              }
              resultScoreText.text = "+" + currentMatchScore;
