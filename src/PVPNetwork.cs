@@ -40,18 +40,18 @@ public class PVPNetwork : MonoBehaviour
 	/// </summary>
 	public IEnumerator GetPVPOpponent(int myStrength,int difficulty,int enemyIndex, Action<long,GameCharacterJson, string> callback)
 	{
-		GetPVPOpponentJson getPVPClass = new GetPVPOpponentJson();
-		getPVPClass.id = UserInfo.userId;
-		getPVPClass.token = UserInfo.token;
-		getPVPClass.strength = myStrength;
-		getPVPClass.difficulty = difficulty;
-		getPVPClass.enemyIndex = enemyIndex;
+		GetPVPOpponentJson request = new GetPVPOpponentJson();
+		request.id = UserInfo.userId;
+		request.token = UserInfo.token;
+		request.strength = myStrength;
+		request.difficulty = difficulty;
+		request.enemyIndex = enemyIndex;
 
-		string enemyJson = JsonUtility.ToJson(getPVPClass);
+		string requestJson = JsonUtility.ToJson(request);
 
 		Debug.Log("pvp request strength: " + myStrength);
 
-		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/getRandomOpponent", enemyJson, "application/json");
+		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/char/getRandomOpponent", requestJson, "application/json");
 		www.SetRequestHeader("Content-Type", "application/json");
 		www.timeout = networkTimeOut;
 		yield return www.SendWebRequest();
@@ -67,8 +67,8 @@ public class PVPNetwork : MonoBehaviour
 				Debug.Log("pvp id get " + www.downloadHandler.text);
 				// JsonUtility fills only fields that match GameCharacterJson, so the raw text is
 				// passed along as well.
-				GameCharacterJson enemyEnemyJson = JsonUtility.FromJson<GameCharacterJson>(www.downloadHandler.text);
-				callback.Invoke (www.responseCode, enemyEnemyJson,www.downloadHandler.text);
+				GameCharacterJson enemyJson = JsonUtility.FromJson<GameCharacterJson>(www.downloadHandler.text);
+				callback.Invoke (www.responseCode, enemyJson,www.downloadHandler.text);
 			}
 			else{
 				callback.Invoke (www.responseCode, null, null);
@@ -91,16 +91,16 @@ public class PVPNetwork : MonoBehaviour
 	public IEnumerator RedeemGift (string code, Action<int> callback)
 	{
 		
-		GiftJson getPVPClass = new GiftJson();
-		getPVPClass.id = code;
+		GiftJson giftJson = new GiftJson();
+		giftJson.id = code;
 		// The gift is keyed by the device identifier, not by UserInfo.userId.
-		getPVPClass.userId = GetUniqueID();
+		giftJson.userId = GetUniqueID();
 
-		string enemyJson = JsonUtility.ToJson(getPVPClass);
+		string requestJson = JsonUtility.ToJson(giftJson);
 		
-		Debug.Log("json: " + enemyJson);
+		Debug.Log("json: " + requestJson);
 
-		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/redeemGift", enemyJson, "application/json");
+		UnityWebRequest www = UnityWebRequest.Post(BASE_URL + "rest/user/redeemGift", requestJson, "application/json");
 		www.SetRequestHeader("Content-Type", "application/json");
 		www.timeout = networkTimeOut;
 		yield return www.SendWebRequest();
