@@ -146,20 +146,20 @@ public class UtilsPlayer
                 {
                     continue;
                 }
-                Event s_event = new Event();
+                Event titleEvent = new Event();
                 playerData.AddTitle(newTitle.id);
-                s_event.type = 4;
+                titleEvent.type = 4;
                 Color colorTierToCheck = new Color();
                 string colorTierStr = "#ffffff";
                 // A colorTier above 12 maps to index 6. Anything else is halved with integer
                 // division, so 7 gives 3 and 12 gives 6.
                 int j = newTitle.colorTier > 12 ? 6 : newTitle.colorTier / 2;               
                 colorTierStr = ColorPicker.colorTitleTiers[j];
-                s_event._eventDisplayString = newTitle.gainText + " 获得称号 |" + newTitle.name + "|";
+                titleEvent._eventDisplayString = newTitle.gainText + " 获得称号 |" + newTitle.name + "|";
                 Debug.Log("new title name:" + newTitle.name);
-                s_event._eventName = "称号事件";
+                titleEvent._eventName = "称号事件";
                 // Each newly added title queues exactly one event of type 4.
-                playerData.unCheckedEvents.Enqueue(s_event);
+                playerData.unCheckedEvents.Enqueue(titleEvent);
             }
         }
     }
@@ -206,7 +206,7 @@ public class UtilsPlayer
     {
         // The cast truncates toward zero, so negative products move up: -3 × 0.5 = -1.5 becomes
         // -1. Above 2^24 the float conversion can also drop low digits of x.
-        return (int)((float)x * y);
+        return (int)(x * y);
     }
 
     /// <summary>
@@ -224,7 +224,7 @@ public class UtilsPlayer
     public static int getDisplayHp(PlayerData playerData, float effectFactor, int gengu, int bili)
     {
         int hp = playerData.hp;
-        float effectfactor = 1f + effectFactor;
+        float totalFactor = 1f + effectFactor;
         int neigongBonus = 0;
         if (playerData.equippedNeigong != null)
         {
@@ -233,7 +233,7 @@ public class UtilsPlayer
         // Base hp gets 10 per gengu and 5 per bili plus the neigong bonus, then is scaled by 1 +
         // effectFactor and truncated. For example, hp 100, gengu 10, bili 4, no neigong and
         // effectFactor 0.2 gives (100 + 100 + 20) × 1.2 = 264.
-        hp = (int)(((float)(playerData.hp + gengu * 10 + bili * 5 + neigongBonus) * effectfactor));
+        hp = (int)(((playerData.hp + gengu * 10 + bili * 5 + neigongBonus) * totalFactor));
 
         return hp;
     }
@@ -241,14 +241,14 @@ public class UtilsPlayer
     public static int getDisplayMp(PlayerData playerData, float effectFactor, int qili)
     {
         int mp = playerData.mp;
-        float effectfactor = 1f + effectFactor;
+        float totalFactor = 1f + effectFactor;
         int neigongBonus = 0;
         if (playerData.equippedNeigong != null)
         {
             neigongBonus = playerData.equippedNeigong.mpGrowth * playerData.equippedNeigong.level + playerData.equippedNeigong.mpUp;
         }
         // For example, mp 50, qili 6, no neigong and effectFactor 0.5 gives (50 + 30) × 1.5 = 120.
-        mp = (int)(((float)(playerData.mp + qili * 5 + neigongBonus) * effectfactor));
+        mp = (int)(((playerData.mp + qili * 5 + neigongBonus) * totalFactor));
 
         return mp;
     }
