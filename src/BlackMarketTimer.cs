@@ -27,8 +27,7 @@
          // Next local midnight; for example 22:30 gives 5400 seconds.
          DateTime daystart = now.AddDays(1).Date;
          TimeSpan diff = daystart - now;
-         double result = diff.TotalSeconds;
-         timeLeft = (float)result;
+         timeLeft = (float)diff.TotalSeconds;
      }
  
      // Update is called once per frame

@@ -21,7 +21,7 @@ public class LoaderSound {
     /// map.
     /// </summary>
     public static AudioClip LoadFireSkillSoundById(int id) {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         if (id < 1 || id > 6) {
             return null;
         }
@@ -32,34 +32,34 @@ public class LoaderSound {
     }
 
     public static AudioClip LoadCombatSoundById(int id) {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         // No range check here: id must be 1..6 or the array index throws IndexOutOfRangeException.
         clip = (AudioClip)Resources.Load("SoundFx/Battle/Combat_" + CombatIdMap[id - 1]);
         return clip;
     }
 
     public static AudioClip LoadDamageSoundById(int id) {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         // Same precondition as the combat map: id 1..6, otherwise the index throws.
         clip = (AudioClip)Resources.Load("SoundFx/Battle/Damage_" + DamageIdMap[id - 1]);
         return clip;
     }
 
     public static AudioClip LoadSpecialSoundById(int id) {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         // The id is ignored; every call loads the same clip.
         clip = (AudioClip)Resources.Load("SoundFx/Battle/Special_1");
         return clip;
     }
 
     public static AudioClip LoadDiceSound() {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         clip = (AudioClip)Resources.Load("SoundFx/UI/ui_roll");
         return clip;
     }
 
     public static AudioClip LoadBreakthroughSound(bool success) {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         if (success) {
             clip = (AudioClip)Resources.Load("SoundFx/UI/breakthrough_success");
         } else {
@@ -69,19 +69,19 @@ public class LoaderSound {
     }
 
     public static AudioClip LoadRollingEnd() {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         clip = (AudioClip)Resources.Load("SoundFx/UI/slot_rolling_done");
         return clip;
     }
 
     public static AudioClip LoadShining() {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         clip = (AudioClip)Resources.Load("SoundFx/UI/ui_shining");
         return clip;
     }
 
     public static AudioClip LoadMissSound() {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         clip = (AudioClip)Resources.Load("SoundFx/Battle/Miss");
         return clip;
     }
@@ -90,7 +90,7 @@ public class LoaderSound {
     /// close selects click3, otherwise click1.
     /// </summary>
     public static AudioClip LoadButtonSound(bool close) {
-        var clip = (AudioClip)null;
+        AudioClip clip = null;
         if (close) {
             clip = (AudioClip)Resources.Load("SoundFx/UI/click3");
         } else {

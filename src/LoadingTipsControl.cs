@@ -62,9 +62,8 @@ public class LoadingTipsControl : MonoBehaviour
         string result = string.Empty;
         string path = "tipsData";
         TextAsset textAsset = Resources.Load<TextAsset>(path);
-        string temp = textAsset.text;
 
-        TipsObj[] tipsObjs = JsonHelper.getJsonArray<TipsObj>(temp);
+        TipsObj[] tipsObjs = JsonHelper.getJsonArray<TipsObj>(textAsset.text);
         for (int i = 0; i < tipsObjs.Length; i++)
         {
             if (id == tipsObjs[i].id)

@@ -20,8 +20,8 @@ public class SettingSceneManager : MonoBehaviour
 			PreloadSceneSetup.LoadPreloadScene();
 		});
 		// Falls back to "0.1" when no version is stored.
-		string @string = PlayerPrefs.GetString("clientVersionName", "0.1");
-		this.versionText.text = "游戏版本 V" + @string;
+		string versionName = PlayerPrefs.GetString("clientVersionName", "0.1");
+		this.versionText.text = "游戏版本 V" + versionName;
 	}
 
 	private void Update()
