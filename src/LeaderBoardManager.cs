@@ -107,12 +107,12 @@ public class LeaderBoardManager : MonoBehaviour
 			
 			boardCharControl.charNameText.text = boardCharJson.name;
 			
-			string[] combineNames = DataBase.menpaiShortNames;
+			string[] menpaiShortNames = DataBase.menpaiShortNames;
 			string menpaiString = "散\n人";
 			if(boardCharJson.menpai != 0) {
 				// The sect index is 1-based into the short-name table, and the name's first two
 				// characters are stacked on two lines.
-				menpaiString = combineNames[boardCharJson.menpai-1].Substring(0, 1) + "\n" + combineNames[boardCharJson.menpai-1].Substring(1, 1);
+				menpaiString = menpaiShortNames[boardCharJson.menpai-1].Substring(0, 1) + "\n" + menpaiShortNames[boardCharJson.menpai-1].Substring(1, 1);
 			}
 			boardCharControl.menpaiText.text = menpaiString;
 			
@@ -217,10 +217,10 @@ public class LeaderBoardManager : MonoBehaviour
 	/// myRank is 0-based; from 10 on, the 1-based number is shown instead of a Chinese numeral.
 	/// </summary>
 	public void LoadSelfData(int myRank, int boardIndex) {
-		string[] combineNames = DataBase.menpaiShortNames;
+		string[] menpaiShortNames = DataBase.menpaiShortNames;
 		string menpaiString = "散\n人";
 		if(UniversalClass.playerData.menPaiIndex != 0) {
-			menpaiString = combineNames[UniversalClass.playerData.menPaiIndex-1].Substring(0, 1) + "\n" + combineNames[UniversalClass.playerData.menPaiIndex-1].Substring(1, 1);
+			menpaiString = menpaiShortNames[UniversalClass.playerData.menPaiIndex-1].Substring(0, 1) + "\n" + menpaiShortNames[UniversalClass.playerData.menPaiIndex-1].Substring(1, 1);
 		}
 		selfControl.menpaiText.text = menpaiString;
 
