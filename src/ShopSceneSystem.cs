@@ -376,17 +376,17 @@ public class ShopSceneSystem : MonoBehaviour
             int number = (int)(seed / 1000 % 5 + 1);//1-5
 
             int itemId = 27 + scale; // 28 - 33 id
-            Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, number);
-            tempItem.isBlackMarket = true;
+            Item marketItem = DatabaseItem.LoadItemFromIdNumber(itemId, number);
+            marketItem.isBlackMarket = true;
             // Half price for the whole stack, using integer division. Example: unit price 10 and
             // number 3 gives 15.
-            tempItem.price = (tempItem.price * number) / 2;
+            marketItem.price = (marketItem.price * number) / 2;
 
             if (PlayerPrefs.GetInt(black1PurchasedPref, 0) == 1)
             {
-                tempItem.price = -1;
+                marketItem.price = -1;
             }
-            blackMarketItemList.Add(tempItem);
+            blackMarketItemList.Add(marketItem);
         }
 
         if (secondItemShow)
@@ -396,16 +396,16 @@ public class ShopSceneSystem : MonoBehaviour
             int number = (int)(seed / 130 % 5 + 1);//1-5
             // Covers a 4 by 4 grid: (1,1) gives 107 and (4,4) gives 122.
             int itemId = 106 + (middleSeed2 - 1) * 4 + middleSeed1; // 107-122 id
-            Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, number);
+            Item marketItem = DatabaseItem.LoadItemFromIdNumber(itemId, number);
 
-            tempItem.isBlackMarket = true;
-            tempItem.price = (tempItem.price * number) / 2;
+            marketItem.isBlackMarket = true;
+            marketItem.price = (marketItem.price * number) / 2;
 
             if (PlayerPrefs.GetInt(black2PurchasedPref, 0) == 1)
             {
-                tempItem.price = -1;
+                marketItem.price = -1;
             }
-            blackMarketItemList.Add(tempItem);
+            blackMarketItemList.Add(marketItem);
         }
 
         // Added before the third slot, so the list order is slots 1, 2, 4, 3, 5. The purchase
@@ -431,36 +431,36 @@ public class ShopSceneSystem : MonoBehaviour
                 itemId = 308 + offset; // 308 - 311 id
             }
             // This slot and the fifth keep full price and always have a quantity of 1.
-            Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, 1);
+            Item marketItem = DatabaseItem.LoadItemFromIdNumber(itemId, 1);
 
-            tempItem.isBlackMarket = true;
+            marketItem.isBlackMarket = true;
 
             if (PlayerPrefs.GetInt(black3PurchasedPref, 0) == 1)
             {
-                tempItem.price = -1;
+                marketItem.price = -1;
             }
-            blackMarketItemList.Add(tempItem);
+            blackMarketItemList.Add(marketItem);
         }
 
         if (thirdItemShow)
         {
-            int tempSeed = (int)(seed / 210 % 9);
-            int tempSeed2 = (int)(seed / 450 % 3 + 1);//1-3
+            int groupIndex = (int)(seed / 210 % 9);
+            int offsetInGroup = (int)(seed / 450 % 3 + 1);//1-3
 
-            // tempSeed 0 to 8 and tempSeed2 1 to 3 give ids 1 to 27.
-            int itemId = tempSeed * 3 + tempSeed2;
+            // groupIndex 0 to 8 and offsetInGroup 1 to 3 give ids 1 to 27.
+            int itemId = groupIndex * 3 + offsetInGroup;
             int number = (int)(seed / 240 % 5 + 1);//1-5
 
-            Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, number);
-            tempItem.price = (tempItem.price * number) / 2;
+            Item marketItem = DatabaseItem.LoadItemFromIdNumber(itemId, number);
+            marketItem.price = (marketItem.price * number) / 2;
 
-            tempItem.isBlackMarket = true;
+            marketItem.isBlackMarket = true;
 
             if (PlayerPrefs.GetInt(black4PurchasedPref, 0) == 1)
             {
-                tempItem.price = -1;
+                marketItem.price = -1;
             }
-            blackMarketItemList.Add(tempItem);
+            blackMarketItemList.Add(marketItem);
         }
 
         if (fifthItemShow)
@@ -486,15 +486,15 @@ public class ShopSceneSystem : MonoBehaviour
                 itemId = superRareEquip[poolIndex];
             }
 
-            Item tempItem = DatabaseItem.LoadItemFromIdNumber(itemId, 1);
+            Item marketItem = DatabaseItem.LoadItemFromIdNumber(itemId, 1);
 
-            tempItem.isBlackMarket = true;
+            marketItem.isBlackMarket = true;
 
             if (PlayerPrefs.GetInt(black5PurchasedPref, 0) == 1)
             {
-                tempItem.price = -1;
+                marketItem.price = -1;
             }
-            blackMarketItemList.Add(tempItem);
+            blackMarketItemList.Add(marketItem);
         }
         UpdateShopList(blackMarketItemList);
     }
