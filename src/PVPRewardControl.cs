@@ -22,7 +22,7 @@ public class PVPRewardControl : MonoBehaviour
 	{
 		// Stopping by name only ends coroutines that were started by name, which is why StartRoll
 		// is always started with a string.
-		base.StopCoroutine("StartRoll");
+		StopCoroutine("StartRoll");
 	}
 
 	/// <summary>
@@ -40,7 +40,7 @@ public class PVPRewardControl : MonoBehaviour
 	/// </summary>
 	public void StartLoot(LootBox lootBox, LootBox weekBox)
 	{
-		base.StopCoroutine("StartRoll");
+		StopCoroutine("StartRoll");
 		this.weekScoreObj.SetActive(true);
 		this.weekTierObj.SetActive(true);
 		if (lootBox == null)
@@ -104,7 +104,7 @@ public class PVPRewardControl : MonoBehaviour
 		{
 			// Disabled at once, so a second click cannot roll and grant again.
 			this.confirmButton.interactable = false;
-			base.StopCoroutine("StartRoll");
+			StopCoroutine("StartRoll");
 			// Number of draws: 4 with both boxes (1 daily plus 3 weekly), 3 with weekly only, 1
 			// with daily only.
 			int drawCount = 4;
@@ -168,20 +168,20 @@ public class PVPRewardControl : MonoBehaviour
 			}
 			if (lootBox == null)
 			{
-				base.StartCoroutine(this.DisplayRewards(trophies, displayStrings, randomValues, weekBox.tier));
+				StartCoroutine(this.DisplayRewards(trophies, displayStrings, randomValues, weekBox.tier));
 			}
 			else
 			{
-				base.StartCoroutine(this.DisplayRewards(trophies, displayStrings, randomValues, lootBox.tier));
+				StartCoroutine(this.DisplayRewards(trophies, displayStrings, randomValues, lootBox.tier));
 			}
 		});
 		this.cancelButton.onClick.RemoveAllListeners();
 		this.cancelButton.onClick.AddListener(delegate()
 		{
-			base.StopCoroutine("StartRoll");
+			StopCoroutine("StartRoll");
 			this.rewardPanel.SetActive(false);
 		});
-		base.StartCoroutine("StartRoll");
+		StartCoroutine("StartRoll");
 	}
 
 	/// <summary>
@@ -439,7 +439,7 @@ public class PVPRewardControl : MonoBehaviour
 			this.rollingLoopAudioSource.Stop();
 			this.rollingLoopAudioSource.volume = 1f;
 			this.shineObject.SetActive(true);
-			base.StartCoroutine(this.DelayCloseShine(1.5f, displayStrings[i]));
+			StartCoroutine(this.DelayCloseShine(1.5f, displayStrings[i]));
 			this.singleAudioSource.PlayOneShot(rollingEndClip);
 			this.UpdateRollUI(trophies[i], randomValues[i]);
 			yield return new WaitForSeconds(1.5f);
@@ -457,7 +457,7 @@ public class PVPRewardControl : MonoBehaviour
 		this.rollingLoopAudioSource.Stop();
 		this.rollingLoopAudioSource.volume = 1f;
 		this.shineObject.SetActive(true);
-		base.StartCoroutine(this.DelayCloseShine(1.5f, moneyString));
+		StartCoroutine(this.DelayCloseShine(1.5f, moneyString));
 		this.singleAudioSource.PlayOneShot(rollingEndClip);
 		this.UpdateRollUI(moneyTropy, money);
 		yield return new WaitForSeconds(1.5f);
