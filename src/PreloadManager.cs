@@ -97,8 +97,7 @@ public class PreloadManager : MonoBehaviour
 		    || LoginTextAnimator == null) {
 			return;
 		}
-		IEnumerator doCoroutine = StartLoginTextCoroutine();
-		StartCoroutine (doCoroutine);
+		StartCoroutine (StartLoginTextCoroutine());
 
 	}
 
@@ -188,8 +187,7 @@ public class PreloadManager : MonoBehaviour
 						// A logged-in player with a non-empty name skips character creation and
 						// goes straight to the save and scene load.
 						if(UniversalClass.playerData != null && UniversalClass.playerData.name != string.Empty){
-							IEnumerator quickLogin = StartAutoLoginCoroutine();
-							StartCoroutine (quickLogin);
+							StartCoroutine (StartAutoLoginCoroutine());
 						}else{
 							charCreationControl.gameObject.SetActive (true);
 							blurPanelObject.SetActive (false);
@@ -410,14 +408,14 @@ public class PreloadManager : MonoBehaviour
 			// takes the save path.
 			localLastSaveDate = DateTime.MinValue.ToBinary().ToString();
 		}
-		Int64 timeLong = System.Convert.ToInt64 (localLastSaveDate);
+		Int64 lastSaveBinary = System.Convert.ToInt64 (localLastSaveDate);
 
-		DateTime lastLoginPlayerDate = System.DateTime.FromBinary (timeLong);
-		TimeSpan dateDifference = localLastLoginUpdateDate.Subtract (lastLoginPlayerDate);
-		double allRestTime = dateDifference.TotalSeconds;
+		DateTime lastSaveTime = System.DateTime.FromBinary (lastSaveBinary);
+		TimeSpan dateDifference = localLastLoginUpdateDate.Subtract (lastSaveTime);
+		double secondsSinceSave = dateDifference.TotalSeconds;
 
 		// A save within the last 120 seconds is skipped and the main scene loads directly.
-		if (allRestTime < 120) {
+		if (secondsSinceSave < 120) {
 			sceneFader.LoadScene("MainScene");
 		}else{
 			StartCoroutine (StartSaveDataThread ());
