@@ -173,8 +173,8 @@ public class PVPNetwork : MonoBehaviour
 		
 		// The stored value must be a DateTime.ToBinary number; other text makes Convert.ToInt64
 		// throw.
-		long tempSaveTime = Convert.ToInt64(saveTime);
-		DateTime latestSaveTime = DateTime.FromBinary(tempSaveTime);
+		long saveTimeBinary = Convert.ToInt64(saveTime);
+		DateTime latestSaveTime = DateTime.FromBinary(saveTimeBinary);
 		TimeSpan span = currentTime.Subtract(latestSaveTime);
 		double hours = span.TotalHours;
 		
@@ -189,8 +189,7 @@ public class PVPNetwork : MonoBehaviour
 	
 
 	public static string GetUniqueID() {
-		string uniqueID = SystemInfo.deviceUniqueIdentifier;
-		return uniqueID;
+		return SystemInfo.deviceUniqueIdentifier;
 	}
 	
 }
