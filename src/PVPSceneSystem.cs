@@ -469,12 +469,12 @@
  
          // Moves task 21 forward by one fight, capped at 5. Find returns null if the task is
          // missing, and .currentValue would then throw.
-         int beforePVP = UniversalClass.playerData.savedTasks.Find(obj => obj.id == 21).currentValue + 1;
-         if (beforePVP > 5)
+         int pvpTaskProgress = UniversalClass.playerData.savedTasks.Find(obj => obj.id == 21).currentValue + 1;
+         if (pvpTaskProgress > 5)
          {
-             beforePVP = 5;
+             pvpTaskProgress = 5;
          }
-         taskManager.UpdateTaskStatus("21," + beforePVP);
+         taskManager.UpdateTaskStatus("21," + pvpTaskProgress);
      }
  
      public void AnimatePVPResult(bool win)
@@ -824,8 +824,8 @@
      public void Reborn()
      {
          PlayerPrefs.SetInt(rebornPrefName, 1);
-         int playerNumber = PlayerPrefs.GetInt(gamePlusNumber, 1);
-         PlayerPrefs.SetInt(gamePlusNumber, playerNumber + 1);
+         int playthroughCount = PlayerPrefs.GetInt(gamePlusNumber, 1);
+         PlayerPrefs.SetInt(gamePlusNumber, playthroughCount + 1);
          PlayerPrefs.Save();
      }
  }
