@@ -9,7 +9,6 @@ public class LoadingTipsControl : MonoBehaviour
 {
     public Image tipsImage;
     public Text tipsText;
-    private static string[] tips = { string.Empty, string.Empty };
     [Serializable]
     public class TipsObj
     {
