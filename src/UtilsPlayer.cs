@@ -171,17 +171,17 @@ public class UtilsPlayer
     /// <returns></returns>
     public static float getExpFactor(PlayerData playerData)
     {
-        float factorreturn = 1.0f;
+        float expFactor = 1.0f;
         if (playerData.equippedDistanceItem != null)
         {
             if (playerData.equippedDistanceItem.expFactor > 0f)
             {
                 // Only a positive expFactor counts. For example, 0.25 gives 1.25, while zero or
                 // negative leaves 1.
-                factorreturn += playerData.equippedDistanceItem.expFactor;
+                expFactor += playerData.equippedDistanceItem.expFactor;
             }
         }
-        return factorreturn;
+        return expFactor;
     }
 
     /// <summary>
@@ -192,8 +192,7 @@ public class UtilsPlayer
     public static float getRepFactor(PlayerData playerData)
     {
         // Always 1, so reputation gains are not scaled here.
-        float factorreturn = 1.0f;
-        return factorreturn;
+        return 1.0f;
     }
 
     /// <summary>
