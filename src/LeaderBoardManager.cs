@@ -102,8 +102,8 @@ public class LeaderBoardManager : MonoBehaviour
 		for(int i = 0; i < 10; i++) {
 			
 			BoardCharJson boardCharJson = boardCharJsons[i];
-			GameObject boardCharPre = GameObject.Instantiate(boardCharPrefab);
-			BoardCharControl boardCharControl = boardCharPre.GetComponent<BoardCharControl>();
+			GameObject boardRow = GameObject.Instantiate(boardCharPrefab);
+			BoardCharControl boardCharControl = boardRow.GetComponent<BoardCharControl>();
 			
 			boardCharControl.charNameText.text = boardCharJson.name;
 			
@@ -198,8 +198,8 @@ public class LeaderBoardManager : MonoBehaviour
 				}
 			}
 			
-			boardCharPre.transform.SetParent(listContent.transform, false);
-			boardCharPre.transform.localScale = Vector3.one;
+			boardRow.transform.SetParent(listContent.transform, false);
+			boardRow.transform.localScale = Vector3.one;
 		}
 	}
 	
