@@ -53,22 +53,20 @@ public class WugongEquipPanelControl : MonoBehaviour
         if (UniversalClass.playerData.equippedNeigong != null)
         {
             slotText1.text = UniversalClass.playerData.equippedNeigong.name;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(UniversalClass.playerData.equippedNeigong.tier);
+            Color borderColor = new Color();
             // If the tier colour string does not parse, TryParseHtmlString returns false and the
-            // border is painted with whatever boColor holds after the call.
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            neigongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            // border is painted with whatever borderColor holds after the call.
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(UniversalClass.playerData.equippedNeigong.tier), out borderColor);
+            neigongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             neigongController.levelText.text = WugongUtils.getLevelName(UniversalClass.playerData.equippedNeigong.level);
             LoaderImage.LoadWugongImage(neigongController.wugongIconImageObject.GetComponent<Image>(), UniversalClass.playerData.equippedNeigong.id, UniversalClass.playerData.equippedNeigong.type, UniversalClass.playerData.equippedNeigong.tier);
         }
         if (UniversalClass.playerData.equippedQinggong != null)
         {
             slotText2.text = UniversalClass.playerData.equippedQinggong.name;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(UniversalClass.playerData.equippedQinggong.tier);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(UniversalClass.playerData.equippedQinggong.tier), out borderColor);
+            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             qinggongController.levelText.text = WugongUtils.getLevelName(UniversalClass.playerData.equippedQinggong.level);
             LoaderImage.LoadWugongImage(qinggongController.wugongIconImageObject.GetComponent<Image>(), UniversalClass.playerData.equippedQinggong.id, UniversalClass.playerData.equippedQinggong.type, UniversalClass.playerData.equippedQinggong.tier);
         }
@@ -79,17 +77,16 @@ public class WugongEquipPanelControl : MonoBehaviour
             {
                 // The slot stores only an id, so the skill is looked up in equippedWugongList. If
                 // that list has no matching entry, Find returns null and the next line throws.
-                Wugong tempWugong = UniversalClass.playerData.equippedWugongList.Find(obj => obj.id == UniversalClass.playerData.wugongPadEquipped[i]);
+                Wugong slotWugong = UniversalClass.playerData.equippedWugongList.Find(obj => obj.id == UniversalClass.playerData.wugongPadEquipped[i]);
                 // The first text line shows the cost after the player's mpReduce, not the skill's
                 // base cost.
-                slotControllers[i].wugongNameText1.text = tempWugong.GetAfterMpReduceMp(playerCaculatedStatus.mpReduce).ToString();
-                slotControllers[i].wugongNameText2.text = tempWugong.name;
-                slotControllers[i].levelText.text = WugongUtils.getLevelName(tempWugong.level);
-                Color boColor = new Color();
-                string colorCode = ColorPicker.getColorFromTier(tempWugong.tier);
-                ColorUtility.TryParseHtmlString(colorCode, out boColor);
-                slotControllers[i].wugongBorderImageObject.GetComponent<Image>().color = boColor;
-                LoaderImage.LoadWugongImage(slotControllers[i].wugongIconImageObject.GetComponent<Image>(), tempWugong.id, tempWugong.type, tempWugong.tier);
+                slotControllers[i].wugongNameText1.text = slotWugong.GetAfterMpReduceMp(playerCaculatedStatus.mpReduce).ToString();
+                slotControllers[i].wugongNameText2.text = slotWugong.name;
+                slotControllers[i].levelText.text = WugongUtils.getLevelName(slotWugong.level);
+                Color borderColor = new Color();
+                ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(slotWugong.tier), out borderColor);
+                slotControllers[i].wugongBorderImageObject.GetComponent<Image>().color = borderColor;
+                LoaderImage.LoadWugongImage(slotControllers[i].wugongIconImageObject.GetComponent<Image>(), slotWugong.id, slotWugong.type, slotWugong.tier);
 
             }
         }
@@ -140,10 +137,9 @@ public class WugongEquipPanelControl : MonoBehaviour
         if (UniversalClass.playerData.equippedNeigong != null)
         {
             slotText1.text = UniversalClass.playerData.equippedNeigong.name;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(UniversalClass.playerData.equippedNeigong.tier);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            neigongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(UniversalClass.playerData.equippedNeigong.tier), out borderColor);
+            neigongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             neigongController.levelText.text = WugongUtils.getLevelName(UniversalClass.playerData.equippedNeigong.level);
             LoaderImage.LoadWugongImage(neigongController.wugongIconImageObject.GetComponent<Image>(), UniversalClass.playerData.equippedNeigong.id, UniversalClass.playerData.equippedNeigong.type, UniversalClass.playerData.equippedNeigong.tier);
         }
@@ -154,10 +150,9 @@ public class WugongEquipPanelControl : MonoBehaviour
             neigongController.wugongTextObject.GetComponent<Text>().text = string.Empty;
             neigongController.wugongTextObject2.GetComponent<Text>().text = string.Empty;
             neigongController.levelText.text = string.Empty;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(0);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            neigongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out borderColor);
+            neigongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             neigongController.wugongIconImageObject.GetComponent<Image>().sprite = null;
             // A sprite of null alone would still draw a plain rectangle, so the alpha is set to 0
             // to hide it.
@@ -166,10 +161,9 @@ public class WugongEquipPanelControl : MonoBehaviour
         if (UniversalClass.playerData.equippedQinggong != null)
         {
             slotText2.text = UniversalClass.playerData.equippedQinggong.name;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(UniversalClass.playerData.equippedQinggong.tier);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(UniversalClass.playerData.equippedQinggong.tier), out borderColor);
+            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             qinggongController.levelText.text = WugongUtils.getLevelName(UniversalClass.playerData.equippedQinggong.level);
             LoaderImage.LoadWugongImage(qinggongController.wugongIconImageObject.GetComponent<Image>(), UniversalClass.playerData.equippedQinggong.id, UniversalClass.playerData.equippedQinggong.type, UniversalClass.playerData.equippedQinggong.tier);
         }
@@ -178,10 +172,9 @@ public class WugongEquipPanelControl : MonoBehaviour
             qinggongController.wugongTextObject.GetComponent<Text>().text = string.Empty;
             qinggongController.wugongTextObject2.GetComponent<Text>().text = string.Empty;
             qinggongController.levelText.text = string.Empty;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(0);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out borderColor);
+            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             qinggongController.wugongIconImageObject.GetComponent<Image>().sprite = null;
             qinggongController.wugongIconImageObject.GetComponent<Image>().color = new Color32(0, 0, 0, 0);
         }
@@ -214,10 +207,9 @@ public class WugongEquipPanelControl : MonoBehaviour
         if (UniversalClass.playerData.equippedNeigong != null)
         {
             slotText1.text = UniversalClass.playerData.equippedNeigong.name;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(UniversalClass.playerData.equippedNeigong.tier);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            neigongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(UniversalClass.playerData.equippedNeigong.tier), out borderColor);
+            neigongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             neigongController.levelText.text = WugongUtils.getLevelName(UniversalClass.playerData.equippedNeigong.level);
             LoaderImage.LoadWugongImage(neigongController.wugongIconImageObject.GetComponent<Image>(), UniversalClass.playerData.equippedNeigong.id, UniversalClass.playerData.equippedNeigong.type, UniversalClass.playerData.equippedNeigong.tier);
         }
@@ -226,10 +218,9 @@ public class WugongEquipPanelControl : MonoBehaviour
             neigongController.wugongTextObject.GetComponent<Text>().text = string.Empty;
             neigongController.wugongTextObject2.GetComponent<Text>().text = string.Empty;
             neigongController.levelText.text = string.Empty;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(0);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            neigongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out borderColor);
+            neigongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             neigongController.wugongIconImageObject.GetComponent<Image>().sprite = null;
             neigongController.wugongIconImageObject.GetComponent<Image>().color = new Color32(0, 0, 0, 0);
         }
@@ -237,10 +228,9 @@ public class WugongEquipPanelControl : MonoBehaviour
         if (UniversalClass.playerData.equippedQinggong != null)
         {
             slotText2.text = UniversalClass.playerData.equippedQinggong.name;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(UniversalClass.playerData.equippedQinggong.tier);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(UniversalClass.playerData.equippedQinggong.tier), out borderColor);
+            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             qinggongController.levelText.text = WugongUtils.getLevelName(UniversalClass.playerData.equippedQinggong.level);
             LoaderImage.LoadWugongImage(qinggongController.wugongIconImageObject.GetComponent<Image>(), UniversalClass.playerData.equippedQinggong.id, UniversalClass.playerData.equippedQinggong.type, UniversalClass.playerData.equippedQinggong.tier);
         }
@@ -249,10 +239,9 @@ public class WugongEquipPanelControl : MonoBehaviour
             qinggongController.wugongTextObject.GetComponent<Text>().text = string.Empty;
             qinggongController.wugongTextObject2.GetComponent<Text>().text = string.Empty;
             qinggongController.levelText.text = string.Empty;
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(0);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = boColor;
+            Color borderColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out borderColor);
+            qinggongController.wugongBorderImageObject.GetComponent<Image>().color = borderColor;
             qinggongController.wugongIconImageObject.GetComponent<Image>().sprite = null;
             qinggongController.wugongIconImageObject.GetComponent<Image>().color = new Color32(0, 0, 0, 0);
         }
@@ -261,15 +250,14 @@ public class WugongEquipPanelControl : MonoBehaviour
         {
             if (UniversalClass.playerData.wugongPadEquipped[i] > 0)
             {
-                Wugong tempWugong = UniversalClass.playerData.equippedWugongList.Find(obj => obj.id == UniversalClass.playerData.wugongPadEquipped[i]);
-                slotControllers[i].wugongNameText1.text = tempWugong.GetAfterMpReduceMp(playerCaculatedStatus.mpReduce).ToString();
-                slotControllers[i].wugongNameText2.text = tempWugong.name;
-                slotControllers[i].levelText.text = WugongUtils.getLevelName(tempWugong.level);
-                Color boColor = new Color();
-                string colorCode = ColorPicker.getColorFromTier(tempWugong.tier);
-                ColorUtility.TryParseHtmlString(colorCode, out boColor);
-                slotControllers[i].wugongBorderImageObject.GetComponent<Image>().color = boColor;
-                LoaderImage.LoadWugongImage(slotControllers[i].wugongIconImageObject.GetComponent<Image>(), tempWugong.id, tempWugong.type, tempWugong.tier);
+                Wugong slotWugong = UniversalClass.playerData.equippedWugongList.Find(obj => obj.id == UniversalClass.playerData.wugongPadEquipped[i]);
+                slotControllers[i].wugongNameText1.text = slotWugong.GetAfterMpReduceMp(playerCaculatedStatus.mpReduce).ToString();
+                slotControllers[i].wugongNameText2.text = slotWugong.name;
+                slotControllers[i].levelText.text = WugongUtils.getLevelName(slotWugong.level);
+                Color borderColor = new Color();
+                ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(slotWugong.tier), out borderColor);
+                slotControllers[i].wugongBorderImageObject.GetComponent<Image>().color = borderColor;
+                LoaderImage.LoadWugongImage(slotControllers[i].wugongIconImageObject.GetComponent<Image>(), slotWugong.id, slotWugong.type, slotWugong.tier);
 
             }
         }
