@@ -68,15 +68,15 @@ public class WugongDetailPanelControl : MonoBehaviour
         }
     }
     /// <summary>
-    /// A null tempWugong returns early and keeps the previous wugong, so the flag passed on the
+    /// A null selectedWugong returns early and keeps the previous wugong, so the flag passed on the
     /// next line is always true.
     /// </summary>
-    public void SetupWugong(Wugong tempWugong, PlayerData playerData, 
+    public void SetupWugong(Wugong selectedWugong, PlayerData playerData, 
         PlayerCaculatedStatus playerCaculatedStatus, WugongListItemControl listButtonControl, Action<Wugong> callback) {
-        if (tempWugong == null) {
+        if (selectedWugong == null) {
             return;
         }
-        wugong = tempWugong;
+        wugong = selectedWugong;
         UpdateDetailButtons(wugong != null);
         // Equip buttons are refreshed only when a callback is given; the callback itself is never
         // invoked here.

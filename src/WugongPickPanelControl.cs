@@ -153,12 +153,11 @@ public class WugongPickPanelControl : MonoBehaviour
             wugongImageButtonControl.nameText.text = allWugongList[i].type < 7 ? allWugongList[i].GetAfterMpReduceMp(wugongPanelControl.playerCaculatedStatus .mpReduce).ToString() : string.Empty;  
             wugongImageButtonControl.nameText2.text = allWugongList[i].name;
             wugongImageButtonControl.tierText.text = WugongUtils.getLevelName(allWugongList[i].level);
-            Color boColor = new Color();
-            string colorCode = ColorPicker.getColorFromTier(allWugongList[i].tier);
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            wugongImageButtonControl.borderImage.color = boColor;
+            Color tierColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(allWugongList[i].tier), out tierColor);
+            wugongImageButtonControl.borderImage.color = tierColor;
             LoaderImage.LoadWugongImage(wugongImageButtonControl.iconImage, allWugongList[i].id, allWugongList[i].type, allWugongList[i].tier);
-            wugongImageButtonControl.iconImage.color = boColor;
+            wugongImageButtonControl.iconImage.color = tierColor;
 
             wugongButtonObject.transform.SetParent(listContent.transform, false);
             wugongButtonObject.transform.localScale = Vector3.one;
@@ -195,10 +194,10 @@ public class WugongPickPanelControl : MonoBehaviour
                 {
                     if (playerData.equippedWugongList.Count > 0)
                     {
-                        Wugong tempWugong = playerData.equippedWugongList.Find(obj => obj.id == originalWugongId);
-                        if (tempWugong != null)
+                        Wugong replacedWugong = playerData.equippedWugongList.Find(obj => obj.id == originalWugongId);
+                        if (replacedWugong != null)
                         {
-                            playerData.equippedWugongList.Remove(tempWugong);
+                            playerData.equippedWugongList.Remove(replacedWugong);
                         }
                     }
                     // The guard keeps the count from going below 0 if it was already out of step.
@@ -245,10 +244,10 @@ public class WugongPickPanelControl : MonoBehaviour
                 {
                     // The skill being replaced is removed before the new one is added, so each
                     // filled slot has exactly one list entry.
-                    Wugong tempWugong = playerData.equippedWugongList.Find(obj => obj.id == playerData.wugongPadEquipped[localSlotType - 3]);
-                    if (tempWugong != null)
+                    Wugong replacedWugong = playerData.equippedWugongList.Find(obj => obj.id == playerData.wugongPadEquipped[localSlotType - 3]);
+                    if (replacedWugong != null)
                     {
-                        playerData.equippedWugongList.Remove(tempWugong);
+                        playerData.equippedWugongList.Remove(replacedWugong);
                     }
                 }
                 playerData.wugongPadEquipped[localSlotType - 3] = pickWugong.id;
@@ -284,11 +283,10 @@ public class WugongPickPanelControl : MonoBehaviour
             GameObject newPrefab = Instantiate(effectImagePrefab, new Vector3(0, 0, 0), Quaternion.identity);
             EffectListImageControl newPrefabButtonControl = newPrefab.GetComponent<EffectListImageControl>();
             newPrefabButtonControl.nameText.text = effects[i].fullName + effects[i].displayLevel;
-            string colorCode = ColorPicker.GetEffectColorFromScale(effects[i].displayLevel, effects[i].maxLevel);
-            Color boColor = new Color();
-            ColorUtility.TryParseHtmlString(colorCode, out boColor);
-            newPrefabButtonControl.nameText.color = boColor;
-            newPrefabButtonControl.image.color = boColor;
+            Color effectColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.GetEffectColorFromScale(effects[i].displayLevel, effects[i].maxLevel), out effectColor);
+            newPrefabButtonControl.nameText.color = effectColor;
+            newPrefabButtonControl.image.color = effectColor;
 
 
             newPrefab.transform.SetParent(effectHolder.transform, false);
