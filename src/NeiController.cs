@@ -91,11 +91,11 @@ public class NeiController : MonoBehaviour
             wugongName.text = ("无");
             emptyHintText.text = (controllerType == 7 ? "内功" : "轻功");
 
-            Color tempColor = new Color();
-            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out tempColor);
+            Color emptyColor = new Color();
+            ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(0), out emptyColor);
 
-            wugongBorder.color = tempColor;
-            wugongBkg.color = tempColor;
+            wugongBorder.color = emptyColor;
+            wugongBkg.color = emptyColor;
 
             wugongIcon.sprite = null;
             wugongIcon.color = new Color32(0, 0, 0, 0);
