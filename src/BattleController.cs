@@ -469,7 +469,7 @@ public class BattleController : MonoBehaviour {
         }
     }
 
-    public void InitBattle(PlayerData playerData, bool isTutorial, FightMan tempPlayerFightman) {
+    public void InitBattle(PlayerData playerData, bool isTutorial, FightMan playerFighter) {
         bGMController.PlayBattleMusic(1f);
 
         //remove everything in container, has to remove immediately
@@ -486,7 +486,7 @@ public class BattleController : MonoBehaviour {
             Destroy(child.gameObject);
         }
 
-        InitButtonPad(playerData, isTutorial, tempPlayerFightman);
+        InitButtonPad(playerData, isTutorial, playerFighter);
 
         // set button actions
         quitBattleButton.onClick.RemoveAllListeners();
@@ -580,7 +580,7 @@ public class BattleController : MonoBehaviour {
         }
     }
 
-    private void InitButtonPad(PlayerData playerData, bool isTutorial, FightMan tempFightman) {
+    private void InitButtonPad(PlayerData playerData, bool isTutorial, FightMan playerFighter) {
         //clear old objects
         for (int i = 0; i < buttonHolders.Length; i++) {
             foreach (Transform child in buttonHolders[i].transform) {

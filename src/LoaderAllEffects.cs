@@ -57,37 +57,37 @@ public class LoaderAllEffects : MonoBehaviour
         {
             effectMap = new Dictionary<int, WugongEffect>();
         }
-        List<WugongEffect> weList = effectMap.Values.ToList();
+        List<WugongEffect> effects = effectMap.Values.ToList();
         // Order follows the dictionary's value order, not the key order.
-        for (int i = 0; i < weList.Count; i++)
+        for (int i = 0; i < effects.Count; i++)
         {
-            string level = "(等级" + weList[i].displayLevel + ")";
+            string level = "(等级" + effects[i].displayLevel + ")";
             // Level 0 means the effect is not learned yet and replaces the level label; the color
             // is still picked from level 0 against maxLevel.
-            if (weList[i].displayLevel == 0)
+            if (effects[i].displayLevel == 0)
             {
                 level = "(尚未习得)";
             }
-            string color = ColorPicker.GetEffectColorFromScale(weList[i].displayLevel, weList[i].maxLevel);
-            string nameText = ColorPicker.getRichTextWithColor(weList[i].name + level, color);
-            string descriptionText = weList[i].description;
-            if (weList[i].isPercent)
+            string color = ColorPicker.GetEffectColorFromScale(effects[i].displayLevel, effects[i].maxLevel);
+            string nameText = ColorPicker.getRichTextWithColor(effects[i].name + level, color);
+            string descriptionText = effects[i].description;
+            if (effects[i].isPercent)
             {
                 string valueStr = string.Empty;
                 // Joins every level's value with "/" and highlights the one whose 1-based index
                 // equals displayLevel. For example, values {5,10,15} at level 2 give
                 // "5%/<hl>10%</hl>/15%". At level 0 nothing is highlighted.
-                for (int j = 0; j < weList[i].values.Length; j++)
+                for (int j = 0; j < effects[i].values.Length; j++)
                 {
-                    if (weList[i].displayLevel == j + 1)
+                    if (effects[i].displayLevel == j + 1)
                     {
-                        valueStr += ColorPicker.getWugongColorPrefix() + weList[i].values[j] + "%" + ColorPicker.getColorEnd();
+                        valueStr += ColorPicker.getWugongColorPrefix() + effects[i].values[j] + "%" + ColorPicker.getColorEnd();
                     }
                     else
                     {
-                        valueStr += weList[i].values[j] + "%";
+                        valueStr += effects[i].values[j] + "%";
                     }
-                    if (j != weList[i].values.Length - 1)
+                    if (j != effects[i].values.Length - 1)
                     {
                         valueStr += "/";
                     }
@@ -101,17 +101,17 @@ public class LoaderAllEffects : MonoBehaviour
                 // Same joining as the percent branch but without the "%" suffix. This branch does
                 // not check values for null, unlike the skill branch below.
                 string valueStr = string.Empty;
-                for (int j = 0; j < weList[i].values.Length; j++)
+                for (int j = 0; j < effects[i].values.Length; j++)
                 {
-                    if (weList[i].displayLevel == j + 1)
+                    if (effects[i].displayLevel == j + 1)
                     {
-                        valueStr += ColorPicker.getWugongColorPrefix() + weList[i].values[j] + string.Empty + ColorPicker.getColorEnd();
+                        valueStr += ColorPicker.getWugongColorPrefix() + effects[i].values[j] + string.Empty + ColorPicker.getColorEnd();
                     }
                     else
                     {
-                        valueStr += weList[i].values[j] + string.Empty;
+                        valueStr += effects[i].values[j] + string.Empty;
                     }
-                    if (j != weList[i].values.Length - 1)
+                    if (j != effects[i].values.Length - 1)
                     {
                         valueStr += "/";
                     }

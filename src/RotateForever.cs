@@ -8,7 +8,7 @@ public class RotateForever : MonoBehaviour
 	/// </summary>
 	private void Update()
 	{
-		base.transform.Rotate(Vector3.back * this.rotationSpeed * Time.deltaTime, Space.World);
+		transform.Rotate(Vector3.back * this.rotationSpeed * Time.deltaTime, Space.World);
 	}
 
 	public float rotationSpeed = 60f;
