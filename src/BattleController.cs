@@ -650,7 +650,6 @@ public class BattleController : MonoBehaviour {
 
         //init buttons with CD for support NPC
         if (playerData.supportNpc != null) {
-            int friendNPCid = playerData.supportNpc.id; 
             Wugong friendWugong = playerData.supportWugong; 
 
             GameObject fireButtonObject = Instantiate(wugongButtonPrefab);

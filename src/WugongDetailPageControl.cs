@@ -45,12 +45,10 @@ public class WugongDetailPageControl : MonoBehaviour {
         LoaderImage.LoadWugongTypeImage(wugongTypeImage, wugong.type);
         Color borderColor = new Color();
         // tier indexes the colour arrays directly, so it must lie within their bounds.
-        string borderHex = ColorPicker.borderColorTiers[wugong.tier];
-        ColorUtility.TryParseHtmlString(borderHex, out borderColor);
+        ColorUtility.TryParseHtmlString(ColorPicker.borderColorTiers[wugong.tier], out borderColor);
         wugongBorderImage.color = borderColor;
         Color outlineColor = new Color();
-        string outlinelHex = ColorPicker.borderOutlineColorTiers[wugong.tier];
-        ColorUtility.TryParseHtmlString(outlinelHex, out outlineColor);
+        ColorUtility.TryParseHtmlString(ColorPicker.borderOutlineColorTiers[wugong.tier], out outlineColor);
         wugongBorderOutlineImage.effectColor = outlineColor;
         updateLinesData(wugong);
         updateEffectsDisplay(wugong);
