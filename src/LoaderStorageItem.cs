@@ -26,9 +26,9 @@ public class LoaderStorageItem : MonoBehaviour {
     /// One direction flag per sort column; each flips after use, so repeated clicks on a column
     /// alternate descending and ascending.
     /// </summary>
-    private bool sortOrder1 = false;
-    private bool sortOrder2 = false;
-    private bool sortOrder3 = false;
+    private bool typeAscending = false;
+    private bool numberAscending = false;
+    private bool tierAscending = false;
     /// <summary>
     /// Remembered so a refresh after using an item re-runs the last sort request.
     /// </summary>
@@ -117,29 +117,29 @@ public class LoaderStorageItem : MonoBehaviour {
                 case 1:
                     // The flag starts false, so the first click on a column sorts descending (p2
                     // compared to p1).
-                    if (sortOrder1) {
+                    if (typeAscending) {
                         itemList.Sort(delegate(Item p1, Item p2) { return p1.type.CompareTo(p2.type); });
                     } else {
                         itemList.Sort(delegate(Item p1, Item p2) { return p2.type.CompareTo(p1.type); });
                     }
                     // Re-calling with the same order flips the direction again.
-                    sortOrder1 = !sortOrder1;
+                    typeAscending = !typeAscending;
                     break;
                 case 2:
-                    if (sortOrder2) {
+                    if (numberAscending) {
                         itemList.Sort(delegate(Item p1, Item p2) { return p1.number.CompareTo(p2.number); });
                     } else {
                         itemList.Sort(delegate(Item p1, Item p2) { return p2.number.CompareTo(p1.number); });
                     }
-                    sortOrder2 = !sortOrder2;
+                    numberAscending = !numberAscending;
                     break;
                 case 3:
-                    if (sortOrder3) {
+                    if (tierAscending) {
                         itemList.Sort(delegate(Item p1, Item p2) { return p1.tier.CompareTo(p2.tier); });
                     } else {
                         itemList.Sort(delegate(Item p1, Item p2) { return p2.tier.CompareTo(p1.tier); });
                     }
-                    sortOrder3 = !sortOrder3;
+                    tierAscending = !tierAscending;
                     break;
                 default:
                     break;
@@ -368,9 +368,9 @@ public class LoaderStorageItem : MonoBehaviour {
                         string learnText = "领悟 " + ColorPicker.getWugongColorPrefix() + item.subName + ColorPicker.getColorEnd();
                         // Rebuilding before showing the text makes the list reflect the consumed
                         // manual; the column's direction is flipped back first so the order stays.
-                        if (itemOrder == 1) sortOrder1 = !sortOrder1;
-                        else if (itemOrder == 2) sortOrder2 = !sortOrder2;
-                        else if (itemOrder == 3) sortOrder3 = !sortOrder3;
+                        if (itemOrder == 1) typeAscending = !typeAscending;
+                        else if (itemOrder == 2) numberAscending = !numberAscending;
+                        else if (itemOrder == 3) tierAscending = !tierAscending;
                         updateListData(itemOrder);
                         mainSceneSystem.DisplayFloatingText(learnText, 0.1f);
                     } else {
