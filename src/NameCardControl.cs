@@ -97,7 +97,7 @@ public class NameCardControl : MonoBehaviour
     /// The literal "wugong" in these templates is replaced with the coloured skill name; index 0 to
     /// 2 follows skill level below 30, below 60, and 60 and up.
     /// </summary>
-    string[] wugongPowerStrings = new string[]
+    string[] wugongPowerTemplates = new string[]
         {
             "对wugong颇有体会"
             ,"wugong使得炉火纯青"
@@ -106,7 +106,7 @@ public class NameCardControl : MonoBehaviour
     /// <summary>
     /// Indexed by neigong tier minus one, so only tiers 1 to 6 have a sentence.
     /// </summary>
-    string[] neigongPowerStrings = new string[]
+    string[] neigongPowerTemplates = new string[]
     {
         "靠修行wugong步入江湖"
             ,"以wugong应对各路好手"
@@ -502,10 +502,10 @@ public class NameCardControl : MonoBehaviour
         string str = string.Empty;
         if (nameCardEventIds[0] != 0)
         {
-            Event yiEvent = DatabaseEvent.getSpecialEventById(nameCardEventIds[0], playerData);
+            Event recentEvent = DatabaseEvent.getSpecialEventById(nameCardEventIds[0], playerData);
 
-            string yi = yiEvent.nameCardString.Replace("[", "<color=#cc0000>").Replace("]", "</color>");
-            str = str + "最近" + yi + "，";
+            string recentText = recentEvent.nameCardString.Replace("[", "<color=#cc0000>").Replace("]", "</color>");
+            str = str + "最近" + recentText + "，";
         }
         else
         {
@@ -523,15 +523,15 @@ public class NameCardControl : MonoBehaviour
         {
             if (nameCardEventIds[1] != 0)
             {
-                Event erEvent = DatabaseEvent.getSpecialEventById(nameCardEventIds[1], playerData);
-                string er = erEvent.nameCardString.Replace("[", "<color=#cc0000>").Replace("]", "</color>");
-                str = str + "曾" + er + "，";
+                Event earlierEvent = DatabaseEvent.getSpecialEventById(nameCardEventIds[1], playerData);
+                string earlierText = earlierEvent.nameCardString.Replace("[", "<color=#cc0000>").Replace("]", "</color>");
+                str = str + "曾" + earlierText + "，";
             }
             if (nameCardEventIds[2] != 0)
             {
-                Event sanEvent = DatabaseEvent.getSpecialEventById(nameCardEventIds[2], playerData);
-                string san = sanEvent.nameCardString.Replace("[", "<color=#cc0000>").Replace("]", "</color>");
-                str = str + "也曾" + san + "。";
+                Event otherEvent = DatabaseEvent.getSpecialEventById(nameCardEventIds[2], playerData);
+                string otherText = otherEvent.nameCardString.Replace("[", "<color=#cc0000>").Replace("]", "</color>");
+                str = str + "也曾" + otherText + "。";
             }
         }
 
@@ -550,7 +550,7 @@ public class NameCardControl : MonoBehaviour
 
             List<NPC> friendlist = new List<NPC>(playerData.knownNPCList);
             // Ascending sort, so the last entry is the NPC with the highest friendship.
-            friendlist = friendlist.OrderBy(obj => obj.friendship).ToList();
+            friendlist = friendlist.OrderBy(npc => npc.friendship).ToList();
             NPC buddy = friendlist[friendlist.Count - 1];
 
             if (buddy.friendship < 200)
@@ -575,7 +575,7 @@ public class NameCardControl : MonoBehaviour
         if (playerData.equippedNeigong != null)
         {
             string wugongStr = ColorPicker.getRichTextWithColor(playerData.equippedNeigong.name, ColorPicker.nameCardTierColor[playerData.equippedNeigong.tier]);
-            str = (neigongPowerStrings[playerData.equippedNeigong.tier - 1].Replace("wugong", wugongStr)) + "，";
+            str = (neigongPowerTemplates[playerData.equippedNeigong.tier - 1].Replace("wugong", wugongStr)) + "，";
         }
         List<Wugong> wugongs = new List<Wugong>();
         if (playerData.equippedWugongList.Count == 0)
@@ -589,21 +589,21 @@ public class NameCardControl : MonoBehaviour
 
         // Highest tier first, then highest level; only the top skill is described, so the list
         // must not be empty.
-        wugongs = wugongs.OrderBy(obj1 => -obj1.tier).ThenBy(obj2 => -obj2.level).ToList();
+        wugongs = wugongs.OrderBy(w => -w.tier).ThenBy(w => -w.level).ToList();
 
         string wugongStrMax = ColorPicker.getRichTextWithColor(wugongs[0].name, ColorPicker.nameCardTierColor[wugongs[0].tier]);
 
         if (wugongs[0].level < 30)
         {
-            str += (wugongPowerStrings[0].Replace("wugong", wugongStrMax));
+            str += (wugongPowerTemplates[0].Replace("wugong", wugongStrMax));
         }
         else if (wugongs[0].level < 60)
         {
-            str += (wugongPowerStrings[1].Replace("wugong", wugongStrMax));
+            str += (wugongPowerTemplates[1].Replace("wugong", wugongStrMax));
         }
         else
         {
-            str += (wugongPowerStrings[2].Replace("wugong", wugongStrMax));
+            str += (wugongPowerTemplates[2].Replace("wugong", wugongStrMax));
         }
 
         str += "。";
@@ -621,8 +621,8 @@ public class NameCardControl : MonoBehaviour
         {
             if (id > 133 && id < 146)
             {
-                Title t = DatabaseTitle.LoadTitleJson(id);
-                str = (ColorPicker.getRichTextWithColor((playerData.name), ColorPicker.colorButtonHighlightText) + "穿越到" + ColorPicker.getRichTextWithColor(("《旅行江湖》"), ColorPicker.colorGreenHp) + "之前是一名" + ColorPicker.getRichTextWithColor((t.name), ColorPicker.colorButtonHighlightText) + "，");
+                Title title = DatabaseTitle.LoadTitleJson(id);
+                str = (ColorPicker.getRichTextWithColor((playerData.name), ColorPicker.colorButtonHighlightText) + "穿越到" + ColorPicker.getRichTextWithColor(("《旅行江湖》"), ColorPicker.colorGreenHp) + "之前是一名" + ColorPicker.getRichTextWithColor((title.name), ColorPicker.colorButtonHighlightText) + "，");
             }
         }
         return str;
