@@ -196,7 +196,7 @@ public class TaskManager : MonoBehaviour
         int taskId = int.Parse(taskIdString);
         int realValue = int.Parse(taskValueString);
 
-        TaskForSave taskForSave = UniversalClass.playerData.savedTasks.Find(obj => obj.id == taskId);
+        TaskForSave taskForSave = UniversalClass.playerData.savedTasks.Find(saved => saved.id == taskId);
         if (taskForSave != null) {
             Task task = DatabaseTask.LoadTaskFromId(taskId);
             switch (taskForSave.progress) {
@@ -242,7 +242,6 @@ public class TaskManager : MonoBehaviour
         bool badCondition = false;
         bool unlock = true;
         List<TaskForSave> locked = new List<TaskForSave>();
-        List<TaskForSave> ready = new List<TaskForSave>();
 
         for (int i=0; i< UniversalClass.playerData.savedTasks.Count; i++) {
             TaskForSave taskForSave = UniversalClass.playerData.savedTasks[i];
