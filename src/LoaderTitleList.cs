@@ -48,14 +48,14 @@ public class LoaderTitleList : MonoBehaviour
                 Title title = DatabaseTitle.LoadTitleJson(titleId);
                 GameObject titleListButton = Instantiate(titleListButtonPrefab);
                 titleListButton.name = "titleListButton" + title.id;
-                Button b = titleListButton.GetComponent<Button>();
+                Button titleButton = titleListButton.GetComponent<Button>();
                 // title is declared inside the loop, so each listener keeps its own title.
-                b.onClick.AddListener(() =>
+                titleButton.onClick.AddListener(() =>
                 {
                     titlePanelControls.selectedItem = title;
                     UpdateTitleDetail(title);
                 });
-                Text textComponent = b.GetComponentsInChildren<Text>()[0];
+                Text textComponent = titleButton.GetComponentsInChildren<Text>()[0];
                 textComponent.text = title.name;
                 titleListButton.GetComponent<ControlsListTitle>().setupTitle(title);
                 // Two tiers share a colour: colorTier 5 gives index 2, and anything above 12 is
@@ -76,13 +76,13 @@ public class LoaderTitleList : MonoBehaviour
                 Title title = DatabaseTitle.LoadTitleJson(titleId);
                 GameObject titleListButton = Instantiate(titleListButtonPrefab);
                 titleListButton.name = "titleListButton" + title.id;
-                Button b = titleListButton.GetComponent<Button>();
-                b.onClick.AddListener(() =>
+                Button titleButton = titleListButton.GetComponent<Button>();
+                titleButton.onClick.AddListener(() =>
                 {
                     titlePanelControls.selectedItem = title;
                     UpdateTitleDetail(title);
                 });
-                Text textComponent = b.GetComponentsInChildren<Text>()[0];
+                Text textComponent = titleButton.GetComponentsInChildren<Text>()[0];
                 textComponent.text = title.name;
                 titleListButton.GetComponent<ControlsListTitle>().setupTitle(title);
                 var index = title.colorTier > 12 ? 6 : title.colorTier / 2;
@@ -99,13 +99,13 @@ public class LoaderTitleList : MonoBehaviour
                 Title title = DatabaseTitle.LoadTitleJson(titleId);
                 GameObject titleListButton = Instantiate(titleListButtonPrefab);
                 titleListButton.name = "titleListButton" + title.id;
-                Button b = titleListButton.GetComponent<Button>();
-                b.onClick.AddListener(() =>
+                Button titleButton = titleListButton.GetComponent<Button>();
+                titleButton.onClick.AddListener(() =>
                 {
                     titlePanelControls.selectedItem = title;
                     UpdateTitleDetail(title);
                 });
-                Text textComponent = b.GetComponentsInChildren<Text>()[0];
+                Text textComponent = titleButton.GetComponentsInChildren<Text>()[0];
                 textComponent.text = title.name;
                 titleListButton.GetComponent<ControlsListTitle>().setupTitle(title);
                 var index = title.colorTier > 12 ? 6 : title.colorTier / 2;
