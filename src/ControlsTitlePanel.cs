@@ -99,24 +99,24 @@ public class ControlsTitlePanel : MonoBehaviour {
 	}
 	
 	public void updateInfoTitleText(Title title1, Title title2, Title title3) {
-		string pre = string.Empty;
+		string titleLine = string.Empty;
 		if (title1 != null) {
 			// Titles with id up to 24 join with a possessive suffix; later ids join with a space.
 			if (title1.id <= 24) {
-				pre = title1.name + "的";
+				titleLine = title1.name + "的";
 			} else {
-				pre = title1.name + " ";
+				titleLine = title1.name + " ";
 			}
 		}
 		if (title2 != null) {
-			pre += title2.name;
+			titleLine += title2.name;
 		}
 		if (title3 != null) {
-			pre += title3.name;
+			titleLine += title3.name;
 		} else {
-			pre += "少侠";
+			titleLine += "少侠";
 		}		
-		playerInfoTitleText.text = pre;
+		playerInfoTitleText.text = titleLine;
 	}
 	
 	public void UpdateTitleList() {		
