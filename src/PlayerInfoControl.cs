@@ -213,14 +213,14 @@ public class PlayerInfoControl : MonoBehaviour
 		for (int i = 0; i < effects.Count; i++)
 		{
 			GameObject effectImage = UnityEngine.Object.Instantiate<GameObject>(this.effectImagePrefab, Vector3.zero, Quaternion.identity);
-			EffectListImageControl component = effectImage.GetComponent<EffectListImageControl>();
-			component.nameText.text = effects[i].fullName + effects[i].displayLevel;
+			EffectListImageControl effectControl = effectImage.GetComponent<EffectListImageControl>();
+			effectControl.nameText.text = effects[i].fullName + effects[i].displayLevel;
 			string effectColorFromScale = ColorPicker.GetEffectColorFromScale(effects[i].displayLevel, effects[i].maxLevel);
 			Color color = default(Color);
 			// If parsing fails, the colour stays at default (transparent black).
 			ColorUtility.TryParseHtmlString(effectColorFromScale, out color);
-			component.nameText.color = color;
-			component.image.color = color;
+			effectControl.nameText.color = color;
+			effectControl.image.color = color;
 			// worldPositionStays false keeps the prefab's own layout inside the holder.
 			effectImage.transform.SetParent(this.effectHolder.transform, false);
 		}
