@@ -46,20 +46,20 @@ public class ItemListItemControl : MonoBehaviour
             path = "ItemPrefabs/Book1";
         }
         GameObject itemPrefabResource = Resources.Load(path, typeof(GameObject)) as GameObject;
-        GameObject infoItemPrefab = GameObject.Instantiate(itemPrefabResource);
+        GameObject itemImage = GameObject.Instantiate(itemPrefabResource);
         
         // setting the same size for the prefab image
-        infoItemPrefab.transform.SetParent(imageContainer.transform);
-        infoItemPrefab.transform.localPosition = Vector3.zero;
+        itemImage.transform.SetParent(imageContainer.transform);
+        itemImage.transform.localPosition = Vector3.zero;
         // Scaled by 1.5 after parenting so it shows at the same size in the detail panel.
-        infoItemPrefab.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
+        itemImage.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
         
         Color color = new Color();
         string htmlString = ColorPicker.getColorFromTier(item.tier);
         ColorUtility.TryParseHtmlString(htmlString, out color);
         imageContainer.GetComponent<Image>().color = color;
         
-        infoItemPrefab.name = "ItemImage";
+        itemImage.name = "ItemImage";
 
 
         Text itemInImageText = itemDetailPanelControl.inImageText;
