@@ -231,8 +231,7 @@ public class ItemPickPanelControl : MonoBehaviour
     /// </summary>
     public GameObject getItemButton(int type)
     {
-        GameObject button = Instantiate(this.itemPrefab);
-        return button;
+        return Instantiate(this.itemPrefab);
     }
 
     /// <summary>

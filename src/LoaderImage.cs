@@ -328,8 +328,7 @@ public class LoaderImage
 				return null;
 			}
 
-			GameObject theFXPrefab = (GameObject) Resources.Load(path, typeof(GameObject));
-			return theFXPrefab;
+			return (GameObject) Resources.Load(path, typeof(GameObject));
 		}
 
 		return null;
@@ -348,7 +347,6 @@ public class LoaderImage
 	public static GameObject GetCombatFXPrefab(int side)
 	{
 		string path = "FX2D/Combat_" + side;
-		GameObject theFXPrefab = (GameObject) Resources.Load(path, typeof(GameObject));
-		return theFXPrefab;
+		return (GameObject) Resources.Load(path, typeof(GameObject));
 	}
 }

@@ -86,8 +86,7 @@ public class LoaderStorageItem : MonoBehaviour {
     /// The type argument is unused; every item gets the same prefab.
     /// </summary>
     public GameObject getItemButton(int type) {
-        var buttonObject = Instantiate(itemPrefab);
-        return buttonObject;
+        return Instantiate(itemPrefab);
     }
 
     /// <summary>
