@@ -12,11 +12,11 @@ public class DatabaseTitle
         // Loads every title row from the bundled titleData resource and keys it by id; a later row
         // with the same id replaces the earlier one.
         string jsonString = Resources.Load<TextAsset>("titleData").text;
-        TitleJson[] myJson = JsonHelper.getJsonArray<TitleJson>(jsonString);
+        TitleJson[] titles = JsonHelper.getJsonArray<TitleJson>(jsonString);
 
-        for (int i = 0; i < myJson.Length; i++)
+        for (int i = 0; i < titles.Length; i++)
         {
-            titleMap[myJson[i].id] = myJson[i];
+            titleMap[titles[i].id] = titles[i];
         }
     }
 

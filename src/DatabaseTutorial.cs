@@ -14,11 +14,11 @@ public class DatabaseTutorial
     {
         tutorialMap = new Dictionary<int, TutorialJson>();
         string jsonString = Resources.Load<TextAsset>("tutorialData").text;
-        TutorialJson[] myJson = JsonHelper.getJsonArray<TutorialJson>(jsonString);
+        TutorialJson[] tutorials = JsonHelper.getJsonArray<TutorialJson>(jsonString);
 
-        for (int i = 0; i < myJson.Length; i++)
+        for (int i = 0; i < tutorials.Length; i++)
         {
-            tutorialMap[myJson[i].id] = myJson[i];
+            tutorialMap[tutorials[i].id] = tutorials[i];
         }
     }
 

@@ -18,22 +18,22 @@ public class DatabaseWugong {
     public static void initWugongMap() {
         wugongMap = new Dictionary<int, WugongJson>();
 		string jsonString = Resources.Load<TextAsset>("wugongData").text;
-        WugongJson[] myJson = JsonHelper.getJsonArray<WugongJson>(jsonString);
+        WugongJson[] wugongs = JsonHelper.getJsonArray<WugongJson>(jsonString);
 
-        for (int i = 0; i < myJson.Length; i++)
+        for (int i = 0; i < wugongs.Length; i++)
         {
-            wugongMap[myJson[i].id] = myJson[i];
+            wugongMap[wugongs[i].id] = wugongs[i];
         }
     }
 
     public static void initWugongEffectMap() {
         wugongEffectMap = new Dictionary<int, WugongEffectJson>();
         string jsonString = Resources.Load<TextAsset>("wugongEffectData").text;
-        WugongEffectJson[] myJson = JsonHelper.getJsonArray<WugongEffectJson>(jsonString);
+        WugongEffectJson[] wugongEffects = JsonHelper.getJsonArray<WugongEffectJson>(jsonString);
 
-        for (int i = 0; i < myJson.Length; i++)
+        for (int i = 0; i < wugongEffects.Length; i++)
         {
-            wugongEffectMap[myJson[i].id] = myJson[i];
+            wugongEffectMap[wugongEffects[i].id] = wugongEffects[i];
         }
     }
 
