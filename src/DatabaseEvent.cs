@@ -1204,23 +1204,23 @@ public class DatabaseEvent
 	}
 
 	public static Event MakeBackHomeEvent(string display, int income, int powerType, int powerUp, int wuxingUp){
-		Event ne = new Event ();
+		Event newEvent = new Event ();
 		// Negative ids mark generated events that have no JSON source.
-		ne._eventId = -3;
-		ne.type = GameEvent.E_BACK_HOME;
-		ne._eventDisplayString = display;
+		newEvent._eventId = -3;
+		newEvent.type = GameEvent.E_BACK_HOME;
+		newEvent._eventDisplayString = display;
 
 		Trophy incomeTrophy = new Trophy ();
 		incomeTrophy.type = Trophy.T_S;
 		incomeTrophy.deltaValue = income;
-		ne.trophyList.Add (incomeTrophy);
+		newEvent.trophyList.Add (incomeTrophy);
 
 		if (powerUp > 0) {
 			Trophy powerTrophy = new Trophy ();
 			powerTrophy.type = Trophy.T_POWER;
 			powerTrophy.entryId = powerType;
 			powerTrophy.deltaValue = powerUp;
-			ne.trophyList.Add (powerTrophy);
+			newEvent.trophyList.Add (powerTrophy);
 		}
 
 		if (wuxingUp > 0) {
@@ -1229,7 +1229,7 @@ public class DatabaseEvent
 			// Wuxing growth is a power trophy keyed by this item constant.
 			wuxingTrophy.entryId = Item.I_AS4;
 			wuxingTrophy.deltaValue = wuxingUp;
-			ne.trophyList.Add (wuxingTrophy);
+			newEvent.trophyList.Add (wuxingTrophy);
 		}
 
 		if (powerType != GameItem.S_NULL) {
@@ -1238,37 +1238,37 @@ public class DatabaseEvent
 			expTrophy.entryId = powerType;
 			// Each non-null power type always earns 5 to 10 exp.
 			expTrophy.deltaValue = UnityEngine.Random.Range (5, 11);
-			ne.trophyList.Add (expTrophy);
+			newEvent.trophyList.Add (expTrophy);
 		}
 
-		return ne;
+		return newEvent;
 	}
 
 	public static Event MakeOutHomeEvent(){
-		Event ne = new Event ();
-		ne._eventId = -2;
-		ne.type = GameEvent.E_OUT_HOME;
-		ne._eventDisplayString = "闯江湖去也！！！";
-		return ne;
+		Event newEvent = new Event ();
+		newEvent._eventId = -2;
+		newEvent.type = GameEvent.E_OUT_HOME;
+		newEvent._eventDisplayString = "闯江湖去也！！！";
+		return newEvent;
 	}
 
 	public static Event MakeBackOutHomeEvent(string display, int income, int powerType, int powerUp, int wuxingUp){
-		Event ne = new Event ();
-		ne._eventId = -1;
-		ne.type = GameEvent.E_BACK_HOME;
-		ne._eventDisplayString = display;
+		Event newEvent = new Event ();
+		newEvent._eventId = -1;
+		newEvent.type = GameEvent.E_BACK_HOME;
+		newEvent._eventDisplayString = display;
 
 		Trophy incomeTrophy = new Trophy ();
 		incomeTrophy.type = Trophy.T_S;
 		incomeTrophy.deltaValue = income;
-		ne.trophyList.Add (incomeTrophy);
+		newEvent.trophyList.Add (incomeTrophy);
 
 		if (powerUp > 0) {
 			Trophy powerTrophy = new Trophy ();
 			powerTrophy.type = Trophy.T_POWER;
 			powerTrophy.entryId = powerType;
 			powerTrophy.deltaValue = powerUp;
-			ne.trophyList.Add (powerTrophy);
+			newEvent.trophyList.Add (powerTrophy);
 		}
 
 		if (wuxingUp > 0) {
@@ -1276,7 +1276,7 @@ public class DatabaseEvent
 			wuxingTrophy.type = Trophy.T_POWER;
 			wuxingTrophy.entryId = Item.I_AS4;
 			wuxingTrophy.deltaValue = wuxingUp;
-			ne.trophyList.Add (wuxingTrophy);
+			newEvent.trophyList.Add (wuxingTrophy);
 		}
 
 		if (powerType != GameItem.S_NULL) {
@@ -1284,27 +1284,27 @@ public class DatabaseEvent
 			expTrophy.type = Trophy.T_EXP;
 			expTrophy.entryId = powerType;
 			expTrophy.deltaValue = UnityEngine.Random.Range (5, 11);
-			ne.trophyList.Add (expTrophy);
+			newEvent.trophyList.Add (expTrophy);
 		}
 
-		return ne;
+		return newEvent;
 	}
 
 	public static Event MakeWorkPromotionEvent(PlayerData playerData, int workType, int newTier){
-		Event ne = new Event ();
-		ne.type = GameEvent.E_TEXT;
+		Event newEvent = new Event ();
+		newEvent.type = GameEvent.E_TEXT;
 		switch(workType){
 		case UtilsPlayer.WORK_TYPE_WOOD:
-			ne._eventDisplayString = "伐木级别提升了。\n 获得新斧头。";
+			newEvent._eventDisplayString = "伐木级别提升了。\n 获得新斧头。";
 			break;
 		case UtilsPlayer.WORK_TYPE_WUSHU:
-			ne._eventDisplayString = "卖艺级别提升了。\n 获得新石板。";
+			newEvent._eventDisplayString = "卖艺级别提升了。\n 获得新石板。";
 			break;
 		case UtilsPlayer.WORK_TYPE_DIAOYU:
-			ne._eventDisplayString = "钓鱼级别提升了。\n 获得新钓竿。";
+			newEvent._eventDisplayString = "钓鱼级别提升了。\n 获得新钓竿。";
 			break;
 		case UtilsPlayer.WORK_TYPE_KUAIDI:
-			ne._eventDisplayString = "送货级别提升了。\n 获得新载具。";
+			newEvent._eventDisplayString = "送货级别提升了。\n 获得新载具。";
 			break;
 		}
 
@@ -1317,8 +1317,8 @@ public class DatabaseEvent
 		newTrophy.deltaValue = 1;
 		newTrophy.displayString = newItem.name;
 
-		ne.trophyList.Add (newTrophy);
-		return ne;
+		newEvent.trophyList.Add (newTrophy);
+		return newEvent;
 	}
 
 	//从已经搜集好的事件中，挑选一个未见过的事件；如果已经选完了，则进行crack
