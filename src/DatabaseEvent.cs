@@ -399,18 +399,18 @@ public class DatabaseEvent
 		string rightConditionFailString = eventJsonObject.rightConditionFailString;
 
 		if (eventJsonObject.subNames != null && eventJsonObject.subNames.Length > 0) {
-			string[] subName = eventJsonObject.subNames.Split (';');
+			string[] subNames = eventJsonObject.subNames.Split (';');
 			// One subIndex drives the sub name, the location group, the trophy groups and, for
 			// events 2007 to 2012, the NPC, so those ';'-separated lists must stay aligned.
-			subIndex = UnityEngine.Random.Range (0, subName.Length);
-			string sString = subName [subIndex];
-			displayString = eventJsonObject.displayString.Replace("subName",sString);
+			subIndex = UnityEngine.Random.Range (0, subNames.Length);
+			string pickedSubName = subNames [subIndex];
+			displayString = eventJsonObject.displayString.Replace("subName",pickedSubName);
 			// When subNames is set, all four condition success and fail strings must be non-null,
 			// or Replace throws NullReferenceException.
-			leftConditionSuccessString = eventJsonObject.leftConditionSuccessString.Replace("subName",sString);
-			leftConditionFailString = eventJsonObject.leftConditionFailString.Replace("subName",sString);
-			rightConditionSuccessString = eventJsonObject.rightConditionSuccessString.Replace("subName",sString);
-			rightConditionFailString = eventJsonObject.rightConditionFailString.Replace("subName",sString);
+			leftConditionSuccessString = eventJsonObject.leftConditionSuccessString.Replace("subName",pickedSubName);
+			leftConditionFailString = eventJsonObject.leftConditionFailString.Replace("subName",pickedSubName);
+			rightConditionSuccessString = eventJsonObject.rightConditionSuccessString.Replace("subName",pickedSubName);
+			rightConditionFailString = eventJsonObject.rightConditionFailString.Replace("subName",pickedSubName);
 		}
 		Debug.Log ("subindex:" + subIndex);
 		int locationRaw = 1;
@@ -535,10 +535,10 @@ public class DatabaseEvent
 			} else {
 				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = trophyGroup.Split (',');
-			for (int i = 0; i < trophysString.Length; i++) {
+			string[] trophyEntries = trophyGroup.Split (',');
+			for (int i = 0; i < trophyEntries.Length; i++) {
 				Trophy newTrophy = new Trophy ();
-				string[] eachParts = trophysString [i].Split ('/');
+				string[] eachParts = trophyEntries [i].Split ('/');
 				if (eachParts.Length > 0) {
 					int type = 0;
 					int.TryParse (eachParts [0], out type);
@@ -567,10 +567,10 @@ public class DatabaseEvent
 			} else {
 				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = trophyGroup.Split (',');
-			for (int i = 0; i < trophysString.Length; i++) {
+			string[] trophyEntries = trophyGroup.Split (',');
+			for (int i = 0; i < trophyEntries.Length; i++) {
 				Trophy newTrophy = new Trophy ();
-				string[] eachParts = trophysString [i].Split ('/');
+				string[] eachParts = trophyEntries [i].Split ('/');
 				// Trophies from leftTrophys go into the same pool as the fixed trophies, not into
 				// the event's leftTrophys.
 				if (eachParts.Length > 0) {
@@ -602,9 +602,9 @@ public class DatabaseEvent
 			} else {
 				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = trophyGroup.Split (',');
-			for (int i = 0; i < trophysString.Length; i++) {
-				string[] eachParts = trophysString [i].Split ('/');
+			string[] trophyEntries = trophyGroup.Split (',');
+			for (int i = 0; i < trophyEntries.Length; i++) {
+				string[] eachParts = trophyEntries [i].Split ('/');
 				if (eachParts.Length > 0) {
 					int possibility = 0;
 					// Every possible-trophy entry needs five '/' fields; the fifth is a percentage
@@ -655,9 +655,9 @@ public class DatabaseEvent
 					int.TryParse (eachParts [1], out attrType);
 					condition.attrType = attrType;
 
-					string largeFlag = eachParts [2];
+					string requireBigger = eachParts [2];
 					// An unrecognised flag, including lowercase "true", counts as false.
-					if (largeFlag.Equals ("TRUE")) {
+					if (requireBigger.Equals ("TRUE")) {
 						condition.requireBigger = true;
 					} else {
 						condition.requireBigger = false;
@@ -1066,7 +1066,7 @@ public class DatabaseEvent
 			return playerData.equippedSpecialItem != null && playerData.equippedSpecialItem.id == condition.attrType;
 
 		case Condition.C_STORAGE: 
-			return playerData.storageItemList.Find (obj => obj.id == condition.attrType) != null;
+			return playerData.storageItemList.Find (item => item.id == condition.attrType) != null;
 
 		case Condition.C_HIDDEN: 
 			// attrType 1 requires having no sect and no betrayals; any other value requires having
