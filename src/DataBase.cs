@@ -174,8 +174,8 @@ public class ColorPicker {
 		// Maps level 0..maxLevel onto the seven tiers, e.g. level 3 of 10 gives 18/10 = 1 (gray),
 		// and level == maxLevel gives 6 (red). A maxLevel of zero divides by zero, and a level
 		// outside 0..maxLevel indexes past the array.
-		int i = level * 6 / maxLevel;
-		return tierTextColor [i];
+		int tierIndex = level * 6 / maxLevel;
+		return tierTextColor [tierIndex];
 	}
 }
 
@@ -423,14 +423,14 @@ public class DataBase{
 	public static string getMoneyTitle(int money, bool hasColor){
 		// Default for amounts below the lowest threshold.
 		string res = "身无分文";
-		int current = 0;
+		int tier = 0;
 		// Scans from the highest threshold down, so the first match is the highest tier reached.
 		// Amounts below 200 keep the default title and tier 0, which is also the title for tier 0
 		// itself.
 		for(int i = moneyTierValues.Length-1;i>= 0;i--){
 			if(money>=moneyTierValues[i]){
 				res = moneyTitles[i];
-				current = i;
+				tier = i;
 				break;
 			}
 		}
@@ -438,7 +438,7 @@ public class DataBase{
 			// Spreads the 12 money tiers over the 43 power title colours, e.g. tier 5 gives
 			// 5*42/11 = 19 and tier 11 gives 42, the last colour. This holds only while
 			// powerTitleColors has at least as many entries as there are tiers.
-			int colorIndex = (current*(powerTitleColors.Length-1))/(moneyTierValues.Length-1);
+			int colorIndex = (tier*(powerTitleColors.Length-1))/(moneyTierValues.Length-1);
 			return ColorPicker.getRichTextWithColor(res,powerTitleColors[colorIndex]);
 		}else{
 			return res;
@@ -448,19 +448,19 @@ public class DataBase{
 
 	public static string getReputationTitle(int reput, bool hasColor){
 		string res = "初入江湖";
-		int current = 0;
+		int tier = 0;
 		// Thresholds must stay ascending and index-aligned with repTitles; any reputation below
 		// 200 falls through to the default title.
 		for(int i = repTierValues.Length-1;i>= 0;i--){
 			if(reput>=repTierValues[i]){
 				res = repTitles[i];
-				current = i;
+				tier = i;
 				break;
 			}
 		}
 		if(hasColor){
 			// Same scaling as the money title: tier 11 reaches index 42, tier 0 stays at white.
-			int colorIndex = (current*(powerTitleColors.Length-1))/(repTierValues.Length-1);
+			int colorIndex = (tier*(powerTitleColors.Length-1))/(repTierValues.Length-1);
 			return ColorPicker.getRichTextWithColor(res,powerTitleColors[colorIndex]);
 		}else{
 			return res;
