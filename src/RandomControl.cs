@@ -82,8 +82,8 @@ public class RandomControl {
 	}
 
 	public static Event getRandomNormalEvent(PlayerData playerData) {
-		int randomSeed = getRandomNormalEventType ();
-		return DatabaseEvent.MakeEvent (0, randomSeed, playerData);
+		int eventType = getRandomNormalEventType ();
+		return DatabaseEvent.MakeEvent (0, eventType, playerData);
 	}
 
 	public static Location getRandomLocation(PlayerData playerData) {
