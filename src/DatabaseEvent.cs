@@ -1179,9 +1179,9 @@ public class DatabaseEvent
 
 		// Range's upper bound is exclusive, so ids fall in 2001 to 2026; eventType and secondType
 		// are not used.
-		int random = UnityEngine.Random.Range (2001, 2027);
+		int eventId = UnityEngine.Random.Range (2001, 2027);
 		//下限
-		if (random < 2013 && random >= 2007) {
+		if (eventId < 2013 && eventId >= 2007) {
 			int lvl = 5;
 			int rep = playerData.reputation;
 			for (int i = 0; i < 5; i++) {
@@ -1193,10 +1193,10 @@ public class DatabaseEvent
 			// Picks lvl-1 or lvl; for example tier 3 gives event 2009 or 2010, and tier 5 can give
 			// 2012.
 			int pickupIndex = lvl == 0 ? 0 : UnityEngine.Random.Range (lvl - 1, lvl + 1);
-			random = 2007 + pickupIndex;
+			eventId = 2007 + pickupIndex;
 		}
 
-		return LoadNormalEventJson (random, playerData);
+		return LoadNormalEventJson (eventId, playerData);
 	}
 
 	public static Event MakeFirstGameEvent(){
