@@ -36,9 +36,7 @@ public class DatabaseTutorial
             return null;
         }
 
-        TutorialJson myTutorialJson = tutorialMap[tutorialId];
-
-        return parseJsonToTutorial(myTutorialJson, playerData);
+        return parseJsonToTutorial(tutorialMap[tutorialId], playerData);
     }
 
     public static Tutorial parseJsonToTutorial(TutorialJson tutorialJsonObject, PlayerData playerData)
