@@ -399,18 +399,18 @@ public class DatabaseEvent
 		string rightConditionFailString = eventJsonObject.rightConditionFailString;
 
 		if (eventJsonObject.subNames != null && eventJsonObject.subNames.Length > 0) {
-			string[] subName = eventJsonObject.subNames.Split (';');
+			string[] subNames = eventJsonObject.subNames.Split (';');
 			// One subIndex drives the sub name, the location group, the trophy groups and, for
 			// events 2007 to 2012, the NPC, so those ';'-separated lists must stay aligned.
-			subIndex = UnityEngine.Random.Range (0, subName.Length);
-			string sString = subName [subIndex];
-			displayString = eventJsonObject.displayString.Replace("subName",sString);
+			subIndex = UnityEngine.Random.Range (0, subNames.Length);
+			string pickedSubName = subNames [subIndex];
+			displayString = eventJsonObject.displayString.Replace("subName",pickedSubName);
 			// When subNames is set, all four condition success and fail strings must be non-null,
 			// or Replace throws NullReferenceException.
-			leftConditionSuccessString = eventJsonObject.leftConditionSuccessString.Replace("subName",sString);
-			leftConditionFailString = eventJsonObject.leftConditionFailString.Replace("subName",sString);
-			rightConditionSuccessString = eventJsonObject.rightConditionSuccessString.Replace("subName",sString);
-			rightConditionFailString = eventJsonObject.rightConditionFailString.Replace("subName",sString);
+			leftConditionSuccessString = eventJsonObject.leftConditionSuccessString.Replace("subName",pickedSubName);
+			leftConditionFailString = eventJsonObject.leftConditionFailString.Replace("subName",pickedSubName);
+			rightConditionSuccessString = eventJsonObject.rightConditionSuccessString.Replace("subName",pickedSubName);
+			rightConditionFailString = eventJsonObject.rightConditionFailString.Replace("subName",pickedSubName);
 		}
 		Debug.Log ("subindex:" + subIndex);
 		int locationRaw = 1;
@@ -535,10 +535,10 @@ public class DatabaseEvent
 			} else {
 				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = trophyGroup.Split (',');
-			for (int i = 0; i < trophysString.Length; i++) {
+			string[] trophyEntries = trophyGroup.Split (',');
+			for (int i = 0; i < trophyEntries.Length; i++) {
 				Trophy newTrophy = new Trophy ();
-				string[] eachParts = trophysString [i].Split ('/');
+				string[] eachParts = trophyEntries [i].Split ('/');
 				if (eachParts.Length > 0) {
 					int type = 0;
 					int.TryParse (eachParts [0], out type);
@@ -567,10 +567,10 @@ public class DatabaseEvent
 			} else {
 				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = trophyGroup.Split (',');
-			for (int i = 0; i < trophysString.Length; i++) {
+			string[] trophyEntries = trophyGroup.Split (',');
+			for (int i = 0; i < trophyEntries.Length; i++) {
 				Trophy newTrophy = new Trophy ();
-				string[] eachParts = trophysString [i].Split ('/');
+				string[] eachParts = trophyEntries [i].Split ('/');
 				// Trophies from leftTrophys go into the same pool as the fixed trophies, not into
 				// the event's leftTrophys.
 				if (eachParts.Length > 0) {
@@ -602,9 +602,9 @@ public class DatabaseEvent
 			} else {
 				trophyGroup = trophyGroups[subIndex];
 			}
-			string[] trophysString = trophyGroup.Split (',');
-			for (int i = 0; i < trophysString.Length; i++) {
-				string[] eachParts = trophysString [i].Split ('/');
+			string[] trophyEntries = trophyGroup.Split (',');
+			for (int i = 0; i < trophyEntries.Length; i++) {
+				string[] eachParts = trophyEntries [i].Split ('/');
 				if (eachParts.Length > 0) {
 					int possibility = 0;
 					// Every possible-trophy entry needs five '/' fields; the fifth is a percentage
@@ -655,9 +655,9 @@ public class DatabaseEvent
 					int.TryParse (eachParts [1], out attrType);
 					condition.attrType = attrType;
 
-					string largeFlag = eachParts [2];
+					string requireBigger = eachParts [2];
 					// An unrecognised flag, including lowercase "true", counts as false.
-					if (largeFlag.Equals ("TRUE")) {
+					if (requireBigger.Equals ("TRUE")) {
 						condition.requireBigger = true;
 					} else {
 						condition.requireBigger = false;
@@ -1066,7 +1066,7 @@ public class DatabaseEvent
 			return playerData.equippedSpecialItem != null && playerData.equippedSpecialItem.id == condition.attrType;
 
 		case Condition.C_STORAGE: 
-			return playerData.storageItemList.Find (obj => obj.id == condition.attrType) != null;
+			return playerData.storageItemList.Find (item => item.id == condition.attrType) != null;
 
 		case Condition.C_HIDDEN: 
 			// attrType 1 requires having no sect and no betrayals; any other value requires having
@@ -1179,9 +1179,9 @@ public class DatabaseEvent
 
 		// Range's upper bound is exclusive, so ids fall in 2001 to 2026; eventType and secondType
 		// are not used.
-		int random = UnityEngine.Random.Range (2001, 2027);
+		int eventId = UnityEngine.Random.Range (2001, 2027);
 		//下限
-		if (random < 2013 && random >= 2007) {
+		if (eventId < 2013 && eventId >= 2007) {
 			int lvl = 5;
 			int rep = playerData.reputation;
 			for (int i = 0; i < 5; i++) {
@@ -1193,10 +1193,10 @@ public class DatabaseEvent
 			// Picks lvl-1 or lvl; for example tier 3 gives event 2009 or 2010, and tier 5 can give
 			// 2012.
 			int pickupIndex = lvl == 0 ? 0 : UnityEngine.Random.Range (lvl - 1, lvl + 1);
-			random = 2007 + pickupIndex;
+			eventId = 2007 + pickupIndex;
 		}
 
-		return LoadNormalEventJson (random, playerData);
+		return LoadNormalEventJson (eventId, playerData);
 	}
 
 	public static Event MakeFirstGameEvent(){
@@ -1204,23 +1204,23 @@ public class DatabaseEvent
 	}
 
 	public static Event MakeBackHomeEvent(string display, int income, int powerType, int powerUp, int wuxingUp){
-		Event ne = new Event ();
+		Event newEvent = new Event ();
 		// Negative ids mark generated events that have no JSON source.
-		ne._eventId = -3;
-		ne.type = GameEvent.E_BACK_HOME;
-		ne._eventDisplayString = display;
+		newEvent._eventId = -3;
+		newEvent.type = GameEvent.E_BACK_HOME;
+		newEvent._eventDisplayString = display;
 
 		Trophy incomeTrophy = new Trophy ();
 		incomeTrophy.type = Trophy.T_S;
 		incomeTrophy.deltaValue = income;
-		ne.trophyList.Add (incomeTrophy);
+		newEvent.trophyList.Add (incomeTrophy);
 
 		if (powerUp > 0) {
 			Trophy powerTrophy = new Trophy ();
 			powerTrophy.type = Trophy.T_POWER;
 			powerTrophy.entryId = powerType;
 			powerTrophy.deltaValue = powerUp;
-			ne.trophyList.Add (powerTrophy);
+			newEvent.trophyList.Add (powerTrophy);
 		}
 
 		if (wuxingUp > 0) {
@@ -1229,7 +1229,7 @@ public class DatabaseEvent
 			// Wuxing growth is a power trophy keyed by this item constant.
 			wuxingTrophy.entryId = Item.I_AS4;
 			wuxingTrophy.deltaValue = wuxingUp;
-			ne.trophyList.Add (wuxingTrophy);
+			newEvent.trophyList.Add (wuxingTrophy);
 		}
 
 		if (powerType != GameItem.S_NULL) {
@@ -1238,37 +1238,37 @@ public class DatabaseEvent
 			expTrophy.entryId = powerType;
 			// Each non-null power type always earns 5 to 10 exp.
 			expTrophy.deltaValue = UnityEngine.Random.Range (5, 11);
-			ne.trophyList.Add (expTrophy);
+			newEvent.trophyList.Add (expTrophy);
 		}
 
-		return ne;
+		return newEvent;
 	}
 
 	public static Event MakeOutHomeEvent(){
-		Event ne = new Event ();
-		ne._eventId = -2;
-		ne.type = GameEvent.E_OUT_HOME;
-		ne._eventDisplayString = "闯江湖去也！！！";
-		return ne;
+		Event newEvent = new Event ();
+		newEvent._eventId = -2;
+		newEvent.type = GameEvent.E_OUT_HOME;
+		newEvent._eventDisplayString = "闯江湖去也！！！";
+		return newEvent;
 	}
 
 	public static Event MakeBackOutHomeEvent(string display, int income, int powerType, int powerUp, int wuxingUp){
-		Event ne = new Event ();
-		ne._eventId = -1;
-		ne.type = GameEvent.E_BACK_HOME;
-		ne._eventDisplayString = display;
+		Event newEvent = new Event ();
+		newEvent._eventId = -1;
+		newEvent.type = GameEvent.E_BACK_HOME;
+		newEvent._eventDisplayString = display;
 
 		Trophy incomeTrophy = new Trophy ();
 		incomeTrophy.type = Trophy.T_S;
 		incomeTrophy.deltaValue = income;
-		ne.trophyList.Add (incomeTrophy);
+		newEvent.trophyList.Add (incomeTrophy);
 
 		if (powerUp > 0) {
 			Trophy powerTrophy = new Trophy ();
 			powerTrophy.type = Trophy.T_POWER;
 			powerTrophy.entryId = powerType;
 			powerTrophy.deltaValue = powerUp;
-			ne.trophyList.Add (powerTrophy);
+			newEvent.trophyList.Add (powerTrophy);
 		}
 
 		if (wuxingUp > 0) {
@@ -1276,7 +1276,7 @@ public class DatabaseEvent
 			wuxingTrophy.type = Trophy.T_POWER;
 			wuxingTrophy.entryId = Item.I_AS4;
 			wuxingTrophy.deltaValue = wuxingUp;
-			ne.trophyList.Add (wuxingTrophy);
+			newEvent.trophyList.Add (wuxingTrophy);
 		}
 
 		if (powerType != GameItem.S_NULL) {
@@ -1284,27 +1284,27 @@ public class DatabaseEvent
 			expTrophy.type = Trophy.T_EXP;
 			expTrophy.entryId = powerType;
 			expTrophy.deltaValue = UnityEngine.Random.Range (5, 11);
-			ne.trophyList.Add (expTrophy);
+			newEvent.trophyList.Add (expTrophy);
 		}
 
-		return ne;
+		return newEvent;
 	}
 
 	public static Event MakeWorkPromotionEvent(PlayerData playerData, int workType, int newTier){
-		Event ne = new Event ();
-		ne.type = GameEvent.E_TEXT;
+		Event newEvent = new Event ();
+		newEvent.type = GameEvent.E_TEXT;
 		switch(workType){
 		case UtilsPlayer.WORK_TYPE_WOOD:
-			ne._eventDisplayString = "伐木级别提升了。\n 获得新斧头。";
+			newEvent._eventDisplayString = "伐木级别提升了。\n 获得新斧头。";
 			break;
 		case UtilsPlayer.WORK_TYPE_WUSHU:
-			ne._eventDisplayString = "卖艺级别提升了。\n 获得新石板。";
+			newEvent._eventDisplayString = "卖艺级别提升了。\n 获得新石板。";
 			break;
 		case UtilsPlayer.WORK_TYPE_DIAOYU:
-			ne._eventDisplayString = "钓鱼级别提升了。\n 获得新钓竿。";
+			newEvent._eventDisplayString = "钓鱼级别提升了。\n 获得新钓竿。";
 			break;
 		case UtilsPlayer.WORK_TYPE_KUAIDI:
-			ne._eventDisplayString = "送货级别提升了。\n 获得新载具。";
+			newEvent._eventDisplayString = "送货级别提升了。\n 获得新载具。";
 			break;
 		}
 
@@ -1317,8 +1317,8 @@ public class DatabaseEvent
 		newTrophy.deltaValue = 1;
 		newTrophy.displayString = newItem.name;
 
-		ne.trophyList.Add (newTrophy);
-		return ne;
+		newEvent.trophyList.Add (newTrophy);
+		return newEvent;
 	}
 
 	//从已经搜集好的事件中，挑选一个未见过的事件；如果已经选完了，则进行crack
