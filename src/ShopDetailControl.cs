@@ -40,6 +40,8 @@ public class ShopDetailControl : MonoBehaviour
     public Purchaser purchaserManager;
     private TaskManager taskManager;
 
+    private static Action<bool> tk;
+
     // Start is called before the first frame update
     void Start()
     {
