@@ -9,6 +9,7 @@ public class LoadingTipsControl : MonoBehaviour
 {
     public Image tipsImage;
     public Text tipsText;
+    private static string[] tips = { string.Empty, string.Empty };
     [Serializable]
     public class TipsObj
     {
