@@ -82,6 +82,12 @@ public class MainSceneSystem:MonoBehaviour{
 		UniversalClass.playerData.firstOutAlready = true;
 	}
 
+	IEnumerator autoTick() {
+		while(true) {
+			yield return new WaitForSeconds(5f);
+		}
+	}
+	
 	public void ClickOpenButton(Boolean skipStamina)
 	{
 		if(UniversalClass.playerData.stamina < eventStaminaCost && skipStamina == false) {
