@@ -119,4 +119,54 @@ public class BookPickPanelControl : MonoBehaviour {
 	public GameObject getItemButton(int type) {
 		return Instantiate(itemPrefab);
 	}
+	
+	/// <summary>
+	/// Slots 1 to 6 map to distance, armor 1, armor 2, weapon, special, work; other values change
+	/// nothing.
+	/// </summary>
+	private void equipItem(PlayerData playerData, int localSlotType, Item pickItem){
+		switch (localSlotType) {
+		case 1:
+			playerData.equippedDistanceItem = pickItem;
+			break;
+		case 2:
+			playerData.equippedArmorItem1 = pickItem;
+			break;
+		case 3:
+			playerData.equippedArmorItem2 = pickItem;
+			break;
+		case 4:
+			playerData.equippedWeaponItem = pickItem;
+			break;
+		case 5:
+			playerData.equippedSpecialItem = pickItem;
+			break;
+		case 6:
+			playerData.equippedWorkItem = pickItem;
+			break;
+		}
+	}
+	
+	private void reserveItem(PlayerData playerData, int localSlotType, Item pickItem){
+		switch (localSlotType) {
+		case 1:
+			playerData.reservedDistanceItem = pickItem;
+			break;
+		case 2:
+			playerData.reservedArmorItem1 = pickItem;
+			break;
+		case 3:
+			playerData.reservedArmorItem2 = pickItem;
+			break;
+		case 4:
+			playerData.reservedWeaponItem = pickItem;
+			break;
+		case 5:
+			playerData.reservedSpecialItem = pickItem;
+			break;
+		case 6:
+			playerData.reservedWorkItem = pickItem;
+			break;
+		}
+	}
 }

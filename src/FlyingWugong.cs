@@ -17,6 +17,10 @@ public class FlyingWugong : MonoBehaviour
     public int side;
     public Transform imageTransform;
     int current;
+    /// <summary>
+    /// Not read anywhere in this class.
+    /// </summary>
+    float factor = -2.8f;
     public bool isReverse;
     public float rotationSpeed = 1f;
     bool startMove = false;
