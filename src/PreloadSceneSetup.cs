@@ -191,6 +191,8 @@ public class PreloadSceneSetup : MonoBehaviour {
 				} else {
 					playerData.firstOutAlready = true;
 					playerData.atHome = false;
+					Event ev = new Event ();
+					ev._eventId = -2;
 					playerData.workTime = 0 - playerData.stayTimeLeft;
 					playerData.stayTimeLeft = 0;
 					playerData.travelTimeLeft = GenerateNextTravelTime (playerData);
