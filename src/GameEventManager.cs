@@ -1149,13 +1149,13 @@ public class GameEventManager : MonoBehaviour
                     playerData.clearedKings.Add(localEvent.fightNPCIdList[0]);
                 }
                 taskManager.UpdateTaskStatus("37," + playerData.clearedKings.Count);
-                if (playerData.knownBossList.Find(obj => obj.id == localEvent.fightNPCIdList[0]) == null)
+                if (playerData.knownBossList.Find(boss => boss.id == localEvent.fightNPCIdList[0]) == null)
                 {
-                    NPC tempBoss = DatabaseNPC.LoadNPCFromId(localEvent.fightNPCIdList[0], 1);
-                    tempBoss.level = (playerData.clearedKings.Count) * 5 + 20;
-                    tempBoss.friendship = 50;
-                    tempBoss.friendCredit = 50;
-                    playerData.knownBossList.Add(tempBoss);
+                    NPC newBoss = DatabaseNPC.LoadNPCFromId(localEvent.fightNPCIdList[0], 1);
+                    newBoss.level = (playerData.clearedKings.Count) * 5 + 20;
+                    newBoss.friendship = 50;
+                    newBoss.friendCredit = 50;
+                    playerData.knownBossList.Add(newBoss);
                 }
             }
 
@@ -1470,14 +1470,14 @@ public class GameEventManager : MonoBehaviour
                     break;
                 case Trophy.T_ITEM:
                     // deal with item
-                    Item tempItem = new Item();
-                    tempItem.id = trophy.entryId;
-                    if (playerData.storageItemList.Contains(tempItem))
+                    Item rewardItem = new Item();
+                    rewardItem.id = trophy.entryId;
+                    if (playerData.storageItemList.Contains(rewardItem))
                     {
                         if (trophy.entryId < 34 || (trophy.entryId >= 107 && trophy.entryId <= 208))
                         {
-                            int number = playerData.storageItemList.Find(x => x.id == tempItem.id).number + trophy.deltaValue;
-                            playerData.storageItemList.Find(x => x.id == tempItem.id).number = number;
+                            int number = playerData.storageItemList.Find(x => x.id == rewardItem.id).number + trophy.deltaValue;
+                            playerData.storageItemList.Find(x => x.id == rewardItem.id).number = number;
                         }
                         else if (trophy.entryId >= 211 && trophy.entryId <= 218)
                         {
@@ -1494,25 +1494,25 @@ public class GameEventManager : MonoBehaviour
                     {
                         if (trophy.entryId < 34 || (trophy.entryId >= 107 && trophy.entryId <= 208))
                         {
-                            playerData.storageItemList.Add(DatabaseItem.LoadItemFromIdNumber(tempItem.id, trophy.deltaValue));
+                            playerData.storageItemList.Add(DatabaseItem.LoadItemFromIdNumber(rewardItem.id, trophy.deltaValue));
                         }
                         else
                         {
-                            playerData.storageItemList.Add(DatabaseItem.LoadItemFromId(tempItem.id));
+                            playerData.storageItemList.Add(DatabaseItem.LoadItemFromId(rewardItem.id));
                         }
                     }
                     break;
                 case Trophy.T_FRIENDSHIP:
                     // deal with npc
                     // get friendship
-                    NPC tempNPC = new NPC();
-                    tempNPC.id = trophy.entryId;
-                    List<NPC> mergedList = new List<NPC>();
-                    mergedList.AddRange(playerData.knownNPCList);
-                    mergedList.AddRange(playerData.knownBossList);
-                    if (mergedList.Contains(tempNPC))
+                    NPC friendshipNpc = new NPC();
+                    friendshipNpc.id = trophy.entryId;
+                    List<NPC> knownNpcsForFriendship = new List<NPC>();
+                    knownNpcsForFriendship.AddRange(playerData.knownNPCList);
+                    knownNpcsForFriendship.AddRange(playerData.knownBossList);
+                    if (knownNpcsForFriendship.Contains(friendshipNpc))
                     {
-                        NPC currentNPC = mergedList.Find(x => x.id == tempNPC.id);
+                        NPC currentNPC = knownNpcsForFriendship.Find(x => x.id == friendshipNpc.id);
                         int newFriendship = currentNPC.friendship + trophy.deltaValue;
                         currentNPC.friendship = newFriendship <= 1 ? 1 : newFriendship;
 
@@ -1534,9 +1534,9 @@ public class GameEventManager : MonoBehaviour
                     {
                         // add to known
 
-                        if (!playerData.knownNPCList.Contains(tempNPC))
+                        if (!playerData.knownNPCList.Contains(friendshipNpc))
                         {
-                            playerData.knownNPCList.Add(DatabaseNPC.LoadNPCFromId(tempNPC.id, 1));
+                            playerData.knownNPCList.Add(DatabaseNPC.LoadNPCFromId(friendshipNpc.id, 1));
                         }
                         taskManager.UpdateTaskStatus("11,1");
                     }
@@ -1562,7 +1562,7 @@ public class GameEventManager : MonoBehaviour
                     if (trophy.entryId == 1)
                     {
                         taskManager.UpdateTaskStatus("27,1");
-                        int endingCount = playerData.savedTasks.Find(obj => obj.id == 33).currentValue + 1;
+                        int endingCount = playerData.savedTasks.Find(task => task.id == 33).currentValue + 1;
                         if (endingCount >= 16)
                         {
                             endingCount = 16;
@@ -1629,14 +1629,14 @@ public class GameEventManager : MonoBehaviour
                     break;
                 case Trophy.T_BECOME_FRIEND:
                     // deal with npc friendCredit
-                    NPC tempNPC12 = new NPC();
-                    tempNPC12.id = trophy.entryId;
-                    List<NPC> mergedList12 = new List<NPC>();
-                    mergedList12.AddRange(playerData.knownNPCList);
-                    mergedList12.AddRange(playerData.knownBossList);
-                    if (mergedList12.Contains(tempNPC12))
+                    NPC creditNpc = new NPC();
+                    creditNpc.id = trophy.entryId;
+                    List<NPC> knownNpcsForCredit = new List<NPC>();
+                    knownNpcsForCredit.AddRange(playerData.knownNPCList);
+                    knownNpcsForCredit.AddRange(playerData.knownBossList);
+                    if (knownNpcsForCredit.Contains(creditNpc))
                     {
-                        NPC currentNPC = mergedList12.Find(x => x.id == tempNPC12.id);
+                        NPC currentNPC = knownNpcsForCredit.Find(x => x.id == creditNpc.id);
                         int newCredit = currentNPC.friendCredit + trophy.deltaValue;
                         if (newCredit > currentNPC.friendship)
                         {
@@ -1648,14 +1648,14 @@ public class GameEventManager : MonoBehaviour
                     break;
                 case 13:
                     // deal with npc level, needs to update wugongs
-                    NPC tempNPC13 = new NPC();
-                    tempNPC13.id = trophy.entryId;
-                    List<NPC> mergedList13 = new List<NPC>();
-                    mergedList13.AddRange(playerData.knownNPCList);
-                    mergedList13.AddRange(playerData.knownBossList);
-                    if (mergedList13.Contains(tempNPC13))
+                    NPC levelNpc = new NPC();
+                    levelNpc.id = trophy.entryId;
+                    List<NPC> knownNpcsForLevel = new List<NPC>();
+                    knownNpcsForLevel.AddRange(playerData.knownNPCList);
+                    knownNpcsForLevel.AddRange(playerData.knownBossList);
+                    if (knownNpcsForLevel.Contains(levelNpc))
                     {
-                        NPC currentNPC = mergedList13.Find(x => x.id == tempNPC13.id);
+                        NPC currentNPC = knownNpcsForLevel.Find(x => x.id == levelNpc.id);
                         currentNPC.level += trophy.deltaValue;
                         if (currentNPC.level > 100)
                         {
@@ -1673,7 +1673,7 @@ public class GameEventManager : MonoBehaviour
                     break;
                 case 15:
                     // avatar item lost
-                    Item lostItem = playerData.storageItemList.Find(obj => obj.id == trophy.entryId);
+                    Item lostItem = playerData.storageItemList.Find(item => item.id == trophy.entryId);
                     if (lostItem != null)
                     {
                         if (lostItem.id == 201)
@@ -1986,36 +1986,36 @@ public class GameEventManager : MonoBehaviour
                     }
                     break;
                 case 4:
-                    Wugong tempWugong = DatabaseWugong.LoadWugongFromId(trophy.entryId);
-                    trophyText.text += "习得武功:" + ColorPicker.getRichTextWithColor(tempWugong.name, ColorPicker.tierTextColor[tempWugong.tier]) + "\n";
+                    Wugong learnedWugong = DatabaseWugong.LoadWugongFromId(trophy.entryId);
+                    trophyText.text += "习得武功:" + ColorPicker.getRichTextWithColor(learnedWugong.name, ColorPicker.tierTextColor[learnedWugong.tier]) + "\n";
                     break;
                 case Trophy.T_ITEM:
-                    Item tempItem = DatabaseItem.LoadItemFromId(trophy.entryId);
-                    trophyText.text += "获得:" + ColorPicker.getRichTextWithColor(tempItem.name, ColorPicker.tierTextColor[tempItem.tier]) + " x " + trophy.deltaValue + "\n";
+                    Item rewardItem = DatabaseItem.LoadItemFromId(trophy.entryId);
+                    trophyText.text += "获得:" + ColorPicker.getRichTextWithColor(rewardItem.name, ColorPicker.tierTextColor[rewardItem.tier]) + " x " + trophy.deltaValue + "\n";
                     break;
                 case Trophy.T_FRIENDSHIP:
-                    NPC tempNPC = DatabaseNPC.LoadNPCFromId(trophy.entryId, 1);
-                    List<NPC> mergedList = new List<NPC>();
-                    mergedList.AddRange(playerData.knownNPCList);
-                    mergedList.AddRange(playerData.knownBossList);
-                    if (!mergedList.Contains(tempNPC))
+                    NPC friendshipNpc = DatabaseNPC.LoadNPCFromId(trophy.entryId, 1);
+                    List<NPC> knownNpcsForFriendship = new List<NPC>();
+                    knownNpcsForFriendship.AddRange(playerData.knownNPCList);
+                    knownNpcsForFriendship.AddRange(playerData.knownBossList);
+                    if (!knownNpcsForFriendship.Contains(friendshipNpc))
                     {
-                        trophyText.text += "初识:" + ColorPicker.getNPCColorPrefix() + tempNPC.name + ColorPicker.getColorEnd() + "\n";
+                        trophyText.text += "初识:" + ColorPicker.getNPCColorPrefix() + friendshipNpc.name + ColorPicker.getColorEnd() + "\n";
                     }
                     else
                     {
-                        NPC knownNPC = mergedList.Find(x => x.id == trophy.entryId);
+                        NPC knownNPC = knownNpcsForFriendship.Find(x => x.id == trophy.entryId);
                         if (knownNPC.friendship <= 1)
                         {
-                            trophyText.text += "初识:" + ColorPicker.getNPCColorPrefix() + tempNPC.name + ColorPicker.getColorEnd() + "\n";
+                            trophyText.text += "初识:" + ColorPicker.getNPCColorPrefix() + friendshipNpc.name + ColorPicker.getColorEnd() + "\n";
                         }
                         else if (trophy.deltaValue > 0)
                         {
-                            trophyText.text += "关系变亲密了:" + ColorPicker.getNPCColorPrefix() + tempNPC.name + ColorPicker.getColorEnd() + "\n";
+                            trophyText.text += "关系变亲密了:" + ColorPicker.getNPCColorPrefix() + friendshipNpc.name + ColorPicker.getColorEnd() + "\n";
                         }
                         else if (trophy.deltaValue < 0)
                         {
-                            trophyText.text += "关系变疏远了:" + ColorPicker.getNPCColorPrefix() + tempNPC.name + ColorPicker.getColorEnd() + "\n";
+                            trophyText.text += "关系变疏远了:" + ColorPicker.getNPCColorPrefix() + friendshipNpc.name + ColorPicker.getColorEnd() + "\n";
                         }
 
                     }
@@ -2026,8 +2026,8 @@ public class GameEventManager : MonoBehaviour
                     break;
                 case 8:
                     // new menpai
-                    Menpai tempMenpai = DatabaseMenpai.getMenpaiById(trophy.entryId);
-                    trophyText.text += "发现门派:" + ColorPicker.getNPCColorPrefix() + tempMenpai.name + ColorPicker.getColorEnd() + "\n";
+                    Menpai foundMenpai = DatabaseMenpai.getMenpaiById(trophy.entryId);
+                    trophyText.text += "发现门派:" + ColorPicker.getNPCColorPrefix() + foundMenpai.name + ColorPicker.getColorEnd() + "\n";
                     break;
                 case 9:
                     if (trophy.entryId == 1)
@@ -2066,13 +2066,13 @@ public class GameEventManager : MonoBehaviour
                     }
                     break;
                 case Trophy.T_BECOME_FRIEND:
-                    NPC tempNPC1 = DatabaseNPC.LoadNPCFromId(trophy.entryId, 1);
-                    List<NPC> mergedList1 = new List<NPC>();
-                    mergedList1.AddRange(playerData.knownNPCList);
-                    mergedList1.AddRange(playerData.knownBossList);
-                    if (mergedList1.Contains(tempNPC1))
+                    NPC creditNpc = DatabaseNPC.LoadNPCFromId(trophy.entryId, 1);
+                    List<NPC> knownNpcsForCredit = new List<NPC>();
+                    knownNpcsForCredit.AddRange(playerData.knownNPCList);
+                    knownNpcsForCredit.AddRange(playerData.knownBossList);
+                    if (knownNpcsForCredit.Contains(creditNpc))
                     {
-                        NPC knownNPC = mergedList1.Find(x => x.id == trophy.entryId);
+                        NPC knownNPC = knownNpcsForCredit.Find(x => x.id == trophy.entryId);
                         if (trophy.deltaValue > 0)
                         {
                             trophyText.text += "好感上升:" + ColorPicker.getNPCColorPrefix() + knownNPC.name + ColorPicker.getColorEnd() + "\n";
@@ -2085,14 +2085,14 @@ public class GameEventManager : MonoBehaviour
                     }
                     break;
                 case 13:
-                    NPC tempNPC13 = new NPC();
-                    tempNPC13.id = trophy.entryId;
-                    List<NPC> mergedList13 = new List<NPC>();
-                    mergedList13.AddRange(playerData.knownNPCList);
-                    mergedList13.AddRange(playerData.knownBossList);
-                    if (mergedList13.Contains(tempNPC13))
+                    NPC levelNpc = new NPC();
+                    levelNpc.id = trophy.entryId;
+                    List<NPC> knownNpcsForLevel = new List<NPC>();
+                    knownNpcsForLevel.AddRange(playerData.knownNPCList);
+                    knownNpcsForLevel.AddRange(playerData.knownBossList);
+                    if (knownNpcsForLevel.Contains(levelNpc))
                     {
-                        NPC currentNPC = mergedList13.Find(x => x.id == tempNPC13.id);
+                        NPC currentNPC = knownNpcsForLevel.Find(x => x.id == levelNpc.id);
                         if (currentNPC.level < 100)
                         {
                             trophyText.text += ColorPicker.getNPCColorPrefix() + currentNPC.name + ColorPicker.getColorEnd() + " 武艺提升\n";
