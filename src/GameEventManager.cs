@@ -206,16 +206,16 @@ public class GameEventManager : MonoBehaviour
             {
                 if (leftNPC == id)
                 {
-                    imageLeft.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-                    imageRight.GetComponent<Image>().color = new Color32(111, 111, 111, 255);
+                    imageLeft.color = new Color32(255, 255, 255, 255);
+                    imageRight.color = new Color32(111, 111, 111, 255);
                     imageLeft.gameObject.SetActive(true);
                 }
                 else
                 {
                     leftNPC = 0;
                     LoaderImage.LoadCharacterImage(imageLeft, id);
-                    imageLeft.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-                    imageRight.GetComponent<Image>().color = new Color32(111, 111, 111, 255);
+                    imageLeft.color = new Color32(255, 255, 255, 255);
+                    imageRight.color = new Color32(111, 111, 111, 255);
                     imageLeft.gameObject.SetActive(true);
                 }
                 string npcName = playerData.name;
@@ -223,8 +223,8 @@ public class GameEventManager : MonoBehaviour
             }
             else if (id == 9999)
             {
-                imageRight.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-                imageLeft.GetComponent<Image>().color = new Color32(111, 111, 111, 255);
+                imageRight.color = new Color32(255, 255, 255, 255);
+                imageLeft.color = new Color32(111, 111, 111, 255);
                 LoaderImage.LoadCharacterImageByType(imageRight, 0, false, localEvent.fightNPCIdList[0]);
                 imageRight.gameObject.SetActive(true);
                 string npcName = localEvent.shortName;
@@ -234,15 +234,15 @@ public class GameEventManager : MonoBehaviour
             {
                 if (rightNPC == id)
                 {
-                    imageRight.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-                    imageLeft.GetComponent<Image>().color = new Color32(111, 111, 111, 255);
+                    imageRight.color = new Color32(255, 255, 255, 255);
+                    imageLeft.color = new Color32(111, 111, 111, 255);
                     imageRight.gameObject.SetActive(true);
                 }
                 else
                 {
                     rightNPC = id;
-                    imageRight.GetComponent<Image>().color = new Color32(255, 255, 255, 255);
-                    imageLeft.GetComponent<Image>().color = new Color32(111, 111, 111, 255);
+                    imageRight.color = new Color32(255, 255, 255, 255);
+                    imageLeft.color = new Color32(111, 111, 111, 255);
                     LoaderImage.LoadCharacterImage(imageRight, id);
                     imageRight.gameObject.SetActive(true);
                 }
