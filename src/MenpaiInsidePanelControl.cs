@@ -111,7 +111,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
 
         // Example: reputation 6000 with a top threshold of 12000 gives a fill of 0.5; values above
         // the top are clamped to 1.
-        float reputFill = (float)UniversalClass.playerData.menPaiRep / (float)menpai.wugongReputList[menpai.wugongReputList.Count - 1];
+        float reputFill = (float)UniversalClass.playerData.menPaiRep / menpai.wugongReputList[menpai.wugongReputList.Count - 1];
         reputFill = reputFill > 1 ? 1 : reputFill;
         menpaiReputFillImage.fillAmount = reputFill;
 
@@ -191,17 +191,17 @@ public class MenpaiInsidePanelControl : MonoBehaviour
         newEvent.locationId = menpai.locationId;
         int npcId = 3003 + menpai.id * 100;
 
-        Wugong tempWugong = new Wugong();
-        tempWugong.id = wugongId;
+        Wugong wugongToTeach = new Wugong();
+        wugongToTeach.id = wugongId;
         // Contains on a new Wugong that has only its id set; this relies on Wugong equality that
         // matches on id.
         if (wugongId == 9999)
         {
             newEvent._eventDisplayString = npcId + "::我已没什么可以教你的了，今后自行修炼即可。";
         }
-        else if (UniversalClass.playerData.wugongList.Contains(tempWugong) ||
-           UniversalClass.playerData.neigongList.Contains(tempWugong) ||
-           UniversalClass.playerData.qinggongList.Contains(tempWugong))
+        else if (UniversalClass.playerData.wugongList.Contains(wugongToTeach) ||
+           UniversalClass.playerData.neigongList.Contains(wugongToTeach) ||
+           UniversalClass.playerData.qinggongList.Contains(wugongToTeach))
         {
             newEvent._eventDisplayString = npcId + "::你已学会此武功，今后自行修炼即可。";
         }
@@ -311,7 +311,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
             return;
         }
         menpaiReputText.text = "门派声望: " + UniversalClass.playerData.menPaiRep;
-        float reputFill = (float)UniversalClass.playerData.menPaiRep / (float)UniversalClass.playerData.currentMenpai.wugongReputList[UniversalClass.playerData.currentMenpai.wugongReputList.Count - 1];
+        float reputFill = (float)UniversalClass.playerData.menPaiRep / UniversalClass.playerData.currentMenpai.wugongReputList[UniversalClass.playerData.currentMenpai.wugongReputList.Count - 1];
         reputFill = reputFill > 1 ? 1 : reputFill;
         menpaiReputFillImage.fillAmount = reputFill;
         UpdateWugongButtons(UniversalClass.playerData.currentMenpai);
@@ -354,12 +354,12 @@ public class MenpaiInsidePanelControl : MonoBehaviour
 
             if (UniversalClass.playerData.menPaiRep >= menpai.wugongReputList[i])
             {
-                Color tempColor = new Color();
+                Color reachedColor = new Color();
                 string colorString = ColorPicker.colorLightYellowAlpha;
-                ColorUtility.TryParseHtmlString(colorString, out tempColor);
-                wayPoint.GetComponent<Image>().color = tempColor;
+                ColorUtility.TryParseHtmlString(colorString, out reachedColor);
+                wayPoint.GetComponent<Image>().color = reachedColor;
                 GameObject button = buttonWayPoints[i - 1];
-                button.GetComponent<Image>().color = tempColor;
+                button.GetComponent<Image>().color = reachedColor;
             }
             else
             {
@@ -531,7 +531,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
                         List<int> npcOwnedWugongs = menpai.wugongIdList;
                         foreach (var wugongId in npcOwnedWugongs)
                         {
-                            Wugong wugong = UniversalClass.playerData.wugongList.Find(obj => obj.id == wugongId);
+                            Wugong wugong = UniversalClass.playerData.wugongList.Find(owned => owned.id == wugongId);
                             if (wugong != null)
                             {
                                 if (UniversalClass.playerData.equippedWugongList.Contains(wugong))
@@ -549,7 +549,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
                                 }
                                 UniversalClass.playerData.wugongList.Remove(wugong);
                             }
-                            wugong = UniversalClass.playerData.neigongList.Find(obj => obj.id == wugongId);
+                            wugong = UniversalClass.playerData.neigongList.Find(owned => owned.id == wugongId);
                             if (wugong != null)
                             {
                                 if (UniversalClass.playerData.equippedNeigong != null &&
@@ -560,7 +560,7 @@ public class MenpaiInsidePanelControl : MonoBehaviour
                                 UniversalClass.playerData.neigongList.Remove(wugong);
                             }
 
-                            wugong = UniversalClass.playerData.qinggongList.Find(obj => obj.id == wugongId);
+                            wugong = UniversalClass.playerData.qinggongList.Find(owned => owned.id == wugongId);
                             if (wugong != null)
                             {
                                 if (UniversalClass.playerData.equippedQinggong != null &&
