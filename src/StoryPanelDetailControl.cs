@@ -105,12 +105,12 @@ public class StoryPanelDetailControl : MonoBehaviour
             // An id of 0 marks an empty enemy slot.
             if (allFightNPCs[i] == 0) continue;
 
-            NPC tempNPC = DatabaseNPC.LoadNPCFromId(allFightNPCs[i], allFightNPCsLevels[i]);
-            int tempScore = WugongUtils.GetStrengthScore(tempNPC, allFightNPCsLevels[i]);
+            NPC enemy = DatabaseNPC.LoadNPCFromId(allFightNPCs[i], allFightNPCsLevels[i]);
+            int strengthScore = WugongUtils.GetStrengthScore(enemy, allFightNPCsLevels[i]);
             // The tier indexes both powerTitle and powerTitleColors, so those two arrays must stay
             // the same length.
-            int powerTier = WugongUtils.getTierFromStrength(tempScore);
-            possibleEnemies.text += (tempNPC.name + "  " + ColorPicker.getRichTextWithColor(DataBase.powerTitle[powerTier], DataBase.powerTitleColors[powerTier]) + "\n");
+            int powerTier = WugongUtils.getTierFromStrength(strengthScore);
+            possibleEnemies.text += (enemy.name + "  " + ColorPicker.getRichTextWithColor(DataBase.powerTitle[powerTier], DataBase.powerTitleColors[powerTier]) + "\n");
         }
 
     }
