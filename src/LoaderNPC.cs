@@ -180,10 +180,9 @@ public class LoaderNPC : MonoBehaviour
 			controller.pathText.gameObject.SetActive(true);
 			controller.pathText.text = WugongUtils.getWugongPath(theWugong.path);
 
-			Color colorTemp = new Color();
-			string colorTempStr = ColorPicker.getColorFromTier(theWugong.tier);
-			ColorUtility.TryParseHtmlString(colorTempStr, out colorTemp);
-			controller.borderImage.color = colorTemp;
+			Color tierColor = new Color();
+			ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(theWugong.tier), out tierColor);
+			controller.borderImage.color = tierColor;
 
 			LoaderImage.LoadWugongImage(controller.iconImage, theWugong.id, theWugong.type, theWugong.tier);
 
@@ -225,7 +224,7 @@ public class LoaderNPC : MonoBehaviour
 			lineObj.transform.SetParent(gameObject.transform, false);
 			lineObj.transform.localScale = Vector3.one;
 
-			Button npcButton = lineObj.gameObject.GetComponent<Button>();
+			Button npcButton = lineObj.GetComponent<Button>();
 			npcButton.onClick.RemoveAllListeners();
 			// The lambda captures this row's controller, so each button shows its own NPC.
 			npcButton.onClick.AddListener(() =>
@@ -261,20 +260,19 @@ public class LoaderNPC : MonoBehaviour
 
 				Wugong theWugong = controller.npc.supportWugong;
 			
-				PickWugongItemControl controller2 = supportWugongButton.GetComponent<PickWugongItemControl>();
-				controller2.nameText.text = theWugong.type < 7 ? theWugong.GetCurrentMp().ToString() : string.Empty;
-				controller2.nameText2.text = theWugong.name;
-				controller2.tierText.text = WugongUtils.getLevelName(theWugong.level);
+				PickWugongItemControl supportWugongControl = supportWugongButton.GetComponent<PickWugongItemControl>();
+				supportWugongControl.nameText.text = theWugong.type < 7 ? theWugong.GetCurrentMp().ToString() : string.Empty;
+				supportWugongControl.nameText2.text = theWugong.name;
+				supportWugongControl.tierText.text = WugongUtils.getLevelName(theWugong.level);
 			
-				controller2.pathText.gameObject.SetActive(true);
-				controller2.pathText.text = WugongUtils.getWugongPath(theWugong.path);
+				supportWugongControl.pathText.gameObject.SetActive(true);
+				supportWugongControl.pathText.text = WugongUtils.getWugongPath(theWugong.path);
 
-				Color colorTemp = new Color();
-				string colorTempStr = ColorPicker.getColorFromTier(theWugong.tier);
-				ColorUtility.TryParseHtmlString(colorTempStr, out colorTemp);
-				controller2.borderImage.color = colorTemp;
+				Color tierColor = new Color();
+				ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(theWugong.tier), out tierColor);
+				supportWugongControl.borderImage.color = tierColor;
 
-				LoaderImage.LoadWugongImage(controller2.iconImage, theWugong.id, theWugong.type, theWugong.tier);
+				LoaderImage.LoadWugongImage(supportWugongControl.iconImage, theWugong.id, theWugong.type, theWugong.tier);
 
 				supportWugongFriendCreditText.text = string.Empty + GetSupportCost(theWugong);
 				
@@ -448,20 +446,19 @@ public class LoaderNPC : MonoBehaviour
 			return;
 		}
 			
-		PickWugongItemControl controller2 = supportWugongButton.GetComponent<PickWugongItemControl>();
-		controller2.nameText.text = selectedNPC.supportWugong.type < 7 ? selectedNPC.supportWugong.GetCurrentMp().ToString() : string.Empty;
-		controller2.nameText2.text = selectedNPC.supportWugong.name;
-		controller2.tierText.text = WugongUtils.getLevelName(selectedNPC.supportWugong.level);
+		PickWugongItemControl supportWugongControl = supportWugongButton.GetComponent<PickWugongItemControl>();
+		supportWugongControl.nameText.text = selectedNPC.supportWugong.type < 7 ? selectedNPC.supportWugong.GetCurrentMp().ToString() : string.Empty;
+		supportWugongControl.nameText2.text = selectedNPC.supportWugong.name;
+		supportWugongControl.tierText.text = WugongUtils.getLevelName(selectedNPC.supportWugong.level);
 			
-		controller2.pathText.gameObject.SetActive(true);
-		controller2.pathText.text = WugongUtils.getWugongPath(selectedNPC.supportWugong.path);
+		supportWugongControl.pathText.gameObject.SetActive(true);
+		supportWugongControl.pathText.text = WugongUtils.getWugongPath(selectedNPC.supportWugong.path);
 
-		Color colorTemp = new Color();
-		string colorTempStr = ColorPicker.getColorFromTier(selectedNPC.supportWugong.tier);
-		ColorUtility.TryParseHtmlString(colorTempStr, out colorTemp);
-		controller2.borderImage.color = colorTemp;
+		Color tierColor = new Color();
+		ColorUtility.TryParseHtmlString(ColorPicker.getColorFromTier(selectedNPC.supportWugong.tier), out tierColor);
+		supportWugongControl.borderImage.color = tierColor;
 
-		LoaderImage.LoadWugongImage(controller2.iconImage, selectedNPC.supportWugong.id, selectedNPC.supportWugong.type, selectedNPC.supportWugong.tier);
+		LoaderImage.LoadWugongImage(supportWugongControl.iconImage, selectedNPC.supportWugong.id, selectedNPC.supportWugong.type, selectedNPC.supportWugong.tier);
 
 		supportWugongFriendCreditText.text = string.Empty + GetSupportCost(selectedNPC.supportWugong);
 	}
