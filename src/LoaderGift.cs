@@ -139,8 +139,8 @@ public class LoaderGift : MonoBehaviour
             {
                 imagePath = "ItemPrefabs/Book1";
             }
-            GameObject itemPrefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
-            GameObject itemDetail = GameObject.Instantiate(itemPrefab);
+            GameObject itemImagePrefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
+            GameObject itemDetail = GameObject.Instantiate(itemImagePrefab);
             itemDetail.transform.SetParent(itemButtonObj.transform);
             itemDetail.transform.localPosition = Vector3.zero;
             itemDetail.transform.localScale = Vector3.one;
@@ -268,8 +268,8 @@ public class LoaderGift : MonoBehaviour
         {
             imagePath = "ItemPrefabs/Book1";
         }
-        GameObject itemPrefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
-        GameObject itemDetail = GameObject.Instantiate(itemPrefab);
+        GameObject itemImagePrefab = (GameObject)Resources.Load(imagePath, typeof(GameObject));
+        GameObject itemDetail = GameObject.Instantiate(itemImagePrefab);
         itemDetail.transform.SetParent(detailItemImageParent.transform);
         itemDetail.transform.localPosition = Vector3.zero;
         itemDetail.transform.localScale = new Vector3(1.5f, 1.5f, 1.5f);
