@@ -78,19 +78,11 @@ public class PVPRewardControl : MonoBehaviour
 				{
 					'/'
 				});
-				int type = 0;
-				int.TryParse(parts[0], out type);
-				trophy.type = type;
-				int deltaValue = 0;
-				int.TryParse(parts[1], out deltaValue);
-				trophy.deltaValue = deltaValue;
-				int entryId = 0;
-				int.TryParse(parts[2], out entryId);
-				trophy.entryId = entryId;
+				int.TryParse(parts[0], out trophy.type);
+				int.TryParse(parts[1], out trophy.deltaValue);
+				int.TryParse(parts[2], out trophy.entryId);
 				trophy.displayString = parts[3];
-				int possibility = 0;
-				int.TryParse(parts[4], out possibility);
-				trophy.possibility = possibility;
+				int.TryParse(parts[4], out trophy.possibility);
 				this.possibleTrophys.Add(trophy);
 			}
 		}
@@ -333,19 +325,11 @@ public class PVPRewardControl : MonoBehaviour
 				{
 					'/'
 				});
-				int type = 0;
-				int.TryParse(parts[0], out type);
-				trophy.type = type;
-				int deltaValue = 0;
-				int.TryParse(parts[1], out deltaValue);
-				trophy.deltaValue = deltaValue;
-				int entryId = 0;
-				int.TryParse(parts[2], out entryId);
-				trophy.entryId = entryId;
+				int.TryParse(parts[0], out trophy.type);
+				int.TryParse(parts[1], out trophy.deltaValue);
+				int.TryParse(parts[2], out trophy.entryId);
 				trophy.displayString = parts[3];
-				int possibility = 0;
-				int.TryParse(parts[4], out possibility);
-				trophy.possibility = possibility;
+				int.TryParse(parts[4], out trophy.possibility);
 				list.Add(trophy);
 			}
 		}
